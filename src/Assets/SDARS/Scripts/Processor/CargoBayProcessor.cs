@@ -1,0 +1,699 @@
+using UnityEngine;
+
+namespace Game
+{
+    /**
+     * Handles player cargo items within the cargo bay room.
+     * */
+    class CargoBayProcessor
+    {
+        /// <summary>
+        /// Class describing musical tones/notes/beeps.
+        /// </summary>
+        private Beeper beeper;
+
+        /// <summary>
+        /// Class which reads user's keystrokes and maps them onto class variables.
+        /// </summary>
+        private Input input;
+
+        /// <summary>
+        /// Constructs a new cargo bay processor class and initializes the values.
+        /// </summary>
+        /// <param name="input">The user input processor.</param>
+        /// <param name="beeper">The beeper class.</param>
+        public CargoBayProcessor( Input input, Beeper beeper )
+        {
+            this.input = input;
+            this.beeper = beeper;
+        }
+
+        /// <summary>
+        /// Checks for user interaction on the cargo bay interface, and modifies game state accordingly.
+        /// </summary>
+        public void Process()
+        {
+            ProcessGeneralControls();
+            ProcessCursorControls();
+
+            Entity entity = PlayerUtil.GetCurrentEntity();
+            if ( GameState.zoom == 500 && entity != null &&
+                 ( entity.type == 2 || entity.type == 3 ||
+                   entity.type == 1 || entity.type == 4 ||
+                   entity.type == 7 || entity.type == 12 ) )
+            {
+                ProcessContextAboveBodyControls( entity );
+            }
+            else
+            {
+                Sdars.availableActions[63] =
+                Sdars.availableActions[64] =
+                Sdars.availableActions[46] = false;
+            }
+
+            ProcessContextControls();
+        }
+
+        /// <summary>
+        /// General section of cargo bay controls: open, close, etc.
+        /// </summary>
+        private void ProcessGeneralControls()
+        {
+            if ( !ProgramState.typing && !ProgramState.keyLock )
+            {
+                Sdars.availableActions[39] = GameState.destructionSystemOn == false;
+
+                int action = Sdars.GetAction( Sdars.ROOM_GENERAL_MENU );
+                if ( action == 19 )
+                    Leave();
+                else if ( action == 39 )
+                    GameUtil.Transition( GameState.zoom, 0 );
+
+                if ( input.vKey && GameState.destructionSystemOn )
+                    ProgramUtil.Message( ProgramState.language.GetText( "cannotLeaveDestructOn" ) );
+
+                if ( input.cKey )
+                {
+                    if ( GameState.destructionSystemOn )
+                        ProgramUtil.Message( ProgramState.language.GetText( "cannotLeaveDestructOn" ) );
+                    else
+                        GameUtil.Transition( GameState.zoom, 0 );
+                }
+            }
+        }
+
+        /// <summary>
+        /// Cargo bay cursor controls: scrolling up, down, left and right.
+        /// </summary>
+        private void ProcessCursorControls()
+        {
+            if ( !ProgramState.typing && !ProgramState.keyLock )
+            {
+                switch ( Sdars.GetAction( Sdars.CARDINAL_MOVEMENT_MENU ) )
+                {
+                    case 2:
+                        MoveSelectorUp();
+                        break;
+                    case 3:
+                        MoveSelectorDown();
+                        break;
+                    case 4:
+                        MoveSelectorLeft();
+                        break;
+                    case 5:
+                        MoveSelectorRight();
+                        break;
+                    default:
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Moves cursor up by one unit for upward movement.
+        /// </summary>
+        private void MoveSelectorUp()
+        {
+            beeper.BeepAcknowledge();
+            if ( GameState.cargoChoice < 5 )
+                GameState.cargoChoice += 25;
+            else
+                GameState.cargoChoice -= 5;
+        }
+
+        /// <summary>
+        /// Moves cursor down by one unit for downward movement.
+        /// </summary>
+        private void MoveSelectorDown()
+        {
+            beeper.BeepAcknowledge();
+            if ( GameState.cargoChoice >= 25 )
+                GameState.cargoChoice -= 25;
+            else
+                GameState.cargoChoice += 5;
+        }
+
+        /// <summary>
+        /// Moves cursor left by one unit for leftward movement.
+        /// </summary>
+        private void MoveSelectorLeft()
+        {
+            beeper.BeepAcknowledge();
+            if ( GameState.cargoChoice % 5 == 0 )
+                GameState.cargoChoice += 4;
+            else
+                GameState.cargoChoice--;
+        }
+
+        /// <summary>
+        /// Moves cursor right by one unit for rightward movement.
+        /// </summary>
+        private void MoveSelectorRight()
+        {
+            beeper.BeepAcknowledge();
+            if ( GameState.cargoChoice % 5 == 4 )
+                GameState.cargoChoice -= 4;
+            else
+                GameState.cargoChoice++;
+        }
+
+        /// <summary>
+        /// Processes the player's interactions when positioned above a body.
+        /// </summary>
+        /// <param name="entity">The supporting body.</param>
+        private void ProcessContextAboveBodyControls( Entity entity )
+        {
+            int playerTileX = 0, playerTileZ = 0;
+            switch ( entity.type )
+            {
+                case 1:
+                    playerTileX = GameState.bodyPosX + 32;
+                    playerTileZ = GameState.bodyPosZ + 16;
+                    break;
+                case 4:
+                    playerTileX = GameState.bodyPosX + 64;
+                    playerTileZ = GameState.bodyPosZ + 32;
+                    break;
+                case 12:
+                    playerTileX = GameState.bodyPosX + 32 +
+                                 ( GameState.flipSide ? 32 : 0 );
+                    playerTileZ = GameState.bodyPosZ + 8;
+                    break;
+                case 2:
+                    playerTileX = GameState.bodyPosX + 64 +
+                                 ( GameState.flipSide ? 64 : 0 );
+                    playerTileZ = GameState.bodyPosZ + 16;
+                    break;
+                case 3:
+                    playerTileX = GameState.bodyPosX + 128 +
+                                 ( GameState.flipSide ? 128 : 0 );
+                    playerTileZ = GameState.bodyPosZ + 32;
+                    break;
+                case 7:
+                    playerTileX = GameState.bodyPosX + 16;
+                    playerTileZ = GameState.bodyPosZ + 8;
+                    Sdars.availableActions[63] =
+                        Sdars.availableActions[64] = false;
+                    break;
+                default:
+                    break;
+            }
+
+            UpdateGroundAndAir( entity, playerTileX, playerTileZ );
+
+            if ( !ProgramState.typing && !ProgramState.keyLock )
+            {
+                if ( input.GetAnyKey() )
+                {
+                    GameState.showInfoForTile = -1;
+                }
+
+                bool energyWalls =
+                    ( entity.type == 2 || entity.type == 3 ||
+                      entity.type == 1 || entity.type == 4 ||
+                      entity.type == 7 || entity.type == 12 ) && ( GameState.inSystem != 0 || GameState.inEntity != 0 ) &&
+                    GameState.inSystem != GameState.lintorianSystem && GameState.inSystem != GameState.beeboopSystem &&
+                    GameState.inSystem != GameState.grogSystem;
+                bool hasCargo = GameState.inventory[GameState.cargoChoice, 0] != 0 &&
+                                GameState.inventory[GameState.cargoChoice, 1] > 0;
+
+                Sdars.availableActions[63] = GameState.zoom == 500 && hasCargo &&
+                                             entity.GetGround( playerTileX, playerTileZ ) == 109;
+                Sdars.availableActions[64] = GameState.zoom == 500 && hasCargo &&
+                                             TileUtil.IsAddon( GameState.inventory[
+                                                 GameState.cargoChoice, 0] ) &&
+                                             ( entity.GetAir( playerTileX - 1,
+                                                   playerTileZ - 1 ) == 214 ||
+                                               entity.GetAir( playerTileX, playerTileZ - 1 ) == 214 ||
+                                               entity.GetAir( playerTileX + 1,
+                                                   playerTileZ - 1 ) == 214 ||
+                                               entity.GetAir( playerTileX - 1,
+                                                   playerTileZ ) == 214 ||
+                                               entity.GetAir( playerTileX, playerTileZ ) == 214 ||
+                                               entity.GetAir( playerTileX + 1,
+                                                   playerTileZ ) == 214 ||
+                                               entity.GetAir( playerTileX - 1,
+                                                   playerTileZ + 1 ) == 214 ||
+                                               entity.GetAir( playerTileX, playerTileZ + 1 ) == 214 ||
+                                               entity.GetAir( playerTileX + 1,
+                                                   playerTileZ + 1 ) == 214 );
+                Sdars.availableActions[46] =
+                    GameState.zoom == 500 && hasCargo &&
+                    ( entity.type != 7 ||
+                      ( entity.type == 7 &&
+                        GameState.inventory[GameState.cargoChoice, 0] == 126 &&
+                        GameState.inventory[GameState.cargoChoice, 1] > 0 ) ) &&
+                    energyWalls;
+
+                switch ( Sdars.GetAction( Sdars.CARGO_BAY_CONTEXT_MENU ) )
+                {
+                    case 63:
+                        if ( ActionUtil.CanPerform( 8 ) )
+                        {
+                            FillYard( entity, playerTileX, playerTileZ );
+                        }
+                        else
+                            ActionUtil.FlagCannotPerform( beeper );
+
+                        break;
+                    case 64:
+                        if ( ActionUtil.CanPerform( 5 ) )
+                        {
+                            FitAddon( ( byte ) GameState.inventory[GameState.cargoChoice, 0] );
+                        }
+                        else
+                            ActionUtil.FlagCannotPerform( beeper );
+
+                        break;
+                    case 46:
+                        if ( ActionUtil.CanPerform( 8 ) )
+                            InventoryUtil.BeamDown( beeper, GameState.cargoChoice, entity, playerTileX, playerTileZ );
+                        else
+                            ActionUtil.FlagCannotPerform( beeper );
+
+                        break;
+                    default:
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Processes the player's interactions when they are outside of any relevant tile space or body.
+        /// </summary>
+        private void ProcessContextControls()
+        {
+            if ( !ProgramState.typing && !ProgramState.keyLock )
+            {
+                if ( input.GetAnyKey() )
+                {
+                    GameState.showInfoForTile = -1;
+                }
+
+                bool hasCargo = GameState.inventory[GameState.cargoChoice, 0] != 0 &&
+                                GameState.inventory[GameState.cargoChoice, 1] > 0;
+
+                Sdars.availableActions[62] =
+                    hasCargo || GameState.trackCargo > -1;
+                Sdars.availableActions[31] = hasCargo;
+                Sdars.availableActions[65] = hasCargo && GameState.pickedUpCargo == -1;
+                Sdars.availableActions[66] = GameState.pickedUpCargo > -1;
+                Sdars.availableActions[67] = hasCargo;
+
+                switch ( Sdars.GetAction( Sdars.CARGO_BAY_CONTEXT_MENU ) )
+                {
+                    case 62:
+                        beeper.BeepAcknowledge();
+                        if ( GameState.inventory[GameState.cargoChoice, 0] == GameState.trackCargo )
+                            GameState.trackCargo = -1;
+                        else if ( GameState.inventory[GameState.cargoChoice, 1] == 0 )
+                            GameState.trackCargo = -1;
+                        else
+                            GameState.trackCargo =
+                                GameState.inventory[GameState.cargoChoice, 0];
+
+                        break;
+                    case 31:
+                        beeper.BeepAcknowledge();
+                        GameState.showInfoForTile =
+                            GameState.inventory[GameState.cargoChoice, 0];
+                        break;
+                    case 65:
+                    case 66:
+                        if ( ActionUtil.CanPerform( 8 ) )
+                        {
+                            MoveOrPlaceCargo();
+                        }
+                        else
+                            ActionUtil.FlagCannotPerform( beeper );
+
+                        ProgramState.keyLock = true;
+                        break;
+                    case 67:
+                        GameState.pickedUpCargo = -1;
+                        if ( ActionUtil.CanPerform( 18 ) )
+                        {
+                            Jettison( PlayerUtil.GetCurrentEntity() );
+                        }
+                        else
+                            ActionUtil.FlagCannotPerform( beeper );
+
+                        break;
+                    case 63:
+                    case 64:
+                        /** Handled in ProcessContextAboveBodyControls. */
+                        break;
+                    default:
+                        break;
+                }
+
+                if ( !ProgramState.keyLock )
+                {
+                    if ( ( input.mKey && GameState.pickedUpCargo > -1 ) ||
+                         ( input.pKey && hasCargo && GameState.pickedUpCargo == -1 ) )
+                        if ( ActionUtil.CanPerform( 8 ) )
+                            MoveOrPlaceCargo();
+                        else ActionUtil.FlagCannotPerform( beeper );
+                }
+            }
+        }
+
+        /// <summary>
+        /// Picks up cargo and puts it in the player's hand if they weren't already holding something, or puts down
+        /// the cargo they're holding. If the player was already holding cargo, it will try to swap the two items.
+        /// </summary>
+        private void MoveOrPlaceCargo()
+        {
+            if ( GameState.pickedUpCargo == -1 )
+            {
+                beeper.BeepMessage();
+                GameState.pickedUpCargo = GameState.cargoChoice;
+            }
+            else
+            {
+                beeper.BeepAcknowledge();
+                InventoryUtil.Swap( GameState.pickedUpCargo, GameState.cargoChoice );
+                InteriorUtil.UpdateInteriorCargoBay();
+                GameState.pickedUpCargo = -1;
+            }
+        }
+
+        /// <summary>
+        /// Applies an addon based on the resource type. For paints, the colour is modified, while for others
+        /// a certain bit in the addon attribute array will be toggled on if it's not already on.
+        /// </summary>
+        /// <param name="addonTile">The resource being used to increase the system's technology level.</param>
+        private void FitAddon( byte addonTile )
+        {
+            switch ( addonTile )
+            {
+                case 147:
+                    if ( GameState.engineColour != 12 )
+                    {
+                        GameState.engineColour = 12;
+                        InventoryUtil.Take( addonTile );
+                    }
+
+                    break;
+                case 148:
+                    if ( GameState.engineColour != 9 )
+                    {
+                        GameState.engineColour = 9;
+                        InventoryUtil.Take( addonTile );
+                    }
+
+                    break;
+                case 149:
+                    if ( GameState.engineColour != 10 )
+                    {
+                        GameState.engineColour = 10;
+                        InventoryUtil.Take( addonTile );
+                    }
+
+                    break;
+                case 145:
+                    if ( AttributeUtil.Contains( GameState.addons, 1 ) )
+                        ProgramUtil.Warn( ProgramState.language.GetText( "alreadyInstalled" ) );
+                    else
+                    {
+                        AttributeUtil.Add( GameState.addons, 1 );
+                        InventoryUtil.Take( addonTile );
+                    }
+
+                    break;
+                case 146:
+                    if ( AttributeUtil.Contains( GameState.addons, 2 ) )
+                        ProgramUtil.Warn( ProgramState.language.GetText( "alreadyInstalled" ) );
+                    else
+                    {
+                        AttributeUtil.Add( GameState.addons, 2 );
+                        InventoryUtil.Take( addonTile );
+                    }
+
+                    break;
+                case 150:
+                    if ( AttributeUtil.Contains( GameState.addons, 6 ) )
+                        ProgramUtil.Warn( ProgramState.language.GetText( "alreadyInstalled" ) );
+                    else
+                    {
+                        AttributeUtil.Add( GameState.addons, 6 );
+                        InventoryUtil.Take( addonTile );
+                    }
+
+                    break;
+                case 151:
+                    if ( AttributeUtil.Contains( GameState.addons, 7 ) )
+                        ProgramUtil.Warn( ProgramState.language.GetText( "alreadyInstalled" ) );
+                    else
+                    {
+                        AttributeUtil.Add( GameState.addons, 7 );
+                        InventoryUtil.Take( addonTile );
+                    }
+
+                    break;
+                case 152:
+                    if ( AttributeUtil.Contains( GameState.addons, 8 ) )
+                        ProgramUtil.Warn( ProgramState.language.GetText( "alreadyInstalled" ) );
+                    else
+                    {
+                        AttributeUtil.Add( GameState.addons, 8 );
+                        InventoryUtil.Take( addonTile );
+                    }
+
+                    break;
+                case 153:
+                    if ( AttributeUtil.Contains( GameState.addons, 9 ) )
+                        ProgramUtil.Warn( ProgramState.language.GetText( "alreadyInstalled" ) );
+                    else
+                    {
+                        AttributeUtil.Add( GameState.addons, 9 );
+                        InventoryUtil.Take( addonTile );
+                    }
+
+                    break;
+                default:
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Places the player cargo item as a wall around their vehicle.
+        /// </summary>
+        /// <param name="entity">The player vehicle.</param>
+        /// <param name="x">The player's tile position in the vehicle on the x-axis.</param>
+        /// <param name="z">The player's tile position in the vehicle on the z-axis.</param>
+        private void FillYard( Entity entity, int x, int z )
+        {
+            if ( GameState.shipComponents[3] == true )
+            {
+                beeper.BeepError();
+                ProgramUtil.Warn( ProgramState.language.GetText( "damagedMisuseTelepopper" ) );
+                return;
+            }
+
+            if ( GameState.inSystem != 0 || GameState.inEntity != 0 )
+            {
+                if ( GameState.inventory[GameState.cargoChoice, 0] != 0 &&
+                     GameState.inventory[GameState.cargoChoice, 1] > 0 )
+                {
+                    if ( entity.GetGround( x, z ) == 109 )
+                    {
+                        beeper.BeepAcknowledge();
+                        if ( TileUtil.IsPassable( entity.GetAirRaw( x, z ) ) )
+                        {
+                            byte item = ( byte ) GameState.inventory[GameState.cargoChoice, 0];
+                            short quantity = GameState.inventory[GameState.cargoChoice, 1];
+
+                            short i = 0;
+                            while ( i < quantity )
+                            {
+                                FloodFillUtil.Reset();
+                                GameState.lastFilledX = GameState.lastFilledZ = -1;
+                                FloodFillUtil.FindLocationToPlace( entity, x, z, 109 );
+
+                                if ( GameState.lastFilledX == -1 || GameState.lastFilledZ == -1 )
+                                    break;
+                                else
+                                    entity.SetAir( GameState.lastFilledX, GameState.lastFilledZ, item );
+
+                                InventoryUtil.Take( item );
+                                i++;
+                            }
+
+                            if ( i < quantity )
+                            {
+                                if ( TileUtil.IsPassable( entity.GetAirRaw( x, z ) ) )
+                                {
+                                    entity.SetAir( x, z, item );
+                                    InventoryUtil.Take( item );
+                                    GameState.lastFilledX = x;
+                                    GameState.lastFilledZ = z;
+                                    i++;
+                                }
+                            }
+
+                            ProgramState.messageQuantity = i;
+                            ProgramState.lastMessageResource = item;
+                            ProgramUtil.Message( ProgramState.language.GetText( "beamedDown",
+                                ProgramState.language.GetTileName( item ), ProgramState.messageQuantity ) );
+                        }
+                        else
+                        {
+                            beeper.BeepError();
+                            ProgramUtil.Warn( ProgramState.language.GetText( "noBeamSite" ) );
+                        }
+                    }
+                }
+                else
+                {
+                    beeper.BeepError();
+                    ProgramUtil.Warn( ProgramState.language.GetText( "nothingToBeam" ) );
+                }
+            }
+        }
+
+        /// <summary>
+        /// Discards the item as trash from the player's current selection.
+        /// </summary>
+        private void Jettison( Entity entity )
+        {
+            byte item = ( byte ) GameState.inventory[GameState.cargoChoice, 0];
+            short quantity = GameState.inventory[GameState.cargoChoice, 1];
+
+            if ( item != 0 && quantity > 0 )
+            {
+                switch ( item )
+                {
+                    case 97:
+                        if ( entity != null && entity.type == 7 )
+                        {
+                            beeper.BeepAcknowledge();
+                            InventoryUtil.Jettison( item );
+                        }
+                        else
+                        {
+                            beeper.BeepError();
+                            ProgramUtil.Warn( ProgramState.language.GetText( "jettisonLifeForms" ) );
+                        }
+
+                        break;
+                    case 140:
+                        beeper.BeepAcknowledge();
+                        InventoryUtil.Jettison( item );
+                        if ( entity != null && entity.type == 8 && entity.varA == false &&
+                             entity.varC == 0 )
+                        {
+                            PlayerUtil.GetCurrentSystem().entities[GameState.inEntity] =
+                                new Entity( ProgramState.language.GetText( "husk" ), 11, 0, entity.distance,
+                                    entity.angle );
+                        }
+
+                        break;
+                    case 19:
+                        beeper.BeepAcknowledge();
+                        InventoryUtil.Jettison( item );
+                        if ( entity != null && entity.type == 9 && !InventoryUtil.Contains( 207 ) &&
+                            AttributeUtil.Contains( GameState.addons, 1 ) )
+                        {
+                            ProgramUtil.Message( ProgramState.language.GetText( "pickedUp",
+                                ProgramState.language.GetTileName( 207 ), 1 ) );
+                            InventoryUtil.Give( 207 );
+                        }
+
+                        break;
+                    case 238:
+                        {
+                            beeper.BeepAcknowledge();
+                            InventoryUtil.Jettison( item );
+                            int index = SystemUtil.AddPlanet();
+                            if ( index > -1 )
+                            {
+                                TransmissionUtil.Send( ( byte ) ( GameState.doggos ? 27 : 0 ),
+                                    GameState.inSystem, index, ProgramState.language.GetText( "planetCreated" ) ); 
+                            }
+                            else
+                            {
+                                ProgramUtil.Warn( ProgramState.language.GetText( "warnTooManyEntities" ) );
+                            }
+                        }
+                        break;
+                    case 237:
+                        {
+                            beeper.BeepAcknowledge();
+                            InventoryUtil.Jettison( item );
+                            int index = SystemUtil.AddStation();
+                            if ( index > -1 )
+                            {
+                                TransmissionUtil.Send( ( byte ) ( GameState.doggos ? 27 : 0 ),
+                                    GameState.inSystem, index, ProgramState.language.GetText( "stationCreated" ) );
+                            }
+                            else
+                            {
+                                ProgramUtil.Warn( ProgramState.language.GetText( "warnTooManyEntities" ) );
+                            }
+                        }
+                        break;
+                    default:
+                        /** If trash was resistant to being thrown away, insert the cases above. */
+                        beeper.BeepAcknowledge();
+                        InventoryUtil.Jettison( item );
+                        break;
+                }
+            }
+            else
+            {
+                beeper.BeepError();
+                ProgramUtil.Warn( ProgramState.language.GetText( "nothingToJettison" ) );
+            }
+        }
+
+        /// <summary>
+        /// Fetches the ground tiles around the player position and sets the cached information.
+        /// </summary>
+        /// <param name="entity">The entity containing the tiles.</param>
+        /// <param name="playerTileX">The player's x position.</param>
+        /// <param name="playerTileZ">The player's z position.</param>
+        private void UpdateGroundAndAir( Entity entity, int playerTileX, int playerTileZ )
+        {
+            if ( playerTileX - GameState.transientReflectionX >= 0 &&
+                 playerTileX - GameState.transientReflectionX < entity.GetWidth() &&
+                 playerTileZ - GameState.transientReflectionZ >= 0 &&
+                 playerTileZ - GameState.transientReflectionZ < entity.GetEditableDepth() )
+                GameState.transientReflectionTile = entity.GetGround( playerTileX - GameState.transientReflectionX,
+                    playerTileZ - GameState.transientReflectionZ );
+            else GameState.transientReflectionTile = 0;
+
+            if ( playerTileX >= 0 && playerTileX < entity.GetWidth() && playerTileZ >= 0 &&
+                 playerTileZ < entity.GetEditableDepth() )
+            {
+                GameState.transientGroundTile = entity.GetGroundRaw( playerTileX, playerTileZ );
+                GameState.transientGroundTileNorth = entity.GetGround( playerTileX, playerTileZ - 1 );
+                GameState.transientGroundTileEast = entity.GetGround( playerTileX + 1, playerTileZ );
+                GameState.transientGroundTileSouth = entity.GetGround( playerTileX, playerTileZ + 1 );
+                GameState.transientGroundTileWest = entity.GetGround( playerTileX - 1, playerTileZ );
+                GameState.transientAirTile = entity.GetAirRaw( playerTileX, playerTileZ );
+            }
+            else
+            {
+                GameState.transientAirTile = 0;
+                GameState.transientGroundTileWest = 0;
+                GameState.transientGroundTileSouth = 0;
+                GameState.transientGroundTileEast = 0;
+                GameState.transientGroundTileNorth = 0;
+                GameState.transientGroundTile = 0;
+            }
+        }
+
+        /// <summary>
+        /// Leaves the cargo bay and clean up state.
+        /// </summary>
+        private void Leave()
+        {
+            beeper.BeepAcknowledge();
+            InteriorUtil.UpdateInteriorCargoBay();
+            GameState.pickedUpCargo = -1;
+            GameState.menuChoice = 0;
+            GameState.room = 5;
+        }
+    }
+}

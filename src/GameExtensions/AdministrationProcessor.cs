@@ -1,0 +1,203 @@
+using System;
+
+namespace Game
+{
+    class AdministrationProcessor
+    {
+        private Random random;
+
+        private Beeper beeper;
+        private Input input;
+
+        public AdministrationProcessor(Input input, Beeper beeper)
+        {
+            this.input = input;
+            this.beeper = beeper;
+
+            random = new Random();
+        }
+
+        public void Process()
+        {
+            if (GameState.fine > 0)
+            {
+                ProcessFineControls();
+            }
+            else
+            {
+                ProcessBountiesControls();
+            }
+        }
+
+        private void ProcessFineControls()
+        {
+            if (!ProgramState.typing && !ProgramState.keyLock)
+            {
+                switch (Sdars.GetAction(Sdars.ADMINISTRATION_FINE_MENU))
+                {
+                    case 19:
+                        {
+                            Leave();
+                            break;
+                        }
+                    case 93:
+                        {
+                            PayFine();
+                            GameState.room = 5;
+                            break;
+                        }
+                }
+
+                if (input.iKey)
+                {
+                    Leave();
+                }
+            }
+        }
+
+        private void PayFine()
+        {
+            if (GameState.chits + GameState.bankChits > 0)
+            {
+                int fine = GameState.fine;
+
+                for (int a = 0; a < fine; a++)
+                {
+                    if (GameState.chits <= 0)
+                    {
+                        break;
+                    }
+
+                    GameState.chits--;
+                    GameState.fine--;
+                }
+
+                fine = GameState.fine;
+
+                for (int a = 0; a < fine; a++)
+                {
+                    if (GameState.bankChits <= 0)
+                    {
+                        break;
+                    }
+
+                    GameState.bankChits--;
+                    GameState.fine--;
+                }
+            }
+            else
+            {
+                GameState.room = 5;
+                GameState.seekingWaypoint = GameState.moveToWaypoint = -1;
+
+                if (GameState.destructionSystemOn)
+                {
+                    ProgramUtil.Message(ProgramState.language.GetText("cannotLeaveDestructOn"));
+                    return;
+                }
+
+                TransmissionUtil.Send(((GameState.doggos == false) ? (byte)26 : (byte)31), ProgramState.language.GetText("fineNotPaid"));
+                GameUtil.Transition(GameState.zoom, 0);
+            }
+        }
+
+        private void Leave()
+        {
+            beeper.BeepAcknowledge();
+            GameState.menuChoice = 0;
+            GameState.room = 5;
+        }
+
+        private void ProcessBountiesControls()
+        {
+            if (!ProgramState.typing && !ProgramState.keyLock)
+            {
+                switch (Sdars.GetAction(Sdars.VERTICAL_MENU))
+                {
+                    case 2:
+                        {
+                            beeper.BeepMessage();
+                            GameState.transmissionStaticUpdate = ProgramUtil.GetMillis() + 500;
+                            GameState.selectedOrder = 0;
+
+                            if (GameState.selectedShip > 0)
+                            {
+                                GameState.selectedShip--;
+                            }
+                            else
+                            {
+                                GameState.selectedShip = GameState.transientBountyShips.Count - 1;
+                            }
+
+                            Sdars.Reset();
+                            break;
+                        }
+                    case 3:
+                        {
+                            beeper.BeepMessage();
+                            GameState.transmissionStaticUpdate = ProgramUtil.GetMillis() + 500;
+                            GameState.selectedOrder = 0;
+
+                            if (GameState.selectedShip < GameState.transientBountyShips.Count - 1)
+                            {
+                                GameState.selectedShip++;
+                            }
+                            else
+                            {
+                                GameState.selectedShip = 0;
+                            }
+
+                            Sdars.Reset();
+                            break;
+                        }
+                }
+
+                Ship ship = null;
+                if (GameState.transientBountyShips != null && GameState.transientBountyShips.Count > 0)
+                {
+                    ship = GameState.transientBountyShips[GameState.selectedShip];
+                }
+
+                Sdars.availableActions[87] = InventoryUtil.Contains(236);
+                Sdars.availableActions[94] = GameState.transientBountyShips != null && GameState.transientBountyShips.Count > 0 && ship != null && (ship.currentAction == 6 || ship.currentAction == 7);
+
+                switch (Sdars.GetAction(Sdars.ADMINISTRATION_BOUNTIES_MENU))
+                {
+                    case 87:
+                        {
+                            int amount = InventoryUtil.GetAmount(236);
+
+                            GameState.chits += amount * 5000;
+                            InventoryUtil.Take((byte)236, (short)amount);
+
+                            ProgramUtil.Message(ProgramState.language.GetText("allApologies", amount * 5000, amount));
+
+                            break;
+                        }
+                    case 94:
+                        {
+                            Transmission transmission = TransmissionUtil.GetCurrent();
+
+                            if (transmission != null && !transmission.text.Contains(ship.name))
+                            {
+                                int index = CosmosUtil.FindSystemIndex(ship.cosmosX, ship.cosmosZ);
+                                Game.System system = index > -1 ? GameState.systems[index] : null;
+
+                                if (index > -1 && system != null)
+                                {
+                                    TransmissionUtil.Send(((GameState.doggos == false) ? (byte)0 : (byte)27), index, ProgramState.language.GetText("bounty" + random.Next(5), ship.name, system.name));
+                                }
+                            }
+
+                            break;
+                        }
+                }
+
+                if (input.lKey || input.iKey || input.escapeKey)
+                {
+                    Leave();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+
+namespace Game
+{
+	/* Utility operations relevant to the UI
+	 */
+	class InterfaceUtil
+	{
+		public static void InitialiseSign(int systemIndex, int entityIndex, int x, int z)
+		{
+			GameState.captainsLogOpen    = false;
+			GameState.placingSign        = true;
+			GameState.searchingForSystem = false;
+			GameState.searchingForShip   = false;
+			ProgramState.typing      = true;
+			ProgramState.typedString = "";
+			GameState.placeSignInSystem  = systemIndex;
+			GameState.placeSignOnEntity  = entityIndex;
+			GameState.placeSignAtX       = x;
+			GameState.placeSignAtZ       = z;
+		}
+
+		public static void InitialiseSearchForSystem()
+		{
+			GameState.captainsLogOpen    = false;
+			GameState.placingSign        = false;
+			GameState.searchingForSystem = true;
+			GameState.searchingForShip   = false;
+			ProgramState.typing      = true;
+			ProgramState.typedString = "";
+		}
+	
+		public static void InitialiseSearchForShip()
+		{
+			GameState.captainsLogOpen    = false;
+			GameState.placingSign        = false;
+			GameState.searchingForSystem = false;
+			GameState.searchingForShip   = true;
+			ProgramState.typing      = true;
+			ProgramState.typedString = "";
+		}
+
+		public static void UpdateAvailableShips()
+		{
+			GameState.selectedOrder             = 0;
+			GameState.selectedShip              = 0;
+			GameState.transientSystemShips = new List<Ship>();
+
+			for (int i = 0; i < GameState.shipCount; i ++)
+			{
+				Ship ship = GameState.ships[i];
+				if (ship != null)
+				{
+					if (ship.faction == 4 || (ship.cosmosX == GameState.cosmosPosX && ship.cosmosZ == GameState.cosmosPosZ))
+					{
+						ship.transientIndex = i;
+						GameState.transientSystemShips.Add(ship);
+					}
+				}
+			}
+		}
+
+		public static void UpdateBountyShips()
+		{
+			GameState.selectedOrder              = 0;
+			GameState.selectedShip               = 0;
+			GameState.transientBountyShips = new List<Ship>();
+
+			for (int i = 0; i < GameState.shipCount; i ++)
+			{
+				if (GameState.bounties.Contains(i))
+				{
+					Ship ship = GameState.ships[i];
+					if (ship != null)
+					{
+						GameState.transientBountyShips.Add(ship);
+					}
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,756 @@
+namespace Game
+{
+  internal class TutorialProcessor
+  {
+    private bool spaceLock;
+    private long lastPromptTime;
+    private long lastIntroTime;
+    private Beeper beeper;
+    private Input input;
+
+    public TutorialProcessor(Input input, Beeper beeper)
+    {
+      this.beeper = beeper;
+      this.input = input;
+    }
+
+    public void Process()
+    {
+      this.ProcessGeneralInput();
+      this.ProcessStageInput(TutorialState.stage);
+      this.ProcessTimers();
+    }
+
+    private void ProcessGeneralInput()
+    {
+      Sdars.availableActions[33] = false;
+      Sdars.availableActions[76] = false;
+      Sdars.availableActions[19] = false;
+      Sdars.availableActions[25] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_GENERAL_MENU) != (byte) 10)
+        return;
+      ProgramState.mode = (byte) 4;
+    }
+
+    private void ProcessStageInput(byte stage)
+    {
+      switch (stage)
+      {
+        case 0:
+        case 17:
+        case 26:
+          this.ProcessGeneralPromptInput();
+          break;
+        case 1:
+          this.ProcessActionsInput();
+          break;
+        case 2:
+          this.ProcessInitialBodyMovement();
+          break;
+        case 3:
+        case 19:
+          this.ProcessZoomOut();
+          break;
+        case 4:
+          this.ProcessGoToPlanet();
+          break;
+        case 5:
+        case 21:
+          this.ProcessZoomIn();
+          break;
+        case 6:
+          this.ProcessEntityMovement();
+          this.ProcessGoToMineral();
+          break;
+        case 7:
+          this.ProcessOpenBuildMenu();
+          break;
+        case 8:
+          this.ProcessBuildMenu();
+          if (TutorialState.buildMenuChoice != (byte) 3)
+            break;
+          this.NextStage();
+          break;
+        case 9:
+          this.ProcessBuildMine();
+          break;
+        case 10:
+          this.ProcessEntityMovement();
+          this.ProcessBuildMenu();
+          this.ProcessBuildConduit();
+          break;
+        case 11:
+          this.ProcessEntityMovement();
+          this.ProcessBuildMenu();
+          this.ProcessDestroyMineral();
+          break;
+        case 12:
+          this.ProcessEntityMovement();
+          this.ProcessBuildMenu();
+          this.ProcessBuildRoad();
+          break;
+        case 13:
+          this.ProcessEntityMovement();
+          this.ProcessGoToDwelling();
+          break;
+        case 14:
+          this.ProcessOpenCargoBay();
+          break;
+        case 15:
+          this.ProcessCargoBay();
+          break;
+        case 16:
+          this.ProcessEntityMovement();
+          this.ProcessBuildMenu();
+          this.ProcessBuildYard();
+          break;
+        case 18:
+          this.ProcessCollectOre();
+          break;
+        case 20:
+          this.ProcessGoToStation();
+          break;
+        case 22:
+          this.ProcessEntityMovement();
+          this.ProcessDockMenu();
+          break;
+        case 23:
+          this.ProcessGoToScrapyard();
+          break;
+        case 24:
+          this.ProcessScrapyard();
+          break;
+        case 25:
+          this.ProcessLeaveStation();
+          break;
+      }
+      if (TutorialState.stage <= (byte) 26)
+        return;
+      ProgramState.mode = (byte) 4;
+    }
+
+    private void ProcessGeneralPromptInput()
+    {
+      Sdars.availableActions[45] = false;
+      Sdars.availableActions[100] = false;
+      Sdars.availableActions[99] = false;
+      Sdars.availableActions[102] = false;
+      Sdars.availableActions[103] = false;
+      Sdars.availableActions[25] = false;
+      if ((int) TutorialState.promptCharacters < TutorialState.prompt.Length || !this.input.GetAnyKey())
+        return;
+      this.spaceLock = true;
+      this.NextStage();
+    }
+
+    private void ProcessActionsInput()
+    {
+      if (Sdars.GetAction(Sdars.TUTORIAL_CONTINUE_MENU) != (byte) 113)
+        return;
+      this.spaceLock = true;
+      this.NextStage();
+    }
+
+    private void ProcessInitialBodyMovement()
+    {
+      if (this.input.upKey || this.input.wKey)
+      {
+        if ((int) TutorialState.upPresses < 10)
+        {
+          --TutorialState.bodyPosZ;
+          ++TutorialState.gridY;
+          ++TutorialState.upPresses;
+          TutorialState.shipDirection = (byte) 0;
+        }
+      }
+      else if (this.input.downKey || this.input.sKey)
+      {
+        if ((int) TutorialState.downPresses < 10)
+        {
+          ++TutorialState.bodyPosZ;
+          --TutorialState.gridY;
+          ++TutorialState.downPresses;
+          TutorialState.shipDirection = (byte) 2;
+        }
+      }
+      else if (this.input.leftKey || this.input.aKey)
+      {
+        if ((int) TutorialState.leftPresses < 10)
+        {
+          --TutorialState.bodyPosX;
+          ++TutorialState.gridX;
+          ++TutorialState.leftPresses;
+          TutorialState.shipDirection = (byte) 3;
+        }
+      }
+      else if (this.input.rightKey || this.input.dKey)
+      {
+        if ((int) TutorialState.rightPresses < 10)
+        {
+          ++TutorialState.bodyPosX;
+          --TutorialState.gridX;
+          ++TutorialState.rightPresses;
+          TutorialState.shipDirection = (byte) 1;
+        }
+      }
+      if ((int) TutorialState.upPresses < 10 || (int) TutorialState.downPresses < 10 || (int) TutorialState.leftPresses < 10 || (int) TutorialState.rightPresses < 10)
+        return;
+      this.NextStage();
+    }
+
+    private void ProcessZoomOut()
+    {
+      Sdars.availableActions[45] = false;
+      Sdars.availableActions[100] = false;
+      Sdars.availableActions[99] = false;
+      Sdars.availableActions[102] = false;
+      Sdars.availableActions[103] = false;
+      Sdars.availableActions[25] = true;
+      if (Sdars.GetAction(Sdars.TUTORIAL_MINOR_PLANET_MENU) != (byte) 25)
+        return;
+      this.NextStage();
+    }
+
+    private void ProcessGoToPlanet()
+    {
+      Sdars.availableActions[2] = true;
+      Sdars.availableActions[3] = true;
+      switch (Sdars.GetAction(Sdars.VERTICAL_MENU))
+      {
+        case 2:
+          --TutorialState.targetEntity;
+          if (TutorialState.targetEntity < (sbyte) 0)
+          {
+            TutorialState.targetEntity = (sbyte) 2;
+            break;
+          }
+          break;
+        case 3:
+          ++TutorialState.targetEntity;
+          if (TutorialState.targetEntity > (sbyte) 2)
+          {
+            TutorialState.targetEntity = (sbyte) 0;
+            break;
+          }
+          break;
+      }
+      if (Sdars.GetAction(Sdars.TUTORIAL_GO_TO_ENTITY_MENU) == (byte) 105)
+      {
+        this.beeper.BeepAcknowledge();
+        if (TutorialState.targetEntity == (sbyte) 1)
+          TutorialState.inEntity = TutorialState.targetEntity;
+      }
+      if (this.input.spaceKey)
+      {
+        this.spaceLock = true;
+        this.beeper.BeepAcknowledge();
+        if (TutorialState.targetEntity == (sbyte) 1)
+          TutorialState.inEntity = TutorialState.targetEntity;
+      }
+      if (TutorialState.inEntity != (sbyte) 1)
+        return;
+      if ((int) TutorialState.systemPosX > -32)
+      {
+        --TutorialState.systemPosX;
+        ++TutorialState.gridX;
+        TutorialState.shipDirection = (byte) 3;
+      }
+      else if ((int) TutorialState.systemPosZ > -12)
+      {
+        --TutorialState.systemPosZ;
+        ++TutorialState.gridY;
+        TutorialState.shipDirection = (byte) 0;
+      }
+      else if ((int) TutorialState.systemPosX < -32)
+      {
+        ++TutorialState.systemPosX;
+        --TutorialState.gridX;
+        TutorialState.shipDirection = (byte) 1;
+      }
+      else if ((int) TutorialState.systemPosZ < -12)
+      {
+        ++TutorialState.systemPosZ;
+        --TutorialState.gridY;
+        TutorialState.shipDirection = (byte) 2;
+      }
+      else
+        this.NextStage();
+    }
+
+    private void ProcessZoomIn()
+    {
+      Sdars.availableActions[105] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_ZOOM_IN_MENU) != (byte) 26)
+        return;
+      this.NextStage();
+    }
+
+    private void ProcessGoToMineral()
+    {
+      if ((int) TutorialState.bodyPosX != -12 || (int) TutorialState.bodyPosZ != 2)
+        return;
+      this.NextStage();
+    }
+
+    private void ProcessEntityMovement()
+    {
+      if (this.input.upKey || this.input.wKey)
+      {
+        if ((int) TutorialState.bodyPosZ <= -12)
+          return;
+        --TutorialState.bodyPosZ;
+        ++TutorialState.gridY;
+        TutorialState.shipDirection = (byte) 0;
+      }
+      else if (this.input.downKey || this.input.sKey)
+      {
+        if ((int) TutorialState.bodyPosZ >= 12)
+          return;
+        ++TutorialState.bodyPosZ;
+        --TutorialState.gridY;
+        TutorialState.shipDirection = (byte) 2;
+      }
+      else if (this.input.leftKey || this.input.aKey)
+      {
+        if ((int) TutorialState.bodyPosX <= -24)
+          return;
+        --TutorialState.bodyPosX;
+        ++TutorialState.gridX;
+        TutorialState.shipDirection = (byte) 3;
+      }
+      else
+      {
+        if (!this.input.rightKey && !this.input.dKey || (int) TutorialState.bodyPosX >= 24)
+          return;
+        ++TutorialState.bodyPosX;
+        --TutorialState.gridX;
+        TutorialState.shipDirection = (byte) 1;
+      }
+    }
+
+    private void ProcessOpenBuildMenu()
+    {
+      Sdars.availableActions[25] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_OPEN_BUILD_MENU_MENU) != (byte) 103)
+        return;
+      this.NextStage();
+    }
+
+    private void ProcessBuildMenu()
+    {
+      Sdars.availableActions[102] = false;
+      Sdars.availableActions[103] = false;
+      Sdars.availableActions[25] = false;
+      Sdars.availableActions[6] = true;
+      Sdars.availableActions[7] = true;
+      switch (Sdars.GetAction(Sdars.CTRL_VERTICAL_MENU))
+      {
+        case 6:
+          this.beeper.BeepAcknowledge();
+          --TutorialState.buildMenuChoice;
+          if (TutorialState.buildMenuChoice >= 0)
+            break;
+          TutorialState.buildMenuChoice = (byte) 3;
+          break;
+        case 7:
+          this.beeper.BeepAcknowledge();
+          ++TutorialState.buildMenuChoice;
+          if (TutorialState.buildMenuChoice <= (byte) 3)
+            break;
+          TutorialState.buildMenuChoice = (byte) 0;
+          break;
+      }
+    }
+
+    private void ProcessBuildMine()
+    {
+      Sdars.availableActions[103] = false;
+      Sdars.availableActions[25] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_BUILD_MENU) != (byte) 102 || TutorialState.buildMenuChoice != (byte) 3)
+        return;
+      this.spaceLock = true;
+      this.NextStage();
+    }
+
+    private void ProcessBuildConduit()
+    {
+      Sdars.availableActions[102] = true;
+      Sdars.availableActions[103] = false;
+      Sdars.availableActions[25] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_BUILD_MENU) != (byte) 102)
+        return;
+      switch (TutorialState.subStage)
+      {
+        case 0:
+          if (TutorialState.buildMenuChoice != (byte) 2 || TutorialState.bodyPosX != (sbyte) -15 || TutorialState.bodyPosZ != (sbyte) 2)
+            break;
+          this.spaceLock = true;
+          this.beeper.BeepAcknowledge();
+          ++TutorialState.subStage;
+          break;
+        case 1:
+          if (TutorialState.buildMenuChoice != (byte) 2 || TutorialState.bodyPosX != (sbyte) -14 || TutorialState.bodyPosZ != (sbyte) 2)
+            break;
+          this.spaceLock = true;
+          this.beeper.BeepAcknowledge();
+          ++TutorialState.subStage;
+          break;
+        case 2:
+          if (TutorialState.buildMenuChoice != (byte) 2 || TutorialState.bodyPosX != (sbyte) -13 || TutorialState.bodyPosZ != (sbyte) 2)
+            break;
+          this.spaceLock = true;
+          this.NextStage();
+          break;
+      }
+    }
+
+    private void ProcessDestroyMineral()
+    {
+      Sdars.availableActions[99] = true;
+      Sdars.availableActions[102] = false;
+      Sdars.availableActions[103] = false;
+      Sdars.availableActions[25] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_DESTROY_MENU) != (byte) 99 || TutorialState.bodyPosX != (sbyte) -11 || TutorialState.bodyPosZ != (sbyte) 2)
+        return;
+      this.NextStage();
+    }
+
+    private void ProcessBuildRoad()
+    {
+      Sdars.availableActions[99] = false;
+      Sdars.availableActions[102] = true;
+      Sdars.availableActions[103] = false;
+      Sdars.availableActions[25] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_DESTROY_MENU) != (byte) 102)
+        return;
+      switch (TutorialState.subStage)
+      {
+        case 0:
+          if (TutorialState.buildMenuChoice != (byte) 1 || TutorialState.bodyPosX != (sbyte) -11 || TutorialState.bodyPosZ != (sbyte) 2)
+            break;
+          this.spaceLock = true;
+          this.beeper.BeepAcknowledge();
+          ++TutorialState.subStage;
+          break;
+        case 1:
+          if (TutorialState.buildMenuChoice != (byte) 1 || TutorialState.bodyPosX != (sbyte) -10 || TutorialState.bodyPosZ != (sbyte) 2)
+            break;
+          this.spaceLock = true;
+          this.beeper.BeepAcknowledge();
+          ++TutorialState.subStage;
+          break;
+        case 2:
+          if (TutorialState.buildMenuChoice != (byte) 1 || TutorialState.bodyPosX != (sbyte) -9 || TutorialState.bodyPosZ != (sbyte) 2)
+            break;
+          this.spaceLock = true;
+          this.NextStage();
+          break;
+      }
+    }
+
+    private void ProcessGoToDwelling()
+    {
+      Sdars.availableActions[99] = false;
+      Sdars.availableActions[102] = false;
+      Sdars.availableActions[103] = false;
+      Sdars.availableActions[25] = false;
+      if ((int) TutorialState.bodyPosX != -9 || (int) TutorialState.bodyPosZ != 3)
+        return;
+      this.NextStage();
+    }
+
+    private void ProcessOpenCargoBay()
+    {
+      Sdars.availableActions[99] = false;
+      Sdars.availableActions[102] = false;
+      Sdars.availableActions[103] = false;
+      Sdars.availableActions[25] = false;
+      Sdars.availableActions[33] = true;
+      if (Sdars.GetAction(Sdars.TUTORIAL_GENERAL_CARGO_BAY_MENU) != (byte) 33)
+        return;
+      this.NextStage();
+    }
+
+    private void ProcessCargoBay()
+    {
+      Sdars.availableActions[2] = true;
+      Sdars.availableActions[3] = true;
+      Sdars.availableActions[4] = true;
+      Sdars.availableActions[5] = true;
+      switch (Sdars.GetAction(Sdars.CARDINAL_MOVEMENT_MENU))
+      {
+        case 2:
+          this.MoveCargoBaySelectorUp();
+          break;
+        case 3:
+          this.MoveCargoBaySelectorDown();
+          break;
+        case 4:
+          this.MoveCargoBaySelectorLeft();
+          break;
+        case 5:
+          this.MoveCargoBaySelectorRight();
+          break;
+      }
+      Sdars.availableActions[46] = TutorialState.cargoChoice == 6;
+      if (Sdars.GetAction(Sdars.TUTORIAL_CARGO_BAY_MENU) != (byte) 46)
+        return;
+      this.NextStage();
+    }
+
+    private void MoveCargoBaySelectorUp()
+    {
+      this.beeper.BeepAcknowledge();
+      if (TutorialState.cargoChoice < 5)
+      {
+        TutorialState.cargoChoice += 25;
+      }
+      else
+      {
+        TutorialState.cargoChoice -= 5;
+      }
+    }
+
+    private void MoveCargoBaySelectorDown()
+    {
+      this.beeper.BeepAcknowledge();
+      if (TutorialState.cargoChoice >= 25)
+      {
+        TutorialState.cargoChoice -= 25;
+      }
+      else
+      {
+        TutorialState.cargoChoice += 5;
+      }
+    }
+
+    private void MoveCargoBaySelectorLeft()
+    {
+      this.beeper.BeepAcknowledge();
+      if (TutorialState.cargoChoice % 5 == 0)
+      {
+        TutorialState.cargoChoice += 4;
+      }
+      else
+      {
+        --TutorialState.cargoChoice;
+      }
+    }
+
+    private void MoveCargoBaySelectorRight()
+    {
+      this.beeper.BeepAcknowledge();
+      if (TutorialState.cargoChoice % 5 == 4)
+      {
+        TutorialState.cargoChoice -= 4;
+      }
+      else
+      {
+        ++TutorialState.cargoChoice;
+      }
+    }
+
+    private void ProcessBuildYard()
+    {
+      Sdars.availableActions[99] = false;
+      Sdars.availableActions[102] = true;
+      Sdars.availableActions[103] = false;
+      Sdars.availableActions[25] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_DESTROY_MENU) != (byte) 102)
+        return;
+      switch (TutorialState.subStage)
+      {
+        case 0:
+          if (TutorialState.buildMenuChoice != (byte) 0 || TutorialState.bodyPosX != (sbyte) -12 || TutorialState.bodyPosZ != (sbyte) 1)
+            break;
+          this.spaceLock = true;
+          this.beeper.BeepAcknowledge();
+          ++TutorialState.subStage;
+          break;
+        case 1:
+          if (TutorialState.buildMenuChoice != (byte) 0 || TutorialState.bodyPosX != (sbyte) -13 || TutorialState.bodyPosZ != (sbyte) 1)
+            break;
+          this.spaceLock = true;
+          this.beeper.BeepAcknowledge();
+          ++TutorialState.subStage;
+          break;
+        case 2:
+          if (TutorialState.buildMenuChoice != (byte) 0 || TutorialState.bodyPosX != (sbyte) -13 || TutorialState.bodyPosZ != (sbyte) 0)
+            break;
+          this.spaceLock = true;
+          this.beeper.BeepAcknowledge();
+          ++TutorialState.subStage;
+          break;
+        case 3:
+          if (TutorialState.buildMenuChoice != (byte) 0 || TutorialState.bodyPosX != (sbyte) -12 || TutorialState.bodyPosZ != (sbyte) 0)
+            break;
+          this.spaceLock = true;
+          this.beeper.BeepAcknowledge();
+          ++TutorialState.subStage;
+          break;
+        case 4:
+          if (TutorialState.buildMenuChoice != (byte) 0 || TutorialState.bodyPosX != (sbyte) -11 || TutorialState.bodyPosZ != (sbyte) 0)
+            break;
+          this.spaceLock = true;
+          this.beeper.BeepAcknowledge();
+          ++TutorialState.subStage;
+          break;
+        case 5:
+          if (TutorialState.buildMenuChoice != (byte) 0 || TutorialState.bodyPosX != (sbyte) -11 || TutorialState.bodyPosZ != (sbyte) 1)
+            break;
+          this.spaceLock = true;
+          this.NextStage();
+          break;
+      }
+    }
+
+    private void ProcessCollectOre()
+    {
+      Sdars.availableActions[45] = false;
+      Sdars.availableActions[100] = true;
+      Sdars.availableActions[99] = false;
+      Sdars.availableActions[102] = false;
+      Sdars.availableActions[103] = false;
+      Sdars.availableActions[25] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_COLLECT_ORE_MENU) != (byte) 100)
+        return;
+      this.NextStage();
+    }
+
+    private void ProcessGoToStation()
+    {
+      Sdars.availableActions[2] = true;
+      Sdars.availableActions[3] = true;
+      switch (Sdars.GetAction(Sdars.VERTICAL_MENU))
+      {
+        case 2:
+          --TutorialState.targetEntity;
+          if (TutorialState.targetEntity < (sbyte) 0)
+          {
+            TutorialState.targetEntity = (sbyte) 2;
+            break;
+          }
+          break;
+        case 3:
+          ++TutorialState.targetEntity;
+          if (TutorialState.targetEntity > (sbyte) 2)
+          {
+            TutorialState.targetEntity = (sbyte) 0;
+            break;
+          }
+          break;
+      }
+      if (Sdars.GetAction(Sdars.TUTORIAL_GO_TO_ENTITY_MENU) == (byte) 105)
+      {
+        this.beeper.BeepAcknowledge();
+        if (TutorialState.targetEntity == (sbyte) 2)
+          TutorialState.inEntity = TutorialState.targetEntity;
+      }
+      if (this.input.spaceKey)
+      {
+        this.spaceLock = true;
+        this.beeper.BeepAcknowledge();
+        if (TutorialState.targetEntity == (sbyte) 2)
+          TutorialState.inEntity = TutorialState.targetEntity;
+      }
+      if (TutorialState.inEntity != (sbyte) 2)
+        return;
+      if ((int) TutorialState.systemPosX > 32)
+      {
+        --TutorialState.systemPosX;
+        ++TutorialState.gridX;
+        TutorialState.shipDirection = (byte) 3;
+      }
+      else if ((int) TutorialState.systemPosZ > 16)
+      {
+        --TutorialState.systemPosZ;
+        ++TutorialState.gridY;
+        TutorialState.shipDirection = (byte) 0;
+      }
+      else if ((int) TutorialState.systemPosX < 32)
+      {
+        ++TutorialState.systemPosX;
+        --TutorialState.gridX;
+        TutorialState.shipDirection = (byte) 1;
+      }
+      else if ((int) TutorialState.systemPosZ < 16)
+      {
+        ++TutorialState.systemPosZ;
+        --TutorialState.gridY;
+        TutorialState.shipDirection = (byte) 2;
+      }
+      else
+        this.NextStage();
+    }
+
+    private void ProcessDockMenu()
+    {
+      Sdars.availableActions[104] = TutorialState.bodyPosX == (sbyte) 2 && TutorialState.bodyPosZ == (sbyte) 0;
+      if (Sdars.GetAction(Sdars.TUTORIAL_DOCK_MENU) != (byte) 104)
+        return;
+      this.NextStage();
+    }
+
+    private void ProcessGoToScrapyard()
+    {
+      Sdars.availableActions[76] = true;
+      if (Sdars.GetAction(Sdars.TUTORIAL_STATION_MENU) != (byte) 76)
+        return;
+      this.NextStage();
+    }
+
+    private void ProcessScrapyard()
+    {
+      Sdars.availableActions[81] = TutorialState.subStage < (byte) 6;
+      if (Sdars.GetAction(Sdars.TUTORIAL_SELL_MENU) != (byte) 81)
+        return;
+      if (TutorialState.subStage >= (byte) 5)
+      {
+        this.NextStage();
+      }
+      else
+      {
+        this.beeper.BeepMessage();
+        ++TutorialState.subStage;
+      }
+    }
+
+    private void ProcessLeaveStation()
+    {
+      Sdars.availableActions[19] = true;
+      if (Sdars.GetAction(Sdars.TUTORIAL_LEAVE_STATION_MENU) != (byte) 19)
+        return;
+      this.NextStage();
+    }
+
+    private void NextStage()
+    {
+      this.beeper.BeepAcknowledge();
+      Sdars.Reset();
+      ++TutorialState.stage;
+      TutorialState.subStage = (byte) 0;
+      TutorialUtil.Prompt(ProgramState.language.GetText("tutorialPrompt" + TutorialState.stage.ToString()));
+    }
+
+    private void ProcessTimers()
+    {
+      long millis = ProgramUtil.GetMillis();
+      this.ProcessPromptTimer(millis);
+    }
+
+    private void ProcessPromptTimer(long currentTime)
+    {
+      if (!this.spaceLock && this.input.spaceKey)
+      {
+        while ((int) TutorialState.promptCharacters < TutorialState.prompt.Length)
+          TutorialUtil.TickPrompt(ProgramState.midScreenX);
+      }
+      if (!this.input.spaceKey)
+        this.spaceLock = false;
+      if (currentTime < this.lastPromptTime + 10L)
+        return;
+      TutorialUtil.TickPrompt(ProgramState.midScreenX);
+      this.lastPromptTime = currentTime;
+    }
+  }
+}
