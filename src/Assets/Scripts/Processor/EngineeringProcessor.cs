@@ -1,5 +1,5 @@
 using UnityEngine;
-using static Sdars;
+using static Game.Sdars;
 
 namespace Game {
 

@@ -1,4 +1,4 @@
-using static Sdars;
+using static Game.Sdars;
 
 namespace Game {
 

@@ -1,6 +1,7 @@
+using System;
+
 namespace Game{
 
-	using System;
 
 	internal class MenuRenderer{
 
@@ -76,7 +77,7 @@ namespace Game{
 					UiDrawUtil.DrawMenuButton(ProgramState.actionInterfaceColour, Colour.Brighten(ProgramState.actionInterfaceColour), ProgramState.language.GetText("tutorial"), 't', 24, (int) ProgramState.menuButtonPosition, true);
 					UiDrawUtil.DrawMenuButton(ProgramState.actionInterfaceColour, Colour.Brighten(ProgramState.actionInterfaceColour), ProgramState.language.GetText("options"), 'o', 48, (int) ProgramState.menuButtonPosition, true);
 					UiDrawUtil.DrawMenuButton(ProgramState.actionInterfaceColour, Colour.Brighten(ProgramState.actionInterfaceColour), ProgramState.language.GetText("credits"), 'c', 72, (int) ProgramState.menuButtonPosition, true);
-					UiDrawUtil.DrawMenuButton(12, 15, ProgramState.language.GetText("quit"), 'q', ProgramState.screenWidth - 24, (int) ProgramState.menuButtonPosition, WriteUtil.saveThread.Status != System.Threading.Tasks.TaskStatus.Running);
+					UiDrawUtil.DrawMenuButton(12, 15, ProgramState.language.GetText("quit"), 'q', ProgramState.screenWidth - 24, (int) ProgramState.menuButtonPosition, WriteUtil.saveThread.Status != global::System.Threading.Tasks.TaskStatus.Running);
 					break;
 				case 1:
 					UiDrawUtil.DrawMenuButton(ProgramState.actionInterfaceColour, Colour.Brighten(ProgramState.actionInterfaceColour), ProgramState.language.GetText("generation"), 'g', 24, (int) ProgramState.menuButtonPosition, true);
@@ -96,10 +97,10 @@ namespace Game{
 					UiDrawUtil.DrawMenuButton(ProgramState.actionInterfaceColour, Colour.Brighten(ProgramState.actionInterfaceColour), ProgramState.language.GetText("leave"), 'l', ProgramState.screenWidth - 24, (int) ProgramState.menuButtonPosition, true);
 					break;
 			}
-			if(WriteUtil.generationThread.Status == System.Threading.Tasks.TaskStatus.Running){
+			if(WriteUtil.generationThread.Status == global::System.Threading.Tasks.TaskStatus.Running){
 				UiDrawUtil.DrawButton(ProgramState.language.GetText("generating"), ProgramState.actionInterfaceColour, 1, 1, 4);
 			}
-			else if(WriteUtil.saveThread.Status == System.Threading.Tasks.TaskStatus.Running){
+			else if(WriteUtil.saveThread.Status == global::System.Threading.Tasks.TaskStatus.Running){
 				UiDrawUtil.DrawButton(ProgramState.language.GetText("saving"), ProgramState.actionInterfaceColour, 1, 1, 4);
 			}
 		}
@@ -151,18 +152,18 @@ namespace Game{
 			Graphics2D.DrawRoundedBox(ProgramState.actionInterfaceColour, ProgramState.midScreenX + 29, 12, ProgramState.midScreenX + 37, 18);
 			Graphics2D.DrawBox(0, ProgramState.midScreenX + 30, 13, ProgramState.midScreenX + 36, 17);
 			ImageDrawUtil.DrawCharacterFrame(speciesFrame, ProgramState.midScreenX + 30, 13);
-			if(WriteUtil.generationThread.Status == System.Threading.Tasks.TaskStatus.Running){
+			if(WriteUtil.generationThread.Status == global::System.Threading.Tasks.TaskStatus.Running){
 				Graphics2D.DrawRoundedBox(ProgramState.actionInterfaceColour, ProgramState.midScreenX - 15, ProgramState.midScreenY + 5, ProgramState.midScreenX + 15, ProgramState.midScreenY + 16);
 				UiDrawUtil.DrawButton(ProgramState.language.GetText("generating"), 0, ProgramState.midScreenX - ProgramState.language.GetText("generating").Length / 2 - 3, ProgramState.midScreenY + 7, 2);
 				UiDrawUtil.DrawLoadingSpinner(ProgramState.midScreenX - 2, ProgramState.midScreenY + 12);
 			}
-			else if(WriteUtil.saveThread.Status == System.Threading.Tasks.TaskStatus.Running){
+			else if(WriteUtil.saveThread.Status == global::System.Threading.Tasks.TaskStatus.Running){
 				Graphics2D.DrawRoundedBox(ProgramState.actionInterfaceColour, ProgramState.midScreenX - 10, ProgramState.midScreenY + 5, ProgramState.midScreenX + 10, ProgramState.midScreenY + 16);
 				UiDrawUtil.DrawButton(ProgramState.language.GetText("saving"), 0, ProgramState.midScreenX - ProgramState.language.GetText("saving").Length / 2 - 3, ProgramState.midScreenY + 7, 2);
 				UiDrawUtil.DrawLoadingSpinner(ProgramState.midScreenX - 2, ProgramState.midScreenY + 12);
 			}
 			else{
-				if(ProgramState.savingTick <= 0 && WriteUtil.saveThread.Status != System.Threading.Tasks.TaskStatus.Running && WriteUtil.generationThread.Status != System.Threading.Tasks.TaskStatus.Running){
+				if(ProgramState.savingTick <= 0 && WriteUtil.saveThread.Status != global::System.Threading.Tasks.TaskStatus.Running && WriteUtil.generationThread.Status != global::System.Threading.Tasks.TaskStatus.Running){
 					UiDrawUtil.DrawButton(ProgramState.language.GetText(GameState.cosmosNameJustUsed ? "regenerateCosmos" : "generateCosmos"), ProgramState.actionInterfaceColour, ProgramState.midScreenX - ProgramState.language.GetText("generateCosmos").Length / 2, 17, 0, 'g');
 				}
 				if(GameState.justGenerated){

@@ -24,7 +24,7 @@ namespace Game
           ProgramState.creditsSplashPosition2 = ProgramState.midScreenX;
           ProgramState.creditsSplashPosition1 -= 4;
         }
-        else if (ProgramState.creditsSplashPosition1 < -ProgramState.midScreenX)
+        else if (ProgramState.creditsSplashPosition1 <= -ProgramState.midScreenX)
         {
           if (ProgramState.creditsSplashPosition2 > -ProgramState.midScreenX)
             ProgramState.creditsSplashPosition2 -= 8;

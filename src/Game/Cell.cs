@@ -1,0 +1,11 @@
+namespace Game
+{
+	/* One character cell of Graphics2D's screen buffer
+	 */
+	struct Cell
+	{
+		public char  Character;
+		public short ForeColour;
+		public short BackColour;
+	}
+}

@@ -1,0 +1,118 @@
+using System;
+
+namespace Game
+{
+	/* A body of a star system (planet, moon, rocks, station, creature...) with its ground, air and sky maps
+	 */
+	class Entity
+	{
+		public string name;
+		public byte type, subType, variant;
+		public int distance, angle, x, z;
+		public bool flipSide, hasChargedEnergyFunnel, hasCrystal;
+		public int lastPlayerX, lastPlayerZ;
+		public byte ratingScience, ratingTourism, ratingProduction;
+		public bool varA;
+		public int varB, varC;
+		public short varD;
+		public byte clearTile;
+		public byte[,] ground, air, sky;
+
+		public Entity(string name, byte type, byte subType, int distance, int angle)
+		{
+			this.name = name;
+			this.type = type;
+			this.subType = subType;
+			this.distance = distance;
+			this.angle = angle;
+			int width = GetWidth(), depth = GetEditableDepth();
+			ground = new byte[width, depth];
+			air = new byte[width, depth];
+			sky = new byte[width, depth];
+		}
+
+		public Entity(string name, byte type, byte subType, int distance, int angle, byte variant) : this(name, type, subType, distance, angle)
+		{
+			this.variant = variant;
+		}
+
+		public Entity(string name, byte type, byte subType, int distance, int angle, bool varA, byte varB, byte varC, short varD) : this(name, type, subType, distance, angle)
+		{
+			this.varA = varA;
+			this.varB = varB;
+			this.varC = varC;
+			this.varD = varD;
+		}
+
+		public byte GetGround(int x, int z) { return InMap(x, z) ? ground[x, z] : (byte) 0; }
+		public byte GetAir(int x, int z) { return InMap(x, z) ? air[x, z] : (byte) 0; }
+		public byte GetSky(int x, int z) { return InMap(x, z) ? sky[x, z] : (byte) 0; }
+		public byte GetGroundRaw(int x, int z) { return ground[x, z]; }
+		public byte GetAirRaw(int x, int z) { return air[x, z]; }
+		public byte GetSkyRaw(int x, int z) { return sky[x, z]; }
+
+		public void SetGround(int x, int z, byte tile) { if (InMap(x, z)) ground[x, z] = tile; }
+		public void SetAir(int x, int z, byte tile) { if (InMap(x, z)) air[x, z] = tile; }
+		public void SetSky(int x, int z, byte tile) { if (InMap(x, z)) sky[x, z] = tile; }
+		public void SetGroundRaw(int x, int z, byte tile) { ground[x, z] = tile; }
+		public void SetAirRaw(int x, int z, byte tile) { air[x, z] = tile; }
+		public void SetSkyRaw(int x, int z, byte tile) { sky[x, z] = tile; }
+
+		private bool InMap(int x, int z)
+		{
+			return x >= 0 && z >= 0 && x < ground.GetLength(0) && z < ground.GetLength(1);
+		}
+
+		// Both sides of a flippable body
+		public int GetWidth()
+		{
+			return CanFlip() ? 2 * GetEditableWidth() : GetEditableWidth();
+		}
+
+		public int GetEditableWidth()
+		{
+			switch (type)
+			{
+				case 1: case 2: return 64;
+				case 3: case 4: return 128;
+				case 7: case 12: return 32;
+				default: return 0;
+			}
+		}
+
+		public int GetEditableDepth()
+		{
+			return GetEditableWidth() / 2;
+		}
+
+		public bool CanFlip()
+		{
+			return type == 2 || type == 3 || type == 12;
+		}
+
+		public byte GetClearTile()
+		{
+			return clearTile;
+		}
+
+		public void UpdateClearTile()
+		{
+			throw new NotImplementedException();
+		}
+
+		public bool HasAtmosphere()
+		{
+			return clearTile == 15;
+		}
+
+		public bool HasCrystal()
+		{
+			return hasCrystal;
+		}
+
+		public void ModifyRating(int index, int delta)
+		{
+			throw new NotImplementedException();
+		}
+	}
+}

@@ -1,0 +1,97 @@
+using System;
+
+namespace Game
+{
+	/* The top-level renderer: draws the current mode into Graphics2D and flushes it to the terminal
+	 */
+	class Renderer
+	{
+		private readonly SplashRenderer      splash      = new SplashRenderer();
+		private readonly IntroRenderer       intro       = new IntroRenderer();
+		private readonly MenuRenderer        menu        = new MenuRenderer();
+		private readonly CutsceneRenderer    cutscene    = new CutsceneRenderer();
+		private readonly CargoBayRenderer    cargoBay    = new CargoBayRenderer();
+		private readonly DatabaseRenderer    database    = new DatabaseRenderer();
+		private readonly EngineeringRenderer engineering = new EngineeringRenderer();
+		private readonly QuartersRenderer    quarters    = new QuartersRenderer();
+		private readonly ReadyroomRenderer   readyroom   = new ReadyroomRenderer();
+		private readonly ShopRenderer        shop        = new ShopRenderer();
+
+		public void Draw()
+		{
+			Graphics2D.Clear();
+			switch (ProgramState.mode)
+			{
+				case 1:
+					if (ProgramState.transitionToMode == 4)
+						menu.Draw();
+					else
+						DrawGame();
+					UiDrawUtil.DrawButton(ProgramState.language.GetText("saving"), ProgramState.actionInterfaceColour, 1, 1, 4);
+					break;
+				case 2: splash.Draw(); break;
+				case 3: intro.Draw(); break;
+				case 4: menu.Draw(); break;
+				case 5: DrawGame(); break;
+				case 6: cutscene.Draw(); break;
+				case 7: DrawGame(); break;
+			}
+			DrawMessage();
+			DrawTypingPrompt();
+			Graphics2D.Flush();
+		}
+
+		private void DrawGame()
+		{
+			if (GameState.perspective == 1)
+			{
+				switch (GameState.room)
+				{
+					case 0:  database.Draw(); return;
+					case 3:  shop.Draw(ProgramState.language.GetText("sdarsPartsShop")); return;
+					case 4:  shop.Draw(ProgramState.language.GetText("sdarsAddonsShop")); return;
+					case 6:  shop.Draw(ProgramState.language.GetText("sdarsScrapShop")); return;
+					case 8:  shop.Draw(ProgramState.language.GetText("pirateShop")); return;
+					case 14: cargoBay.Draw(); return;
+					case 15: engineering.Draw(); return;
+					case 16: quarters.Draw(); return;
+					case 17: readyroom.Draw(); return;
+				}
+			}
+			DrawOtherGameView();
+		}
+
+		// The views that have no renderer yet (cosmos, system, body, walkabout, bridge, bar, bank, administration, games)
+		private void DrawOtherGameView()
+		{
+			throw new NotImplementedException();
+		}
+
+		// The message or warning line while messageTick > 0; lines split on <br/>
+		private void DrawMessage()
+		{
+			string warning = ProgramState.warning, message = ProgramState.message;
+			string text = warning ?? message;
+			if (text == null || ProgramState.messageTick == 0)
+				return;
+			string[] lines = text.Split("<br/>");
+			int width = 0;
+			foreach (string line in lines)
+				width = Math.Max(width, line.Length);
+			short colour = warning != null ? (short) 4 : ProgramState.neutralInterfaceColour;
+			Graphics2D.DrawBox(colour, ProgramState.midScreenX - width / 2 - 2, 3, ProgramState.midScreenX + (width + 1) / 2 + 1, 3 + lines.Length - 1);
+			for (int i = 0; i < lines.Length; i++)
+				Graphics2D.DrawCentreText(lines[i], ProgramState.midScreenX, 3 + i);
+		}
+
+		private void DrawTypingPrompt()
+		{
+			string typed = ProgramState.typedString;
+			if (!ProgramState.typing || typed == null)
+				return;
+			string text = "> " + typed + (ProgramState.flash ? "_" : " ");
+			Graphics2D.DrawBox(ProgramState.actionInterfaceColour, ProgramState.midScreenX - 34, ProgramState.midScreenY, ProgramState.midScreenX + 34, ProgramState.midScreenY);
+			Graphics2D.DrawText(text, ProgramState.midScreenX - 33, ProgramState.midScreenY);
+		}
+	}
+}

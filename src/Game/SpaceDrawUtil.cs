@@ -1,0 +1,92 @@
+using System;
+
+namespace Game
+{
+	/* Drawing space: the starry background and the bodies seen from space
+	 */
+	class SpaceDrawUtil
+	{
+		private static readonly short[] SPACE_COLOURS = { 0, 1, 5, 4 };
+		private const int ROUND_ENTITY_RADIUS = 20;
+
+		// Space in the system's colour, with stars that stay in place
+		public static void DrawBackground(System system, Entity entity, bool lit)
+		{
+			Graphics2D.DrawBox(SPACE_COLOURS[system.spaceColour % SPACE_COLOURS.Length], 0, 0, ProgramState.screenWidth - 1, ProgramState.screenHeight - 1);
+			for (int x = 0; x < ProgramState.screenWidth; x++)
+				for (int y = 0; y < ProgramState.screenHeight; y++)
+				{
+					uint hash = unchecked((uint) (x * 374761393 + y * 668265263));
+					hash = unchecked((hash ^ (hash >> 13)) * 1274126177);
+					hash ^= hash >> 16;
+					if (hash % 41 == 0)
+						Graphics2D.DrawCharacter(lit ? (short) 7 : (short) 8, hash % 5 == 0 ? '*' : '.', x, y);
+				}
+		}
+
+		// The body as a turning globe centred on (x, y), its map wrapped round it; a cell is twice as high as wide
+		public static void DrawScaledRoundEntity(Entity entity, int x, int y, bool lit, float scale)
+		{
+			int width = entity.GetWidth(), depth = entity.GetEditableDepth();
+			if (width == 0)
+				return;
+			int radius = (int) (ROUND_ENTITY_RADIUS * scale);
+			for (int row = -radius; row <= radius; row++)
+				for (int column = -2 * radius; column <= 2 * radius; column++)
+				{
+					double dy = (double) row / radius, dx = column / (2.0 * radius);
+					if (dx * dx + dy * dy > 1)
+						continue;
+					double latitude = Math.Asin(dy), cosine = Math.Sqrt(1 - dy * dy);
+					double longitude = cosine > 0 ? Math.Asin(Math.Clamp(dx / cosine, -1, 1)) : 0;
+					int mapZ = Math.Min(depth - 1, (int) ((latitude / Math.PI + 0.5) * depth));
+					int mapX = (((int) ((longitude / (2 * Math.PI) + 0.25) * width) + ProgramState.marqueeIndex) % width + width) % width;
+					byte ground = entity.GetGroundRaw(mapX, mapZ), air = entity.GetAirRaw(mapX, mapZ);
+					short back = TileDrawUtil.GetGroundColour(ground), fore = 15;
+					char c = ' ';
+					if (air != 0 && air != entity.GetClearTile())
+					{
+						string name = ProgramState.language.GetTileName(air);
+						c = string.IsNullOrEmpty(name) ? '?' : name[0];
+						fore = TileDrawUtil.GetAirColour(air);
+					}
+					if (entity.GetSkyRaw(mapX, mapZ) != 0)
+					{
+						c = '░';
+						fore = 15;
+					}
+					Graphics2D.DrawCharacter(fore, back, c, x + column, y + row);
+				}
+		}
+
+		public static void ClearDetailBuffer()
+		{
+			throw new NotImplementedException();
+		}
+
+		public static void DrawBackgroundPlanet()
+		{
+			throw new NotImplementedException();
+		}
+
+		public static void DrawBodyStars(System system, Entity entity)
+		{
+			throw new NotImplementedException();
+		}
+
+		public static void DrawCircle(short colour, int x, int y, int radius)
+		{
+			throw new NotImplementedException();
+		}
+
+		public static void DrawFilledCircle(short colour, int x, int y, int radius)
+		{
+			throw new NotImplementedException();
+		}
+
+		public static void DrawPieSlice(short colour, int x, int y, int radius, int fromAngle, int toAngle)
+		{
+			throw new NotImplementedException();
+		}
+	}
+}

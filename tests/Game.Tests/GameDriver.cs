@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Threading;
+using Game;
+
+namespace Game.Tests
+{
+	/* Starts the program as Main does (without the terminal), with the saves in a temporary folder,
+	 * and plays frames and keys through Processor
+	 */
+	class GameDriver
+	{
+		public readonly Input input = new Input();
+		public readonly Processor processor;
+
+		public GameDriver()
+		{
+			Environment.SetEnvironmentVariable("GAME_SAVES_DIR", Path.Combine(Path.GetTempPath(), "corvette-tests-" + Guid.NewGuid()));
+			processor = Program.Initialise(input, new Beeper());
+		}
+
+		public void Frame()
+		{
+			Thread.Sleep(16);
+			processor.ProcessFromUnity();
+		}
+
+		public void Frames(int count)
+		{
+			for (int i = 0; i < count; i++)
+				Frame();
+		}
+
+		public void Press(ConsoleKey key, char character = '\0', ConsoleModifiers modifiers = 0)
+		{
+			input.Push(new ConsoleKeyInfo(character, key, (modifiers & ConsoleModifiers.Shift) != 0, (modifiers & ConsoleModifiers.Alt) != 0, (modifiers & ConsoleModifiers.Control) != 0));
+			Frames(4);
+		}
+
+		public void Press(char letter) => Press(ConsoleKey.A + (char.ToUpperInvariant(letter) - 'A'), letter);
+
+		// Skips the splash and the intro to the main menu
+		public void ToMenu()
+		{
+			Press(ConsoleKey.Spacebar, ' ');
+			while (ProgramState.mode == 3)
+				Press(ConsoleKey.Escape);
+			Frames(2);
+		}
+	}
+}
