@@ -42,7 +42,8 @@ namespace Game
                 ProcessNotPanningMenu(currentSystem);
             }
 
-            ProcessTimers(currentSystem, currentTime);
+            // The menu can have changed the system (wormhole).
+            ProcessTimers(PlayerUtil.GetCurrentSystem(), currentTime);
         }
 
         private void ProcessPanningMovement()
@@ -328,7 +329,7 @@ namespace Game
                         
                         break;
                     case Sdars.Actions.OPERATE_WORMHOLE_GENERATOR:
-                        UseWormhole();
+                        CosmosUtil.UseWormhole(beeper);
                         
                         break;
                     case Sdars.Actions.TOGGLE_VIEW:
@@ -375,10 +376,11 @@ namespace Game
                 {
                     TransmissionUtil.Send((byte) 24, GameState.inSystem, ProgramState.language.GetText("grogWelcome"));
                 }
+
+                GameState.visitedSystems++;
             }
 
             system.visited = true;
-            GameState.visitedSystems++;
 
             if (GameState.visitedSystems == 64)
             {
@@ -386,61 +388,6 @@ namespace Game
             }
         }
 
-        private void UseWormhole()
-        {
-            if (!InventoryUtil.Contains(39) && !GameState.unlimitedMode)
-            {
-                ProgramUtil.Warn(ProgramState.language.GetText("wormholedNoNipperBar"));
-
-                return;
-            }
-
-            int beforeSequenceSystem = GameState.inSystem;
-
-            bool valid = CosmosUtil.TargetNextWormhole();
-
-            if (GameState.wormholeTargetSystem == beforeSequenceSystem || !valid)
-            {
-                beeper.BeepError();
-                ProgramUtil.Warn(ProgramState.language.GetText("wormholedFail"));
-
-                GameState.wormholeTargetSystem = -1;
-
-                return;
-            }
-
-            beeper.BeepAcknowledge();
-
-            GameState.wormholedFromSystem = GameState.inSystem;
-            GameState.wormholeRipTicks = 20;
-
-            GameState.viewPanOffsetX = GameState.systems[GameState.inSystem].x - GameState.systems[GameState.wormholeTargetSystem].x;
-            GameState.viewPanOffsetZ = GameState.systems[GameState.inSystem].z - GameState.systems[GameState.wormholeTargetSystem].z;
-
-            GameState.inSystem = GameState.wormholeTargetSystem;
-
-            System system = PlayerUtil.GetCurrentSystem();
-
-            InventoryUtil.Take((byte)39);
-            
-            ProgramUtil.Message(ProgramState.language.GetText("wormholed", system.name));
-
-            GameState.centreScale = 1;
-            GameState.targetEntity = -1;
-            GameState.inEntity = -1;
-            GameState.wormholeTargetSystem = -1;
-            GameState.cosmosPosX = system.x;
-            GameState.cosmosPosZ = system.z;
-
-            if (!GameState.hasWormholed)
-            {
-                TransmissionUtil.Send(GameState.doggos ? (byte)27 : (byte)0, ProgramState.language.GetText("firstWormhole", (short)10000));
-                GameState.chits += 10000;
-            }
-
-            GameState.hasWormholed = true;
-        }
-        
         private void ProcessTimers(System system, long currentTime)
         {
             ProcessMovementTimer(system, currentTime);

@@ -8,17 +8,25 @@ namespace Game
 	{
 		public static bool Contains(byte[] set, byte value)
 		{
-			throw new NotImplementedException();
+			return Array.IndexOf(set, value) > -1;
 		}
 
 		public static void Add(byte[] set, byte value)
 		{
-			throw new NotImplementedException();
+			int empty = Array.IndexOf(set, (byte) 0);
+			if (!Contains(set, value) && empty > -1)
+			{
+				set[empty] = value;
+			}
 		}
 
 		public static void Remove(byte[] set, byte value)
 		{
-			throw new NotImplementedException();
+			int index = Array.IndexOf(set, value);
+			if (index > -1)
+			{
+				set[index] = 0;
+			}
 		}
 	}
 }

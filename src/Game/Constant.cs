@@ -53,7 +53,7 @@ namespace Game
 		// 5 fitting, 6 fuel conversion, 7 beaming up, 8 telepopping, 9-17 and 19 bridge systems, 18 deconstruction, 20 building, 21 mining)
 		public static readonly byte[][] CREW_ACTION_MAP = {
 			new byte[] {},
-			new byte[] {1, 2, 3, 4, 5, 6, 7, 8, 18, 19, 20, 21},
+			new byte[] {1, 2, 3, 4, 5, 6, 7, 8, 10, 14, 18, 19, 20, 21},
 			new byte[] {1, 2, 3, 12, 13, 16, 17},
 			new byte[] {4, 5, 6},
 			new byte[] {7, 10},
@@ -83,7 +83,7 @@ namespace Game
 		public const byte DRENGELUS_SHIELD_TIMER = 20;
 		public const int PRIME_DIRECTIVE_BREACH_FINE = 5000;
 		public const int PIRATE_COST = 15000, ISKELBIAN_COST = 5000, BASIC_COST = 10000;
-		public const int NAVIGATION_ORDER = 0, EVADE_ORDER = 3;
+		public const int NAVIGATION_ORDER = 0, EVADE_ORDER = 1;
 		public const byte DOGGO_PORTRAIT = 27, COOKIE_CUTTER_PORTRAIT = 0;
 		public const int ORE_ROLL_RANGE = 100;
 		public const int ORE_GATHERS_PER_LOAD = 3;

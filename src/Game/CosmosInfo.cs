@@ -1,6 +1,6 @@
 namespace Game
 {
-	/* What the cosmos list shows of one save
+	/* What the cosmos list shows of one save, and its file
 	 */
 	class CosmosInfo
 	{
@@ -8,5 +8,7 @@ namespace Game
 		public string Version { get; set; }
 		public string PrettyDate { get; set; }
 		public bool Doggos { get; set; }
+		public string Path { get; set; }
+		public long Ticks { get; set; }
 	}
 }

@@ -9,24 +9,37 @@ namespace Game
 		/* First character frame of each species (frames base .. base + 3) */
 		private static readonly byte[] SPECIES_FRAMES = {0, 0, 4, 8, 12, 16, 20, 27};
 
+		// e.g. "Catto pilot": texts species{n} and position{n}
 		public static string GetName(byte species, byte position)
 		{
-			throw new NotImplementedException();
+			return ProgramState.language.GetText("crewName", ProgramState.language.GetText("species" + species), ProgramState.language.GetText("position" + position));
 		}
 
+		// The crew fidget: now and then one of them changes frame
 		public static void Process()
 		{
-			throw new NotImplementedException();
+			int slot = Random.Shared.Next(200);
+			if (slot < GameState.crew.GetLength(0) && GameState.crew[slot, 0] > 0)
+				GameState.crewFrames[slot] = GetRandomFrame(GameState.crew[slot, 0]);
 		}
 
+		// Into the first free slot; false when the crew is full
 		public static bool Add(byte species, byte position)
 		{
-			throw new NotImplementedException();
+			for (int i = 0; i < GameState.crew.GetLength(0); i++)
+				if (GameState.crew[i, 0] == 0)
+				{
+					GameState.crew[i, 0] = species;
+					GameState.crew[i, 1] = position;
+					GameState.crewFrames[i] = GetRandomFrame(species);
+					return true;
+				}
+			return false;
 		}
 
 		public static void Remove(int slot)
 		{
-			throw new NotImplementedException();
+			GameState.crew[slot, 0] = GameState.crew[slot, 1] = 0;
 		}
 
 		public static byte GetRandomFrame(byte species)
@@ -37,17 +50,22 @@ namespace Game
 
 		public static byte GetPortraitFrame(byte species)
 		{
-			throw new NotImplementedException();
+			return species < SPECIES_FRAMES.Length ? SPECIES_FRAMES[species] : (byte) 0;
 		}
 
+		// The slot of the first crew member in that position, -1 if none
 		public static int GetIndexOfType(byte position)
 		{
-			throw new NotImplementedException();
+			for (int i = 0; i < GameState.crew.GetLength(0); i++)
+				if (GameState.crew[i, 0] > 0 && GameState.crew[i, 1] == position)
+					return i;
+			return -1;
 		}
 
+		// Billboard texture of a species in the 3d interior: 62 (species 1) .. 68 (doggo)
 		public static int GetCrewTexture(byte species)
 		{
-			throw new NotImplementedException();
+			return 61 + species;
 		}
 	}
 }

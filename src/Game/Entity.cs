@@ -1,5 +1,3 @@
-using System;
-
 namespace Game
 {
 	/* A body of a star system (planet, moon, rocks, station, creature...) with its ground, air and sky maps
@@ -9,7 +7,7 @@ namespace Game
 		public string name;
 		public byte type, subType, variant;
 		public int distance, angle, x, z;
-		public bool flipSide, hasChargedEnergyFunnel, hasCrystal;
+		public bool flipSide, hasChargedEnergyFunnel, hasCrystal, flagged;
 		public int lastPlayerX, lastPlayerZ;
 		public byte ratingScience, ratingTourism, ratingProduction;
 		public bool varA;
@@ -95,9 +93,16 @@ namespace Game
 			return clearTile;
 		}
 
+		// The body keeps an atmosphere (15) while at least a fifth of its air is atmosphere, else it is vacuum (0)
 		public void UpdateClearTile()
 		{
-			throw new NotImplementedException();
+			int atmosphere = 0, vacuum = 0;
+			foreach (byte tile in air)
+				if (tile == 15)
+					atmosphere++;
+				else if (tile == 0)
+					vacuum++;
+			clearTile = atmosphere * 4 >= vacuum && atmosphere > 0 ? (byte) 15 : (byte) 0;
 		}
 
 		public bool HasAtmosphere()
@@ -112,7 +117,7 @@ namespace Game
 
 		public void ModifyRating(int index, int delta)
 		{
-			throw new NotImplementedException();
+			EntityUtil.ModifyRating(this, index, delta);
 		}
 	}
 }

@@ -20,10 +20,10 @@ namespace Game
 		public static long cosmosClock;
 		public static int cosmosTick, activeTileTick, lastActiveTile, floodFillResets;
 		public static ActiveTile[] activeTiles;
-		public static bool activeTilesDirty, hasWormholed, suppliedMineFlag, suppliedRefineryFlag;
+		public static bool activeTilesDirty, hasWormholed, suppliedMineFlag, suppliedRefineryFlag, boughtFlag;
 		public static Sign[] signs = new Sign[1024];
 		public static int signCount;
-		public static ShipParticle[] shipParticles;
+		public static ShipParticle[] shipParticles = ParticleUtil.NewPool();
 		public static Ship[] ships;
 		public static int shipCount;
 		public static List<int> bounties = new List<int>();
@@ -47,6 +47,9 @@ namespace Game
 		public static int jobIndex = -1;
 		public static bool transmissionsOpen, captainsLogOpen, flashTransmission;
 		public static long transmissionStaticUpdate;
+		public static List<Transmission> transmissions = new List<Transmission>();
+		public static int transmissionIndex;
+		public static List<string> captainsLog = new List<string>();
 
 		// Views and transitions
 		public static byte perspective, lastPerspective, seekingPerspective;
@@ -111,6 +114,8 @@ namespace Game
 		public static bool drawEvasion, drawRamLines;
 		public static short bridgeDrawOffsetX, bridgeDrawOffsetY;
 		public static double evasionAngle;
+		public static string bridgeChatLeft, bridgeChatRight;
+		public static int bridgeChatLeftCrew = -1, bridgeChatRightCrew = -1;
 
 		// Database
 		public static DatabasePage currentDatabasePage;

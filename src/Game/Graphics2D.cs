@@ -241,9 +241,17 @@ namespace Game
 					SetCell(x, j, c, fore, back);
 		}
 
+		// A turning globe of 50 × 25 cells at scale 1, from its top left corner; bands of land roll with planet3dAngleY
 		public static void Draw3dPlanet(object rles, int x, int y, double scale)
 		{
-			throw new NotImplementedException();
+			double radius = 12.5 * scale;
+			for (int j = 0; j < (int) (radius * 2); j++)
+				for (int i = 0; i < (int) (radius * 4); i++)
+				{
+					double dx = (i + 0.5) / 2 - radius, dy = j + 0.5 - radius;
+					if (dx * dx + dy * dy <= radius * radius)
+						SetCell(x + i, y + j, ' ', 15, (i * 20 / (int) (radius * 4 + 1) + GameState.planet3dAngleY / 8) % 4 == 0 ? (short) 2 : (short) 1);
+				}
 		}
 
 		// Fills the database's dissolve mask again; DatabaseProcessor clears it bit by bit

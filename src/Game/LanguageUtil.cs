@@ -11,19 +11,26 @@ namespace Game
 			return ProgramState.language.GetText(on ? "on" : "off");
 		}
 
+		private static readonly Random random = new Random();
+
+		// The last words of a crashed ship's log, naming where it came down
 		public static string GenerateCrashLog(System system, Entity entity)
 		{
-			throw new NotImplementedException();
+			return ProgramState.language.GetText("crashLog", GenerateUnknownName(), entity.name, system.name, GetRandomNonsense());
 		}
 
 		public static string GenerateUnknownName()
 		{
-			throw new NotImplementedException();
+			return CosmosGenerator.GetRandomName();
 		}
 
+		// Words of no language at all
 		public static string GetRandomNonsense()
 		{
-			throw new NotImplementedException();
+			string text = GenerateUnknownName();
+			for (int i = 2 + random.Next(4); i > 0; i--)
+				text += " " + GenerateUnknownName().ToLowerInvariant();
+			return text + "!";
 		}
 	}
 }

@@ -11,6 +11,7 @@ namespace Game
 		private readonly Beeper beeper;
 		private long lastProcessTime = long.MinValue / 2;
 		private long lastAnimationTime;
+		private CosmosInfo loadingCosmos;
 
 		public MenuProcessor(Input input, Beeper beeper)
 		{
@@ -27,6 +28,10 @@ namespace Game
 			}
 			lastProcessTime = now;
 			Animate();
+			if (ProgramState.loading)
+			{
+				Load();
+			}
 			if (ProgramState.keyLock || ProgramState.typing || ProgramState.loading)
 			{
 				return;
@@ -209,6 +214,15 @@ namespace Game
 
 		private void Open(byte menuMode)
 		{
+			if (menuMode == 1)
+			{
+				GameState.cosmosInfos = ReadUtil.GetCosmosInfos();
+				GameState.highlightedCosmos = Math.Clamp(GameState.highlightedCosmos, 0, Math.Max(0, GameState.cosmosInfos.Length - 1));
+			}
+			else if (menuMode == 2 && GameState.desiredCosmosName == null)
+			{
+				NewCosmosName();
+			}
 			ProgramState.menuMode = menuMode;
 			GameState.windowScale = ProgramState.uiAnimation ? 0 : 1;
 			GameState.displayMenuHelp = false;
@@ -239,19 +253,127 @@ namespace Game
 			}
 		}
 
+		// ↑/↓ choose, Enter or Space play, X or Backspace delete, G generation, L leave
 		private void ProcessCosmosList()
 		{
-			throw new NotImplementedException();
+			int count = GameState.cosmosInfos.Length;
+			if (input.gKey)
+			{
+				Open(2);
+			}
+			else if (input.lKey || input.escapeKey)
+			{
+				Open(0);
+			}
+			else if (count == 0)
+			{
+				return;
+			}
+			else if (input.upKey || input.wKey)
+			{
+				GameState.highlightedCosmos = (GameState.highlightedCosmos + count - 1) % count;
+				beeper.BeepMessage();
+			}
+			else if (input.downKey || input.sKey)
+			{
+				GameState.highlightedCosmos = (GameState.highlightedCosmos + 1) % count;
+				beeper.BeepMessage();
+			}
+			else if (input.enterKey || input.spaceKey)
+			{
+				Play(GameState.cosmosInfos[GameState.highlightedCosmos]);
+			}
+			else if (input.xKey || input.backSpaceKey)
+			{
+				Open(5);
+			}
 		}
 
+		// The loading box shows from this frame; the next frame loads
+		private void Play(CosmosInfo cosmos)
+		{
+			if (!WriteUtil.generationThread.IsCompleted || !WriteUtil.saveThread.IsCompleted)
+			{
+				beeper.BeepError();
+				return;
+			}
+			beeper.BeepAcknowledge();
+			ProgramState.loading = true;
+			loadingCosmos = cosmos;
+		}
+
+		// After Processor's menu frame has reset the body position, so that the loaded one stays; then the game starts
+		private void Load()
+		{
+			ProgramState.loading = false;
+			try
+			{
+				ReadUtil.Load(loadingCosmos);
+			}
+			catch (Exception e) when (e is global::System.IO.IOException || e is global::System.IO.InvalidDataException || e is UnauthorizedAccessException)
+			{
+				beeper.BeepError();
+				ProgramUtil.Warn(ProgramState.language.GetText("loadFailed", loadingCosmos.PrettyName));
+				return;
+			}
+			Sdars.Reset();
+			ProgramUtil.ResetAutosave();
+			ProgramState.transitionStage = 0;
+			ProgramState.mode = 5;
+		}
+
+		// R new name, C cattos, D doggos, G generate (and save), P the list, L leave
 		private void ProcessGeneration()
 		{
-			throw new NotImplementedException();
+			if (input.lKey || input.escapeKey)
+			{
+				Open(0);
+			}
+			else if (input.pKey)
+			{
+				Open(1);
+			}
+			else if (!WriteUtil.generationThread.IsCompleted || !WriteUtil.saveThread.IsCompleted)
+			{
+				return;
+			}
+			else if (input.rKey)
+			{
+				NewCosmosName();
+				beeper.BeepMessage();
+			}
+			else if (input.cKey || input.dKey)
+			{
+				GameState.doggos = input.dKey;
+				beeper.BeepMessage();
+			}
+			else if (input.gKey && ProgramState.savingTick <= 0)
+			{
+				beeper.BeepAcknowledge();
+				GameState.justGenerated = false;
+				GameState.cosmosReadout = null;
+				WriteUtil.generationThread = WriteUtil.GetNewGenerationThread(GameState.desiredCosmosName, GameState.doggos);
+			}
 		}
 
+		private static void NewCosmosName()
+		{
+			GameState.desiredCosmosName = CosmosGenerator.GetRandomName();
+			GameState.cosmosNameJustUsed = global::System.IO.File.Exists(ReadUtil.GetPath(GameState.desiredCosmosName));
+		}
+
+		// S deletes the highlighted cosmos, C or L go back to the list
 		private void ProcessConfirmDelete()
 		{
-			throw new NotImplementedException();
+			if (input.sKey)
+			{
+				WriteUtil.Delete(GameState.cosmosInfos[GameState.highlightedCosmos]);
+				Open(1);
+			}
+			else if (input.cKey || input.lKey || input.escapeKey)
+			{
+				Open(1);
+			}
 		}
 
 		private void StartTutorial()

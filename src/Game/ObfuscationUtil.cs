@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 
 namespace Game
 {
@@ -8,7 +9,7 @@ namespace Game
 	{
 		public static string Deobfuscate(string text)
 		{
-			throw new NotImplementedException();
+			return Encoding.UTF8.GetString(Convert.FromBase64String(text));
 		}
 	}
 }

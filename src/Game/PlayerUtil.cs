@@ -1,5 +1,3 @@
-using System;
-
 namespace Game
 {
 	/* Where the player's ship is
@@ -8,17 +6,18 @@ namespace Game
 	{
 		public static System GetCurrentSystem()
 		{
-			throw new NotImplementedException();
+			return GameState.systems[GameState.inSystem];
 		}
 
 		public static Entity GetCurrentEntity()
 		{
-			throw new NotImplementedException();
+			return GetCurrentEntity(GetCurrentSystem());
 		}
 
+		// The body the ship is at or flying to; null when none
 		public static Entity GetCurrentEntity(System system)
 		{
-			throw new NotImplementedException();
+			return GameState.inEntity > -1 && GameState.inEntity < system.entities.Length ? system.entities[GameState.inEntity] : null;
 		}
 	}
 }

@@ -65,6 +65,7 @@ namespace Game
 			Language.LoadAll();
 			InitialisationUtil.SwitchLanguage(CultureInfo.CurrentUICulture.Name.ToLowerInvariant());
 			Resource.Load();
+			DatabaseUtil.Load();
 			WriteUtil.saveThread = WriteUtil.generationThread = Task.CompletedTask;
 
 			ProgramState.mode                   = 2;

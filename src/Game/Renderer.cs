@@ -16,6 +16,19 @@ namespace Game
 		private readonly QuartersRenderer    quarters    = new QuartersRenderer();
 		private readonly ReadyroomRenderer   readyroom   = new ReadyroomRenderer();
 		private readonly ShopRenderer        shop        = new ShopRenderer();
+		private readonly InteriorRenderer    interior    = new InteriorRenderer();
+		private readonly BodyRenderer        body        = new BodyRenderer();
+		private readonly CosmosRenderer      cosmosView  = new CosmosRenderer();
+		private readonly SystemRenderer      systemView  = new SystemRenderer();
+		private readonly HudRenderer         hud         = new HudRenderer();
+		private readonly BarRenderer         bar         = new BarRenderer();
+		private readonly BankRenderer        bank        = new BankRenderer();
+		private readonly AdministrationRenderer administration = new AdministrationRenderer();
+		private readonly BridgeRenderer      bridge      = new BridgeRenderer();
+
+		private readonly MazeBase.MazeBaseRenderer mazeBase = new MazeBase.MazeBaseRenderer();
+		private readonly RockBlaster.RockBlasterRenderer rockBlaster = new RockBlaster.RockBlasterRenderer();
+		private readonly Spacejack.SpacejackRenderer spacejack = new Spacejack.SpacejackRenderer();
 
 		public void Draw()
 		{
@@ -32,7 +45,7 @@ namespace Game
 				case 2: splash.Draw(); break;
 				case 3: intro.Draw(); break;
 				case 4: menu.Draw(); break;
-				case 5: DrawGame(); break;
+				case 5: DrawGame(); hud.Draw(); break;
 				case 6: cutscene.Draw(); break;
 				case 7: DrawGame(); break;
 			}
@@ -48,15 +61,37 @@ namespace Game
 				switch (GameState.room)
 				{
 					case 0:  database.Draw(); return;
+					case 1:  bar.Draw(); return;
 					case 3:  shop.Draw(ProgramState.language.GetText("sdarsPartsShop")); return;
 					case 4:  shop.Draw(ProgramState.language.GetText("sdarsAddonsShop")); return;
 					case 6:  shop.Draw(ProgramState.language.GetText("sdarsScrapShop")); return;
+					case 7:  rockBlaster.Draw(); return;
+					case 9:  spacejack.Draw(); return;
+					case 11: mazeBase.Draw(); return;
 					case 8:  shop.Draw(ProgramState.language.GetText("pirateShop")); return;
+					case 10: bank.Draw(); return;
+					case 12: administration.Draw(); return;
+					case 13: bridge.Draw(); return;
 					case 14: cargoBay.Draw(); return;
 					case 15: engineering.Draw(); return;
 					case 16: quarters.Draw(); return;
 					case 17: readyroom.Draw(); return;
+					case 2:
+					case 5:  interior.Draw(); return;
 				}
+			}
+			if (GameState.perspective == 0 && GameState.zoom < 500)
+			{
+				if (GameState.zoom < 100)
+					cosmosView.Draw();
+				else
+					systemView.Draw();
+				return;
+			}
+			if (GameState.perspective == 0 && GameState.zoom == 500 && GameState.inEntity > -1)
+			{
+				body.Draw();
+				return;
 			}
 			DrawOtherGameView();
 		}

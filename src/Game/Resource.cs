@@ -35,14 +35,24 @@ namespace Game
 			LoadTextures();
 		}
 
-		// Flat textures of RESOLUTION × RESOLUTION; windows, open doorways, the core casing and the empty slot 73 are see-through
+		// Flat textures of RESOLUTION × RESOLUTION; windows, open doorways, the airlock open, the core casing and the empty slot 73
+		// are see-through; billboards (things and people) are a block with see-through margins, the counter and curtain a lower half
 		private static void LoadTextures()
 		{
 			wallTextures = new Texture[86];
 			for (int i = 0; i < wallTextures.Length; i++)
 			{
-				bool clear = i == 3 || i == 6 || i == 7 || i == 15 || i == 55 || i == 73;
-				wallTextures[i] = new Texture(Blank(Texture.RESOLUTION, Texture.RESOLUTION, clear ? Constant.TRANSPARENT_3D : (short) (1 + i % 15)));
+				bool clear = i == 3 || i == 6 || i == 7 || i == 15 || i == 55 || i == 73 || i == 84;
+				short[,] image = Blank(Texture.RESOLUTION, Texture.RESOLUTION, clear ? Constant.TRANSPARENT_3D : (short) (1 + i % 15));
+				bool sprite = i == 11 || i == 22 || (i >= 43 && i <= 48) || i == 50 || i == 56 || (i >= 58 && i <= 72) || i == 78;
+				for (int x = 0; x < Texture.RESOLUTION; x++)
+				{
+					for (int y = 0; y < Texture.RESOLUTION; y++)
+					{
+						if ((sprite && (x < 8 || x >= 24 || y < 6)) || ((i == 17 || i == 21) && y < 16)) image[x, y] = Constant.TRANSPARENT_3D;
+					}
+				}
+				wallTextures[i] = new Texture(image);
 			}
 			floorTextures = new Texture[9];
 			ceilingTextures = new Texture[9];

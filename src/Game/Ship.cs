@@ -21,7 +21,7 @@ namespace Game
 
 		public bool HasOrders()
 		{
-			throw new NotImplementedException();
+			return orders.Count > 0;
 		}
 	}
 }

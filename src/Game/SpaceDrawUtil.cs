@@ -59,34 +59,48 @@ namespace Game
 				}
 		}
 
+		// The terminal draws every frame afresh: there is no detail buffer to clear
 		public static void ClearDetailBuffer()
 		{
-			throw new NotImplementedException();
 		}
 
-		public static void DrawBackgroundPlanet()
-		{
-			throw new NotImplementedException();
-		}
-
+		// Behind a window of the interior: the system's space, lit by its sun
 		public static void DrawBodyStars(System system, Entity entity)
 		{
-			throw new NotImplementedException();
+			DrawBackground(system, entity, SystemUtil.HasSun(system));
 		}
 
+		// The body the ship is at, large in the lower half of the background
+		public static void DrawBackgroundPlanet()
+		{
+			Entity entity = PlayerUtil.GetCurrentEntity();
+			if (entity != null)
+				DrawScaledRoundEntity(entity, ProgramState.midScreenX, ProgramState.screenHeight, true, 1.5f);
+		}
+
+		// Circles are r cells across and r/2 down (cells are twice as high as wide); angles go clockwise from the top
 		public static void DrawCircle(short colour, int x, int y, int radius)
 		{
-			throw new NotImplementedException();
+			for (int angle = 0; angle < 360; angle += 3)
+				Graphics2D.DrawCharacter(colour, '•', x + (int) Math.Round(radius * Math.Sin(angle * Math.PI / 180)), y - (int) Math.Round(radius / 2.0 * Math.Cos(angle * Math.PI / 180)));
 		}
 
 		public static void DrawFilledCircle(short colour, int x, int y, int radius)
 		{
-			throw new NotImplementedException();
+			DrawPieSlice(colour, x, y, radius, 0, 360);
 		}
 
 		public static void DrawPieSlice(short colour, int x, int y, int radius, int fromAngle, int toAngle)
 		{
-			throw new NotImplementedException();
+			for (int dy = -radius / 2; dy <= radius / 2; dy++)
+				for (int dx = -radius; dx <= radius; dx++)
+				{
+					if (dx * dx + 4 * dy * dy > radius * radius)
+						continue;
+					double angle = MathsUtil.WrapValue(Math.Atan2(dx, -2 * dy) * 180 / Math.PI);
+					if (angle >= fromAngle && angle < toAngle)
+						Graphics2D.DrawBox(colour, x + dx, y + dy, x + dx, y + dy);
+				}
 		}
 	}
 }

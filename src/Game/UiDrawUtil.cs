@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Game
 {
@@ -130,14 +131,72 @@ namespace Game
 			Graphics2D.DrawCentreText(GameState.destructionCountdown.ToString(), x + 6, y + 1);
 		}
 
+		// The log and transmissions tabs at (x, y) (the transmissions tab blinks while the newest is unseen), and the open panel below them
 		public static void DrawTransmissions(int x, int y)
 		{
-			throw new NotImplementedException();
+			string log = "` " + ProgramState.language.GetText("sdarsLog");
+			DrawButton(log, GameState.captainsLogOpen ? ProgramState.actionInterfaceColour : (short) 8, x - log.Length - 3, y + 1);
+			DrawButton("R " + ProgramState.language.GetText("sdarsTransmissions") + " (" + GameState.transmissions.Count + ")",
+				GameState.transmissionsOpen ? ProgramState.actionInterfaceColour : GameState.flashTransmission ? (short) 8 : (short) 4, x + 1, y + 1);
+			int left = x - 34, right = x + 46, top = y + 3;
+			if (GameState.captainsLogOpen)
+			{
+				Graphics2D.DrawRoundedBox(8, left, top, right, top + 13);
+				Graphics2D.DrawText(ProgramState.language.GetText("sdarsLog"), left + 2, top + 1);
+				List<string> lines = GameState.captainsLog;
+				for (int i = Math.Max(0, lines.Count - 10); i < lines.Count; i++)
+					Graphics2D.DrawText(lines[i], left + 2, top + 12 - lines.Count + i);
+			}
+			else if (GameState.transmissionsOpen && GameState.transmissions.Count > 0)
+			{
+				int index = Math.Clamp(GameState.transmissionIndex, 0, GameState.transmissions.Count - 1);
+				Transmission transmission = GameState.transmissions[index];
+				Graphics2D.DrawRoundedBox(8, left, top, right, top + 13);
+				string from = transmission.systemIndex > -1 && GameState.systems != null && transmission.systemIndex < GameState.systems.Length ? GameState.systems[transmission.systemIndex].name : "";
+				Graphics2D.DrawText((index + 1) + "/" + GameState.transmissions.Count + "  " + from, left + 2, top + 1);
+				Graphics2D.DrawRightText("Ctrl ▲▼", right - 2, top + 1);
+				int row = top + 3;
+				foreach (string line in transmission.text.Split("<br/>"))
+					for (string rest = line; rest.Length > 0 && row < top + 13; row++)
+					{
+						int cut = rest.Length <= right - left - 4 ? rest.Length : Math.Max(1, rest.LastIndexOf(' ', right - left - 4));
+						Graphics2D.DrawText(rest.Substring(0, cut).Trim(), left + 2, row);
+						rest = rest.Substring(cut).TrimStart();
+					}
+				if (ProgramUtil.GetMillis() < GameState.transmissionStaticUpdate)
+					for (int i = 0; i < 60; i++)
+						Graphics2D.DrawCharacter(8, '░', left + 1 + Random.Shared.Next(right - left - 1), top + 2 + Random.Shared.Next(11));
+			}
 		}
 
+		// The shop window, 70 wide: a row per item (name, buy and sell prices, amount held), the chosen row highlighted, the chits
 		public static void DrawShop(string title, int x, int y)
 		{
-			throw new NotImplementedException();
+			ShopItem[] menu = GameState.currentMenu;
+			if (menu == null)
+			{
+				return;
+			}
+			Language language = ProgramState.language;
+			Graphics2D.DrawRoundedBox(ProgramState.neutralInterfaceColour, x, y, x + 69, y + menu.Length + 3);
+			Graphics2D.DrawBox(0, x + 1, y + 2, x + 68, y + menu.Length + 1);
+			Graphics2D.DrawText(title, x + 2, y + 1);
+			Graphics2D.DrawRightText(language.GetText("sdarsBuy"), x + 46, y + 1);
+			Graphics2D.DrawRightText(language.GetText("sdarsSell"), x + 56, y + 1);
+			Graphics2D.DrawRightText(language.GetText("held"), x + 66, y + 1);
+			for (int i = 0; i < menu.Length; i++)
+			{
+				int row = y + 2 + i;
+				if (i == GameState.menuChoice)
+				{
+					Graphics2D.DrawBox(ProgramState.actionInterfaceColour, x + 1, row, x + 68, row);
+				}
+				Graphics2D.DrawText(language.GetTileName(menu[i].ItemId), x + 3, row);
+				Graphics2D.DrawRightText(menu[i].BuyPrice < 0 ? "-" : menu[i].BuyPrice.ToString(), x + 46, row);
+				Graphics2D.DrawRightText(menu[i].SellPrice < 0 ? "-" : menu[i].SellPrice.ToString(), x + 56, row);
+				Graphics2D.DrawRightText(InventoryUtil.GetAmount((byte) menu[i].ItemId).ToString(), x + 66, row);
+			}
+			Graphics2D.DrawText(language.GetText("chitsHeld", GameState.chits), x + 2, y + menu.Length + 2);
 		}
 
 		// A filled one-colour panel with ▄ above and ▀ below

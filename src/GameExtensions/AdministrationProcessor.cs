@@ -178,7 +178,7 @@ namespace Game
                         {
                             Transmission transmission = TransmissionUtil.GetCurrent();
 
-                            if (transmission != null && !transmission.text.Contains(ship.name))
+                            if (transmission == null || !transmission.text.Contains(ship.name))
                             {
                                 int index = CosmosUtil.FindSystemIndex(ship.cosmosX, ship.cosmosZ);
                                 Game.System system = index > -1 ? GameState.systems[index] : null;

@@ -49,6 +49,7 @@ namespace Game
         public void Converse(System system, Entity entity)
         {
             bool isTycoon = EntityUtil.IsPiratePort(system, entity);
+            GameState.jobIndex = -1;
             int conversation = random.Next(33);
 
             byte frame = (byte)random.Next(16);

@@ -28,5 +28,8 @@ namespace Game {
 		public const int GROG_A_DESTROYED = 11;
 		public const int GROG_B_DESTROYED = 12;
 		public const int REWARD_RECEIVED = 13;
+
+		// Chits for ending the Grog
+		public const int REWARD = 50000;
 	}
 }

@@ -5,8 +5,9 @@ namespace Game.MazeBase
 	class MazeBaseGameState
 	{
 		public static Map3D geometry;
-		public static int level, keys, vignetteTicks;
-		// 1 playing
+		// points: collected on this level; score: collected in the whole game
+		public static int level, keys, vignetteTicks, points, score, health;
+		// 1 playing, 2 game over, 3 won
 		public static byte state;
 	}
 }

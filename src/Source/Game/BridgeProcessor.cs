@@ -74,7 +74,14 @@ namespace Game
                 switch (Sdars.GetAction(Sdars.ROOM_GENERAL_MENU))
                 {
                     case (int) Sdars.ActionIndex.Dock:
-                        Leave();
+                        if (GameState.destructionSystemOn)
+                        {
+                            ProgramUtil.Message(ProgramState.language.GetText("cannotLeaveDestructOn"));
+                        }
+                        else
+                        {
+                            Leave();
+                        }
 
                         break;
                     case (int) Sdars.ActionIndex.BridgeToWalkAbout:
@@ -508,15 +515,15 @@ namespace Game
                     else
                     {
                         string text    = "";
-                        byte   roll    = 0;
 
                         for (int i = 0; i < Constant.ORE_GATHERS_PER_LOAD; i++)
                         {
-                            int rnd = random.Next(Constant.ORE_ROLL_RANGE);
+                            int  rnd  = random.Next(Constant.ORE_ROLL_RANGE);
+                            byte roll = 0;
 
                             for (int j = 0; j < Constant.MATERIAL_LOOT_TABLE.GetLength(0); j++)
                             {
-                                if (rnd > roll && rnd < Constant.MATERIAL_LOOT_TABLE[j, 2])
+                                if (rnd >= roll && rnd < Constant.MATERIAL_LOOT_TABLE[j, 2])
                                 {
                                     byte   resource    = (byte) Constant.MATERIAL_LOOT_TABLE[j, 0];
                                     short  amount      = (byte) random.Next(1, Constant.MATERIAL_LOOT_TABLE[j, 1] + 1);
@@ -1034,7 +1041,7 @@ namespace Game
                                     }
                                     else
                                     {
-                                        GameState.selectedOrder = selectedShip.orders.Count - 1;
+                                        GameState.selectedOrder = Math.Max(0, selectedShip.orders.Count - 1);
                                     }
 
                                     break;
@@ -1164,6 +1171,11 @@ namespace Game
 
         private void ChangeOrderType(Ship ship)
         {
+            if (!ship.HasOrders())
+            {
+                return;
+            }
+
             beeper.BeepAcknowledge();
 
             if (ship.orders[GameState.selectedOrder][4] < Constant.EVADE_ORDER)
@@ -1218,7 +1230,7 @@ namespace Game
                     Transmission current = TransmissionUtil.GetCurrent();
                     string       text    = ProgramState.language.GetText("pilotTransmissionGuttelus", ship.name);
 
-                    if (current != null && !current.text.Equals(text))
+                    if (current == null || !current.text.Equals(text))
                     {
                         ShipUtil.AddLeftBridgeChat(ProgramState.language.GetText("hailedTransmission"), 0);
                         TransmissionUtil.Send(CrewUtil.GetPortraitFrame(ship.species), GameState.inSystem, text);
@@ -1229,7 +1241,7 @@ namespace Game
                     current = TransmissionUtil.GetCurrent();
                     text    = ProgramState.language.GetText("pilotTransmissionDrengelus", ship.name);
 
-                    if (current != null && !current.text.Equals(text))
+                    if (current == null || !current.text.Equals(text))
                     {
                         ShipUtil.AddLeftBridgeChat(ProgramState.language.GetText("hailedTransmission"), 0);
                         TransmissionUtil.Send(CrewUtil.GetPortraitFrame(ship.species), GameState.inSystem, text);
@@ -1267,7 +1279,7 @@ namespace Game
                                     string   text    = ProgramState.language.GetText("pilotTransmissionResource", ship.name, ProgramState.language.GetTileName(resource), entity.name, system.name);
                                     Transmission current = TransmissionUtil.GetCurrent();
 
-                                    if (current != null && !current.text.Equals(text))
+                                    if (current == null || !current.text.Equals(text))
                                     {
                                         ShipUtil.AddLeftBridgeChat(ProgramState.language.GetText("hailedTransmission"), 0);
                                         TransmissionUtil.Send(CrewUtil.GetPortraitFrame(ship.species), systemIndex, entityIndex, text);
@@ -1285,7 +1297,7 @@ namespace Game
             string text2                 = ProgramState.language.GetText("pilotTransmissionNoResource", ship.name);
             Transmission currentTransmission = TransmissionUtil.GetCurrent();
 
-            if (currentTransmission != null && !currentTransmission.text.Equals(text2))
+            if (currentTransmission == null || !currentTransmission.text.Equals(text2))
             {
                 ShipUtil.AddLeftBridgeChat(ProgramState.language.GetText("hailedTransmission"), 0);
                 TransmissionUtil.Send(CrewUtil.GetPortraitFrame(ship.species), GameState.inSystem, text2);
@@ -1369,7 +1381,7 @@ namespace Game
             {
                 string text = ProgramState.language.GetText("pirateClue");
 
-                if (current != null && !current.text.Equals(text))
+                if (current == null || !current.text.Equals(text))
                 {
                     ShipUtil.AddLeftBridgeChat(ProgramState.language.GetText("hailedTransmission"), 0);
                     TransmissionUtil.Send(CrewUtil.GetPortraitFrame(ship.species), text);
@@ -1442,7 +1454,7 @@ namespace Game
         {
             if (currentTime >= lastCloudsUpdate + Constant.CLOUDS_TICK)
             {
-                if (entity != null)
+                if (entity != null && entity.GetWidth() > 0)
                 {
                     EntityUtil.ProcessClouds(entity);
                 }

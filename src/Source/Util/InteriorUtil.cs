@@ -192,6 +192,10 @@ namespace Game
 				}
 			}
 			GeometryUtil.Calculate(ref GameState.spaceStationMap);
+			UpdateInteriorCargoBay();
+			UpdateInteriorQuarters();
+			UpdateInteriorReadyroomShelves();
+			UpdateInteriorCountdownReadout();
 			GameState.fov                  = 100.62241826252883;
 			GameState.fovOverlap           = 102.62241826252883;
 			GameState.doubleFov            = 201.24483652505765;

@@ -311,7 +311,7 @@ namespace Game
                 Sdars.availableActions[31] = !Sdars.availableActions[104];
                 Sdars.availableActions[97] = TileUtil.IsTogglable(entity.GetAir(playerTileX, playerTileZ));
                 Sdars.availableActions[98] = entity.CanFlip();
-                Sdars.availableActions[45] = entity.type != 7 && (showTileMenu || GameState.transientAirTile >= 240) && !GameState.buildMenuOpen;
+                Sdars.availableActions[45] = entity.type != 7 && (showTileMenu || GameState.transientAirTile >= 240) && !GameState.buildMenuOpen && !Sdars.availableActions[104];
                 Sdars.availableActions[46] = (entity.type != 7 || (entity.type == 7 && GameState.trackCargo == 126)) && showTileMenu && GameState.trackCargo > -1 && InventoryUtil.GetBay(GameState.trackCargo) > -1;
                 Sdars.availableActions[102] = showTileMenu && GameState.buildMenuOpen;
                 Sdars.availableActions[103] = showTileMenu && entity.type != 7;
@@ -481,7 +481,7 @@ namespace Game
             for (int signIterator = 0; signIterator < 1024; signIterator++)
             {
                 Sign sign = GameState.signs[signIterator];
-                if (sign != null && sign.x == x && sign.z == z)
+                if (sign != null && sign.x == x && sign.z == z && sign.systemIndex == GameState.inSystem && sign.entityIndex == GameState.inEntity)
                 {
                     signIndex = signIterator;
                 }
@@ -1166,17 +1166,17 @@ namespace Game
         private void Refuel(Entity entity)
         {
             int saleChits = 250 - entity.ratingScience / 2;
-            if (GameState.chits > 250 || GameState.unlimitedMode)
+            if (GameState.chits >= saleChits || GameState.unlimitedMode)
             {
                 beeper.BeepAcknowledge();
                 GameState.chits -= saleChits;
                 GameState.petroop++;
-                ProgramUtil.Message(ProgramState.language.GetText("fuelPumpSuccess", (short) 250));
+                ProgramUtil.Message(ProgramState.language.GetText("fuelPumpSuccess", saleChits));
             }
             else
             {
                 beeper.BeepError();
-                ProgramUtil.Warn(ProgramState.language.GetText("fuelPumpWarning", (short) 250));
+                ProgramUtil.Warn(ProgramState.language.GetText("fuelPumpWarning", saleChits));
             }
         }
 
@@ -1419,7 +1419,7 @@ namespace Game
                     beeper.BeepMessage();
                     GameState.userInterface = 0;
                 }
-                else if (action == 110)
+                else if (action == 110 && Sdars.availableActions[109])
                 {
                     if (GameState.energyFunnelAimSystem == GameState.inSystem && GameState.energyFunnelAimEntity == GameState.inEntity)
                     {
@@ -1674,6 +1674,7 @@ namespace Game
                 if (!GameState.unlimitedMode)
                 {
                     CrewUtil.Remove(crewIndex);
+                    GameState.chits -= GameState.currentMenu[GameState.menuChoice].BuyPrice;
                 }
 
                 ProgramUtil.Message(ProgramState.language.GetText("shipEnteredSystem", GameState.ships[GameState.shipCount - 1].name));
@@ -1969,7 +1970,7 @@ namespace Game
             }
             else
             {
-                planets[planets.Length - 1] = new Entity(LanguageUtil.GenerateUnknownName(), (byte) 9, (byte) 0, random.Next(50, 190), random.Next(36) * 10, false, (byte) 20, (byte) 100, (byte) (random.Next(9975) + 25));
+                planets[planets.Length - 1] = new Entity(LanguageUtil.GenerateUnknownName(), (byte) 9, (byte) 0, random.Next(50, 190), random.Next(36) * 10, false, (byte) 20, (byte) 100, (short) (random.Next(9975) + 25));
             }
 
             system.entities = new Entity[planets.Length];

@@ -17,6 +17,7 @@ namespace Game {
             ProcessGeneralControls();
             ProcessCursorControls();
             Entity entity = PlayerUtil.GetCurrentEntity();
+            Sdars.availableActions[Sdars.ENGINEERING_CONTEXT_REMOVE] = false;
             if (GameState.zoom == Constant.CLOSE_POD_ZOOM && entity != null) {
                 if (entity.type == Constant.INT_TYPE_SHIP_STA || entity.type == Constant.INT_TYPE_SHIP_FTR || entity.type == Constant.INT_TYPE_SHIP_SHT || entity.type == Constant.INT_TYPE_SHIP_WLD || entity.type == Constant.INT_TYPE_SHIP_STAT) {
                     ProcessContextAboveBodyControls(entity);

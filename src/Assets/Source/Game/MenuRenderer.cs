@@ -127,6 +127,7 @@ namespace Game{
 					}
 					i++;
 				}
+				Graphics2D.DrawCentreText(ProgramState.language.GetText("cosmosListHelp"), (int) ProgramState.midScreenX, ProgramState.screenHeight - 12);
 			}
 		}
 

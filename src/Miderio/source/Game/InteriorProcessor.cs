@@ -19,6 +19,7 @@ namespace Game {
         private long lastMoveTime;
         private long lastTurnTime;
         private long lastSystemEntityAngleTime;
+        private bool interiorBuilt;
 
         private Random random;
 
@@ -66,6 +67,10 @@ namespace Game {
             // Get the system
             System system = PlayerUtil.GetCurrentSystem();
             Entity entity = PlayerUtil.GetCurrentEntity(system);
+
+            if(GameState.room != 11) {
+                SetUpInterior(entity);
+            }
 
             if(GameState.conversation == null || GameState.room == 1) {
 
@@ -168,6 +173,29 @@ namespace Game {
             }
             else {
                 HandleConversation();
+            }
+        }
+
+        /*
+         * The interior is built on first entry (new or loaded game, the ship entered from outside),
+         * and the airlock tells whether the station's side is set up: it follows docking
+         */
+        private void SetUpInterior(Entity entity) {
+            if(GameState.spaceStationMap == null || !interiorBuilt) {
+                InteriorUtil.SetUp3DInterior();
+                interiorBuilt = true;
+
+                if(!InteriorUtil.TileIsPassable(GameState.player3dX, GameState.player3dZ)) {
+                    InteriorUtil.PutPlayerOnWaypoint(GameState.room == 13 ? 0 : GameState.room == 14 ? 10 : GameState.room == 15 ? 19 : 22);
+                }
+            }
+
+            bool docked = EntityUtil.CanDockAt(entity);
+            if(docked != (GameState.wall3dTiles[29, 32] == 4)) {
+                if(docked)
+                    InteriorUtil.InitialiseStation();
+                else
+                    InteriorUtil.InitialiseShip();
             }
         }
 

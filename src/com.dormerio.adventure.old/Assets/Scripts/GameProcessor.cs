@@ -190,16 +190,14 @@ namespace Game
 				if (!ProgramState.keyLock) {
 					if (input.enterKey) {
 						if (ProgramState.typedString.Trim().Length > 0) {
-							System currentSystem = PlayerUtil.GetCurrentSystem();
-
 							bool foundExact = false;
 
 							int index = 0;
 
 							foreach (System system in GameState.systems) {
 								if (system != null && system.name.ToLower().Equals(ProgramState.typedString.Trim().ToLower())) {
-									int deltaX = system.x - currentSystem.x;
-									int deltaZ = system.z - currentSystem.z;
+									int deltaX = system.x - GameState.cosmosPosX;
+									int deltaZ = system.z - GameState.cosmosPosZ;
 									
 									GameState.viewPanOffsetX = deltaX;
 									GameState.viewPanOffsetZ = deltaZ;	
@@ -216,8 +214,8 @@ namespace Game
 
 								foreach (System system in GameState.systems) {
 									if (system != null && system.name.ToLower().Contains(ProgramState.typedString.Trim().ToLower())) {
-										int deltaX = system.x - currentSystem.x;
-										int deltaZ = system.z - currentSystem.z;
+										int deltaX = system.x - GameState.cosmosPosX;
+										int deltaZ = system.z - GameState.cosmosPosZ;
 										
 										GameState.viewPanOffsetX = deltaX;
 										GameState.viewPanOffsetZ = deltaZ;

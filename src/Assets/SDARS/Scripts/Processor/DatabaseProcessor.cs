@@ -80,7 +80,7 @@ namespace Game
                     offset = displayedPage.image.GetLength( 0 ) + 2;
                 if ( displayedPage.ground != null )
                     offset = displayedPage.ground.GetLength( 0 ) + 2;
-                string[] lines = ( displayedPage.GetCachedText( 61 - offset ) + "<br/>" ).Split( "<br/>" );
+                string[] lines = ( displayedPage.GetCachedText( 57 - offset ) + "<br/>" ).Split( "<br/>" );
 
                 if ( GameState.databaseCursoring )
                 {

@@ -445,7 +445,7 @@ namespace Game
                 }
                 else
                 {
-                    for (int i = startY; i < endY; i++)
+                    for (int i = Math.Min(startY, endY); i <= Math.Max(startY, endY); i++)
                     {
                         SetPixel(colour, startX, i);
                     }
@@ -453,7 +453,7 @@ namespace Game
             }
             else if (startY == endY)
             {
-                for (var i = startX; i < endX; i++)
+                for (var i = Math.Min(startX, endX); i <= Math.Max(startX, endX); i++)
                 {
                     SetPixel(colour, i, startY);
                 }
@@ -473,16 +473,16 @@ namespace Game
 
                 double xDiff = endX - startX, yDiff = endY - startY;
 
-                if (xDiff < yDiff)
+                if (xDiff < Math.Abs(yDiff))
                 {
-                    for (int i = startY; i < endY; i++)
+                    for (int i = Math.Min(startY, endY); i <= Math.Max(startY, endY); i++)
                     {
                         SetPixel(colour, (int)(startX + xDiff * (i - startY) / yDiff), i);
                     }
                 }
                 else
                 {
-                    for (int i = startX; i < endX; i++)
+                    for (int i = startX; i <= endX; i++)
                     {
                         SetPixel(colour, i, (int)(startY + yDiff * (i - startX) / xDiff));
                     }
