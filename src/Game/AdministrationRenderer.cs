@@ -22,6 +22,7 @@ namespace Game
 				{
 					DrawBounties(ProgramState.midScreenX - 35, ProgramState.midScreenY - 10);
 				}
+				UiDrawUtil.DrawTransmissions(ProgramState.midScreenX - 13, -1);
 			}
 		}
 

@@ -16,6 +16,7 @@ namespace Game
 				Graphics2D.DrawText(language.GetText("bankBalance", GameState.bankChits), x + 2, y + 4);
 				Graphics2D.DrawRightText(language.GetText("bankAmount", GameState.bankTransactionSize), x + 37, y + 1);
 				SdarsDrawUtil.DrawMenu(Sdars.BANK_MENU, 0, ProgramState.screenHeight, false, false, false);
+				UiDrawUtil.DrawTransmissions(ProgramState.midScreenX - 13, -1);
 			}
 		}
 	}

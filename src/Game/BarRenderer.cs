@@ -17,6 +17,7 @@ namespace Game
 			else if (ProgramState.showUi)
 			{
 				DrawConversation(ProgramState.midScreenX - 45, ProgramState.midScreenY - 6);
+				UiDrawUtil.DrawTransmissions(ProgramState.midScreenX - 13, -1);
 			}
 		}
 

@@ -201,6 +201,7 @@ namespace Game
 						AddBlob(entity, 93, 0, 2 + random.Next(6));
 					break;
 				case 7:
+					entity.subType = 0;
 					FillMap(entity, 104, false);
 					for (int x = 0; x < entity.GetWidth(); x++)
 					{
@@ -235,18 +236,16 @@ namespace Game
 							if (entity.type == 3 && entity.GetClearTile() == 15 && random.Next(12) == 0)
 								PlaceOnFreeGround(entity, 205);
 						}
-			for (byte collectible = 240; collectible < 255 && surfaces.Count > 0; collectible++)
+			for (int collectible = 240; collectible <= 255; collectible++)
 				if (collectible != 253)
-					PlaceOnFreeGround(surfaces[random.Next(surfaces.Count)], collectible);
-			PlaceOnFreeGround(surfaces[random.Next(surfaces.Count)], 255);
+					PlaceOnFreeGround(surfaces[random.Next(surfaces.Count)], (byte) collectible);
+			Entity port = null;
 			foreach (System system in GameState.systems)
-				foreach (Entity entity in system.entities)
-					if (EntityUtil.IsPiratePort(system, entity))
-					{
-						PlaceOnFreeGround(entity, 253);
-						goto pirateCollectiblePlaced;
-					}
-			pirateCollectiblePlaced:
+				port ??= Array.Find(system.entities, entity => EntityUtil.IsPiratePort(system, entity));
+			while (port == null)
+				port = Array.Find(GameState.systems[RandomOtherSystem()].entities, entity => entity.type == 7);
+			port.subType = 1;
+			PlaceOnFreeGround(port, 253);
 			System dark = GameState.systems[RandomOtherSystem()];
 			dark.type = 1;
 			Entity rocks = Array.Find(dark.entities, entity => entity.type == 1);
@@ -264,7 +263,7 @@ namespace Game
 		// Other captains' ships, each somewhere with a round of navigation orders
 		private static void AddShips(bool doggos)
 		{
-			GameState.ships = new Ship[SHIP_COUNT];
+			GameState.ships = new Ship[2 * SHIP_COUNT]; // room for the ships the player commissions
 			GameState.shipCount = SHIP_COUNT;
 			for (int i = 0; i < SHIP_COUNT; i++)
 			{
@@ -302,6 +301,7 @@ namespace Game
 			GameState.systemRealX = GameState.systemPosX = home.x;
 			GameState.systemRealZ = GameState.systemPosZ = home.z;
 			GameState.centreScale = 1;
+			StoryProcessor.Send(StoryConstant.LOOKING_FOR_STATION);
 		}
 
 		// Bare ground with min to max ore deposits and as many loose raw materials; hot: lava fields too

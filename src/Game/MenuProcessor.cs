@@ -310,8 +310,9 @@ namespace Game
 			{
 				ReadUtil.Load(loadingCosmos);
 			}
-			catch (Exception e) when (e is global::System.IO.IOException || e is global::System.IO.InvalidDataException || e is UnauthorizedAccessException)
+			catch (Exception)
 			{
+				// not a cosmos, or one saved by another build
 				beeper.BeepError();
 				ProgramUtil.Warn(ProgramState.language.GetText("loadFailed", loadingCosmos.PrettyName));
 				return;
@@ -378,7 +379,7 @@ namespace Game
 
 		private void StartTutorial()
 		{
-			throw new NotImplementedException();
+			TutorialUtil.Start();
 		}
 	}
 }

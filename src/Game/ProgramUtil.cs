@@ -14,12 +14,14 @@ namespace Game
 		public static void Message(string message)
 		{
 			ProgramState.message     = message;
+			ProgramState.warning     = null;
 			ProgramState.messageTick = MESSAGE_TICKS;
 		}
 
 		public static void Warn(string warning)
 		{
 			ProgramState.warning     = warning;
+			ProgramState.message     = null;
 			ProgramState.messageTick = MESSAGE_TICKS;
 		}
 

@@ -25,6 +25,7 @@ namespace Game
 		private readonly BankRenderer        bank        = new BankRenderer();
 		private readonly AdministrationRenderer administration = new AdministrationRenderer();
 		private readonly BridgeRenderer      bridge      = new BridgeRenderer();
+		private readonly TutorialRenderer    tutorial    = new TutorialRenderer();
 
 		private readonly MazeBase.MazeBaseRenderer mazeBase = new MazeBase.MazeBaseRenderer();
 		private readonly RockBlaster.RockBlasterRenderer rockBlaster = new RockBlaster.RockBlasterRenderer();
@@ -47,7 +48,7 @@ namespace Game
 				case 4: menu.Draw(); break;
 				case 5: DrawGame(); hud.Draw(); break;
 				case 6: cutscene.Draw(); break;
-				case 7: DrawGame(); break;
+				case 7: tutorial.Draw(); break;
 			}
 			DrawMessage();
 			DrawTypingPrompt();

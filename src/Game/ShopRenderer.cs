@@ -8,6 +8,7 @@ namespace Game {
                 UiDrawUtil.DrawShop(title, ProgramState.midScreenX - 35, GameState.transmissionsOpen || GameState.captainsLogOpen ? ProgramState.midScreenY : ProgramState.midScreenY - 10);
                 DrawTileInfo(20, 8);
                 DrawMenus(contextMenu ?? Sdars.SHOP_CONTEXT_MENU);
+                UiDrawUtil.DrawTransmissions(ProgramState.midScreenX - 13, -1);
             }
         }
 

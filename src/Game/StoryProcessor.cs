@@ -14,9 +14,7 @@ namespace Game
 			switch (GameState.storyPoint)
 			{
 				case StoryConstant.LOOKING_FOR_STATION:
-					if (GameState.transmissions.Count == 0)
-						Send(StoryConstant.LOOKING_FOR_STATION);
-					else if (GameState.perspective == 1 && EntityUtil.CanDockAt(entity))
+					if (GameState.perspective == 1 && EntityUtil.CanDockAt(entity))
 						Advance(StoryConstant.HAVE_FOUND_STATION);
 					break;
 				case StoryConstant.HAVE_FOUND_STATION:
@@ -60,7 +58,8 @@ namespace Game
 			Send(stage);
 		}
 
-		private static void Send(int stage)
+		// The stage's transmission; a new game starts with the first one (CosmosGenerator)
+		public static void Send(int stage)
 		{
 			TransmissionUtil.Send(GameState.doggos ? (byte) 27 : (byte) 0, ProgramState.language.GetText("story" + stage, StoryConstant.REWARD));
 		}

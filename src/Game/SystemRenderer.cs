@@ -58,6 +58,8 @@ namespace Game
 				Graphics2D.DrawText((GameState.bodyAvailable ? "@ " : "→ ") + current.name, 2, 2);
 			if (target != null)
 				Graphics2D.DrawColouredText("> " + target.name, ProgramState.actionInterfaceColour, 2, 3);
+			if (!ProgramState.showUi)
+				return;
 			SdarsDrawUtil.DrawMenu(Sdars.EXTERIOR_GENERAL_MENU, 1, ProgramState.screenHeight - 2, Sdars.SMALL, Sdars.LEFT, Sdars.BOTTOM);
 			SdarsDrawUtil.DrawMenu(GameState.panningView ? Sdars.SYSTEM_PANNING_CONTEXT_MENU : Sdars.SYSTEM_NOT_PANNING_CONTEXT_MENU,
 				ProgramState.screenWidth - 2, ProgramState.screenHeight - 2, Sdars.SMALL, Sdars.RIGHT, Sdars.BOTTOM);

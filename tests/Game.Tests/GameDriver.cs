@@ -17,11 +17,18 @@ namespace Game.Tests
 		{
 			Environment.SetEnvironmentVariable("GAME_SAVES_DIR", Path.Combine(Path.GetTempPath(), "corvette-tests-" + Guid.NewGuid()));
 			processor = Program.Initialise(input, new Beeper());
+			// every test starts from the state the program starts with, whatever the tests before it left
+			WriteUtil.ResetGameState();
+			ProgramState.menuMode        = 0;
+			ProgramState.transitionStage = 0;
+			ProgramState.typing          = false;
+			ProgramState.keyLock         = false;
+			ProgramUtil.ResetAutosave();
 		}
 
 		public void Frame()
 		{
-			Thread.Sleep(16);
+			Thread.Sleep(20); // Environment.TickCount64 is coarse: sleep well past Processor's 15 ms
 			processor.ProcessFromUnity();
 		}
 

@@ -14,6 +14,7 @@ namespace Game.Tests
 		private static GameDriver AtTheBar(int inEntity)
 		{
 			var game = new GameDriver();
+			WriteUtil.ResetGameState();
 			var system = new System("Test", Constant.CIVILISATION, 0, 0, 0);
 			system.entities = new Entity[inEntity + 1];
 			for (int i = 0; i <= inEntity; i++)

@@ -40,13 +40,18 @@ namespace Game.Tests
 			game.Frames(2);
 		}
 
+		// Enter, then frames until the game starts or the load fails; the loading box shows in between
 		private static void PlayHighlighted(GameDriver game)
 		{
+			ProgramState.warning = null;
 			game.input.Push(new ConsoleKeyInfo('\r', ConsoleKey.Enter, false, false, false));
-			game.Frames(2);
-			Assert.True(ProgramState.loading);
-			for (int i = 0; i < 1000 && ProgramState.loading; i++)
+			bool loadingShown = false;
+			for (int i = 0; i < 1000 && ProgramState.mode == 4 && ProgramState.warning == null; i++)
+			{
 				game.Frame();
+				loadingShown |= ProgramState.loading;
+			}
+			Assert.True(loadingShown);
 		}
 
 		[Fact]
@@ -64,6 +69,7 @@ namespace Game.Tests
 			Assert.True(systems.Length >= 64);
 			Assert.Equal("Doggus Prime", systems[0].entities[0].name);
 			Assert.Contains(systems[0].entities, e => e.type == 7);
+			Assert.DoesNotContain(systems[0].entities, e => EntityUtil.IsPiratePort(systems[0], e));
 			Assert.Equal("Lintor Prime", systems[GameState.lintorianSystem].entities[0].name);
 			Assert.Equal("Beep bop", systems[GameState.beeboopSystem].entities[0].name);
 			Assert.Equal(new[] {"Grog α", "Grog ß"}, systems[GameState.grogSystem].entities.Take(2).Select(e => e.name));
@@ -88,7 +94,7 @@ namespace Game.Tests
 			}
 			Assert.All(reached, Assert.True);
 
-			Assert.True(GameState.shipCount > 0 && GameState.ships.All(s => s.orders.Count > 0 && s.faction != FactionType.Mine));
+			Assert.True(GameState.shipCount > 0 && GameState.ships.Take(GameState.shipCount).All(s => s.orders.Count > 0 && s.faction != FactionType.Mine));
 			Assert.Equal(0, GameState.inSystem);
 			Assert.Equal(100, GameState.zoom);
 			Assert.Equal(7, GameState.crew[0, 0]);

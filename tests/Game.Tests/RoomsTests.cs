@@ -26,6 +26,7 @@ namespace Game.Tests
 			InteriorUtil.PutPlayerOnWaypoint(room == 14 ? 10 : room == 15 ? 19 : room == 16 ? 15 : room == 17 ? 4 : 13);
 			ProgramState.transitionCinematicsMode = 0;
 			ProgramState.mode = 5;
+			ProgramUtil.ResetAutosave();
 			Graphics2D.RefreshDatabaseFade();
 			game.Frames(2);
 			return game;
@@ -89,7 +90,7 @@ namespace Game.Tests
 			InventoryUtil.Give(97);
 			game.Press('j');
 			Assert.Equal(1, InventoryUtil.GetAmount(97));
-			Assert.NotNull(ProgramState.warning);
+			Assert.Equal(ProgramState.language.GetText("jettisonLifeForms"), ProgramState.warning);
 		}
 
 		[Fact]
@@ -139,7 +140,7 @@ namespace Game.Tests
 			Draw();
 			game.Press(ConsoleKey.Spacebar, ' ');
 			Assert.True(GameState.shipComponents[2]);
-			Assert.NotNull(ProgramState.warning);
+			Assert.Equal(ProgramState.language.GetText("warnRepairInsufficient"), ProgramState.warning);
 			InventoryUtil.Give(141, 3);
 			game.Press('p');
 			Assert.False(GameState.shipComponents[2]);

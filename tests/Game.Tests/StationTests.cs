@@ -8,7 +8,7 @@ namespace Game.Tests
 {
 	/* The station's rooms: shops, bar, bank and administration, driven by keys through their processors
 	 */
-	public class StationTests
+	public class StationTests : IDisposable
 	{
 		private readonly GameDriver game = new GameDriver();
 		private readonly Beeper beeper = new Beeper();
@@ -46,6 +46,12 @@ namespace Game.Tests
 			Sdars.Reset();
 		}
 
+		// Leaves no cosmos in the static state for the other tests
+		public void Dispose()
+		{
+			WriteUtil.ResetGameState();
+		}
+
 		// One key for one frame of the room's processor
 		private void Key(Action process, ConsoleKey key, char character = '\0')
 		{
@@ -76,6 +82,35 @@ namespace Game.Tests
 		private static int Index(byte tile)
 		{
 			return Array.FindIndex(GameState.currentMenu, item => item.ItemId == tile);
+		}
+
+		[Fact]
+		public void FromTheStationDeckTheScrapyardAndTheBankOpenAndLeave()
+		{
+			game.ToMenu();
+			CosmosGenerator.GenerateCosmos("Station", false);
+			ProgramState.transitionCinematicsMode = 0;
+			ProgramState.mode = 5;
+			game.Frames(3);
+			GameState.inEntity = GameState.targetEntity = Array.FindIndex(GameState.systems[0].entities, e => e.type == 7);
+			GameUtil.SetZoom(500);
+			game.Frames(3);
+			game.Press('i');
+			game.Frames(30);
+			Assert.Equal((1, 5), (GameState.perspective, GameState.room));
+			game.Press('y');
+			game.Press('y');
+			Assert.Equal(6, GameState.room);
+			Assert.Contains(Text("sdarsScrapShop"), Screen());
+			game.Press('l');
+			Assert.Equal(5, GameState.room);
+			int chits = GameState.chits;
+			game.Press('k');
+			game.Press('k');
+			Assert.Equal(10, GameState.room);
+			game.Press(ConsoleKey.RightArrow);
+			Assert.Equal((chits - 1, 1), (GameState.chits, GameState.bankChits));
+			Assert.Contains(Text("bankBalance", 1), Screen());
 		}
 
 		[Fact]

@@ -19,6 +19,7 @@ namespace Game
       this.ProcessGeneralInput();
       this.ProcessStageInput(TutorialState.stage);
       this.ProcessTimers();
+      TutorialUtil.Update();
     }
 
     private void ProcessGeneralInput()
@@ -348,7 +349,7 @@ namespace Game
         case 6:
           this.beeper.BeepAcknowledge();
           --TutorialState.buildMenuChoice;
-          if (TutorialState.buildMenuChoice >= 0)
+          if (TutorialState.buildMenuChoice <= (byte) 3)
             break;
           TutorialState.buildMenuChoice = (byte) 3;
           break;
