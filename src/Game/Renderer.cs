@@ -89,18 +89,7 @@ namespace Game
 					systemView.Draw();
 				return;
 			}
-			if (GameState.perspective == 0 && GameState.zoom == 500 && GameState.inEntity > -1)
-			{
-				body.Draw();
-				return;
-			}
-			DrawOtherGameView();
-		}
-
-		// The views that have no renderer yet (cosmos, system, body, walkabout, bridge, bar, bank, administration, games)
-		private void DrawOtherGameView()
-		{
-			throw new NotImplementedException();
+			body.Draw();
 		}
 
 		// The message or warning line while messageTick > 0; lines split on <br/>
