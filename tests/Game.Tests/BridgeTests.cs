@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using Game;
 using Xunit;
 
@@ -87,19 +86,6 @@ namespace Game.Tests
 			return ship;
 		}
 
-		private static string Screen()
-		{
-			new Renderer().Draw();
-			var text = new StringBuilder();
-			for (int y = 0; y < ProgramState.screenHeight; y++)
-			{
-				for (int x = 0; x < ProgramState.screenWidth; x++)
-					text.Append(Graphics2D.screen[x, y].Character);
-				text.Append('\n');
-			}
-			return text.ToString();
-		}
-
 		[Fact]
 		public void BInTheSystemViewOpensTheBridgeWithTheShipsHere()
 		{
@@ -115,7 +101,7 @@ namespace Game.Tests
 			game.Press('t');
 			game.Press('t');
 			Assert.Equal(Constant.ORDER_INTERFACE, GameState.bridgeInterface);
-			Assert.Contains("► Alpha (Neutral)", Screen());
+			Assert.Contains("► Alpha (Neutral)", GameDriver.Screen());
 			game.Press('v');
 			Assert.Equal(0, GameState.perspective);
 		}
@@ -123,13 +109,13 @@ namespace Game.Tests
 		[Fact]
 		public void TCyclesThePanelsAndTheViewShowsEach()
 		{
-			Assert.Contains("Ship stats", Screen());
+			Assert.Contains("Ship stats", GameDriver.Screen());
 			Press('t');
 			Assert.Equal(Constant.ACTIONS_INTERFACE, GameState.bridgeInterface);
-			Assert.Contains("Self-destruct", Screen());
+			Assert.Contains("Self-destruct", GameDriver.Screen());
 			Press('t');
 			Assert.Equal(Constant.ORDER_INTERFACE, GameState.bridgeInterface);
-			Assert.Contains("Local ships", Screen());
+			Assert.Contains("Local ships", GameDriver.Screen());
 			Press('t');
 			Assert.Equal(Constant.VIEW_INTERFACE, GameState.bridgeInterface);
 		}
@@ -142,7 +128,7 @@ namespace Game.Tests
 			GameState.chits = 1234;
 			GameState.shipComponents[2] = true;
 			AttributeUtil.Add(GameState.addons, (byte) Addon.BeamMeUpScotty);
-			string screen = Screen();
+			string screen = GameDriver.Screen();
 			Assert.Contains("Petroop: 7/10", screen);
 			Assert.Contains("Chits: 1234", screen);
 			Assert.Contains("Damaged", screen);
@@ -166,7 +152,7 @@ namespace Game.Tests
 			Press('j');
 			Assert.Equal("It is too large to jam", GameState.bridgeChatLeft);
 			Assert.Equal(1, GameState.bridgeChatLeftCrew);
-			Assert.Contains("It is too large to jam", Screen());
+			Assert.Contains("It is too large to jam", GameDriver.Screen());
 		}
 
 		[Fact]
@@ -242,7 +228,7 @@ namespace Game.Tests
 			Assert.Equal(1, GameState.selectedShip);
 			Press('\0', ConsoleKey.DownArrow, true);
 			Assert.Equal(0, GameState.selectedOrder);
-			Assert.Contains("Go to Vega", Screen());
+			Assert.Contains("Go to Vega", GameDriver.Screen());
 			Press('e');
 			Assert.True(GameState.searchingForShip);
 			Assert.True(ProgramState.typing);
@@ -340,13 +326,13 @@ namespace Game.Tests
 			GameState.bridgeInterface = Constant.ACTIONS_INTERFACE;
 			Press('d');
 			Assert.True(GameState.destructionSystemOn);
-			Assert.Contains("type D-E-A-D", Screen());
+			Assert.Contains("type D-E-A-D", GameDriver.Screen());
 			foreach (char c in "dead")
 				Press(c);
 			Assert.Equal(Constant.INITIAL_SELF_DESTRUCT_COUNTDOWN, GameState.destructionCountdown);
 			ShipUtil.ProcessSelfDestructCountdown(new Beeper());
 			Assert.Equal(Constant.INITIAL_SELF_DESTRUCT_COUNTDOWN - 1, GameState.destructionCountdown);
-			Assert.Contains((Constant.INITIAL_SELF_DESTRUCT_COUNTDOWN - 1).ToString(), Screen());
+			Assert.Contains((Constant.INITIAL_SELF_DESTRUCT_COUNTDOWN - 1).ToString(), GameDriver.Screen());
 			Press('o');
 			Assert.False(GameState.destructionSystemOn);
 			Assert.Equal(0, GameState.destructionCountdown);

@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using Game;
 using Xunit;
 
@@ -51,38 +50,21 @@ namespace Game.Tests
 		private static void Type(GameDriver game, string text)
 		{
 			foreach (char c in text)
-				game.Press(ConsoleKey.A + (char.ToUpperInvariant(c) - 'A'), c);
-		}
-
-		private static void FramesUntil(GameDriver game, Func<bool> done)
-		{
-			for (int i = 0; i < 300 && !done(); i++)
-				game.Frame();
-			Assert.True(done());
-		}
-
-		private static string Screen()
-		{
-			new Renderer().Draw();
-			var text = new StringBuilder();
-			for (int y = 0; y < Graphics2D.screen.GetLength(1); y++, text.Append('\n'))
-				for (int x = 0; x < Graphics2D.screen.GetLength(0); x++)
-					text.Append(Graphics2D.screen[x, y].Character);
-			return text.ToString();
+				game.Press(c);
 		}
 
 		[Fact]
 		public void ArrowFliesToTheNeighbouringSystemWithPetroop()
 		{
 			var game = NewGame();
-			Assert.Contains("Home", Screen());
+			Assert.Contains("Home", GameDriver.Screen());
 			game.Press(ConsoleKey.RightArrow);
 			Assert.Equal(1, GameState.inSystem);
 			Assert.Equal(9, GameState.petroop);
 			Assert.False(GameState.systemAvailable);
-			FramesUntil(game, () => GameState.systemAvailable);
+			game.FramesUntil(() => GameState.systemAvailable);
 			Assert.Equal(4, GameState.cosmosPosX);
-			Assert.Contains("Eastia", Screen());
+			Assert.Contains("Eastia", GameDriver.Screen());
 			game.Press(ConsoleKey.UpArrow); // no system north of Eastia
 			Assert.Equal(1, GameState.inSystem);
 		}
@@ -112,7 +94,7 @@ namespace Game.Tests
 			Assert.Equal(4, GameState.viewPanOffsetX);
 			game.Press('f');
 			Assert.True(GameState.systems[1].flagged);
-			Assert.Contains("> Eastia", Screen());
+			Assert.Contains("> Eastia", GameDriver.Screen());
 			game.Press('p');
 			Assert.False(GameState.panningView);
 		}
@@ -156,7 +138,7 @@ namespace Game.Tests
 			Assert.Equal(100, GameState.zoom);
 			Assert.True(GameState.systems[3].visited);
 			Assert.Equal(ProgramState.language.GetText("lintorianWelcome"), TransmissionUtil.GetCurrent().text);
-			Assert.Contains("Lintor", Screen());
+			Assert.Contains("Lintor", GameDriver.Screen());
 			game.Press('o');
 			game.Press('i');
 			Assert.Single(GameState.transmissions);
@@ -209,8 +191,8 @@ namespace Game.Tests
 			game.Press(ConsoleKey.UpArrow);
 			game.Press('g');
 			Assert.Equal(1, GameState.inEntity);
-			Assert.Contains("Home station", Screen());
-			FramesUntil(game, () => GameState.bodyAvailable);
+			Assert.Contains("Home station", GameDriver.Screen());
+			game.FramesUntil(() => GameState.bodyAvailable);
 			Entity station = GameState.systems[0].entities[1];
 			Assert.Equal(station.x, GameState.systemPosX);
 			station.lastPlayerX = 5;
@@ -264,7 +246,7 @@ namespace Game.Tests
 			game.Press('c');
 			Assert.Equal(1, ProgramState.transitionStage);
 			Assert.Equal(0, GameState.perspective);
-			FramesUntil(game, () => ProgramState.transitionStage == 0);
+			game.FramesUntil(() => ProgramState.transitionStage == 0);
 			Assert.Equal(1, GameState.perspective);
 			Assert.Equal(14, GameState.room);
 		}
@@ -275,11 +257,11 @@ namespace Game.Tests
 			var game = NewGame();
 			ProgramUtil.Message("Hello captain");
 			GameState.headline = "Big news";
-			string screen = Screen();
+			string screen = GameDriver.Screen();
 			Assert.Contains("Hello captain", screen);
 			Assert.Contains("Big news", screen);
-			FramesUntil(game, () => ProgramState.message == null);
-			Assert.DoesNotContain("Hello captain", Screen());
+			game.FramesUntil(() => ProgramState.message == null);
+			Assert.DoesNotContain("Hello captain", GameDriver.Screen());
 		}
 
 		[Fact]
@@ -299,7 +281,7 @@ namespace Game.Tests
 			GameState.systems[1].flagged = true;
 			TransmissionUtil.Send(0, "news");
 			game.Press(ConsoleKey.F5);
-			FramesUntil(game, () => ProgramState.mode == 5);
+			game.FramesUntil(() => ProgramState.mode == 5);
 			GameState.captainsLog.Clear();
 			GameState.transmissions.Clear();
 			ReadUtil.Load(ReadUtil.GetCosmosInfos()[0]);
@@ -324,10 +306,10 @@ namespace Game.Tests
 			game.Press('r');
 			Assert.True(GameState.transmissionsOpen);
 			Assert.True(TransmissionUtil.GetCurrent().seen);
-			Assert.Contains("second", Screen());
+			Assert.Contains("second", GameDriver.Screen());
 			game.Press(ConsoleKey.UpArrow, '\0', ConsoleModifiers.Control);
 			Assert.Equal(0, GameState.transmissionIndex);
-			Assert.Contains("first", Screen());
+			Assert.Contains("first", GameDriver.Screen());
 			game.Press('r');
 			Assert.False(GameState.transmissionsOpen);
 			Assert.True(GameState.flashTransmission);
@@ -342,7 +324,7 @@ namespace Game.Tests
 			Type(game, "hello");
 			game.Press(ConsoleKey.Enter);
 			Assert.EndsWith("Home: hello", GameState.captainsLog[0]);
-			Assert.Contains("Home: hello", Screen());
+			Assert.Contains("Home: hello", GameDriver.Screen());
 			game.Press(ConsoleKey.Enter);
 			Assert.False(GameState.captainsLogOpen || ProgramState.typing);
 		}
@@ -352,7 +334,7 @@ namespace Game.Tests
 		{
 			var game = NewGame();
 			long clock = GameState.cosmosClock;
-			FramesUntil(game, () => GameState.cosmosClock > clock);
+			game.FramesUntil(() => GameState.cosmosClock > clock);
 			Assert.NotEqual(0, GameState.shootingStarX);
 		}
 

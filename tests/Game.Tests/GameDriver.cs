@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Text;
 using System.Threading;
 using Game;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -53,6 +55,47 @@ namespace Game.Tests
 			while (ProgramState.mode == 3)
 				Press(ConsoleKey.Escape);
 			Frames(2);
+		}
+
+		// A generated cosmos with transitions at once, in the game at its start (the home system)
+		public void InGame(string cosmos)
+		{
+			ToMenu();
+			CosmosGenerator.GenerateCosmos(cosmos, false);
+			ProgramState.transitionCinematicsMode = 0;
+			ProgramState.mode = 5;
+			Frames(3);
+		}
+
+		// Frames until done holds (at the most the given count), which it must then
+		public void FramesUntil(Func<bool> done, int most = 300)
+		{
+			for (int i = 0; i < most && !done(); i++)
+				Frame();
+			Assert.True(done());
+		}
+
+		// Frames for the given time, or until done holds if sooner
+		public void FramesFor(int millis, Func<bool> done = null)
+		{
+			for (long end = ProgramUtil.GetMillis() + millis; (done == null || !done()) && ProgramUtil.GetMillis() < end;)
+				Frame();
+		}
+
+		// The frame as the program draws it: characters only, or with their colours
+		public static string Screen(bool colours = false)
+		{
+			new Renderer().Draw();
+			var text = new StringBuilder();
+			for (int y = 0; y < ProgramState.screenHeight; y++, text.Append('\n'))
+				for (int x = 0; x < ProgramState.screenWidth; x++)
+				{
+					Cell cell = Graphics2D.screen[x, y];
+					text.Append(cell.Character);
+					if (colours)
+						text.Append((char) ('A' + cell.ForeColour)).Append((char) ('A' + cell.BackColour));
+				}
+			return text.ToString();
 		}
 	}
 }

@@ -35,14 +35,6 @@ namespace Game.Tests
 			return game;
 		}
 
-		// Frames until the condition holds (at most about three seconds)
-		private static void Until(GameDriver game, Func<bool> condition)
-		{
-			for (int i = 0; i < 200 && !condition(); i++)
-				game.Frame();
-			Assert.True(condition());
-		}
-
 		// A fresh maze with an open corridor along +z from the player at (10,10), facing +z, and nothing else in it
 		private static GameDriver InCorridor()
 		{
@@ -87,15 +79,15 @@ namespace Game.Tests
 			Assert.Equal(17, GameState.wall3dTiles[10, 11]);
 			game.Press(ConsoleKey.RightArrow);
 			Assert.Equal(2, GameState.player3dDirection);
-			Until(game, () => GameState.camera3dAngleY == 90);
+			game.FramesUntil(() => GameState.camera3dAngleY == 90, 200);
 			game.Press('w');
-			Until(game, () => MazeBaseGameState.keys == 1);
+			game.FramesUntil(() => MazeBaseGameState.keys == 1, 200);
 			Assert.Equal(11, GameState.player3dX);
 			Assert.Null(GameState.entities3d[0]);
 			game.Press(ConsoleKey.LeftArrow);
-			Until(game, () => GameState.camera3dAngleY == 0);
+			game.FramesUntil(() => GameState.camera3dAngleY == 0, 200);
 			game.Press('a');
-			Until(game, () => GameState.camera3dX == 80);
+			game.FramesUntil(() => GameState.camera3dX == 80, 200);
 			game.Press('w');
 			Assert.Equal(18, GameState.wall3dTiles[10, 11]);
 			Assert.Equal(0, MazeBaseGameState.keys);
@@ -112,14 +104,14 @@ namespace Game.Tests
 			Build();
 			MazeBaseGameState.points = MazeBaseConstant.POINTS_PER_LEVEL[0] - 1;
 			game.Press('w');
-			Until(game, () => GameState.camera3dZ == 88);
+			game.FramesUntil(() => GameState.camera3dZ == 88, 200);
 			game.Frame();
 			Assert.Equal(0, MazeBaseGameState.level);
 			game.Press('w');
-			Until(game, () => MazeBaseGameState.points == MazeBaseConstant.POINTS_PER_LEVEL[0]);
+			game.FramesUntil(() => MazeBaseGameState.points == MazeBaseConstant.POINTS_PER_LEVEL[0], 200);
 			Assert.Equal(1, MazeBaseGameState.score);
 			game.Press('s');
-			Until(game, () => MazeBaseGameState.level == 1);
+			game.FramesUntil(() => MazeBaseGameState.level == 1, 200);
 			Assert.Equal(0, MazeBaseGameState.points);
 			Assert.Equal(10, GameState.player3dZ);
 			Assert.Equal(1, MazeBaseGameState.state);
@@ -134,7 +126,7 @@ namespace Game.Tests
 			MazeBaseGameState.level = MazeBaseConstant.LEVELS - 1;
 			MazeBaseGameState.points = MazeBaseConstant.POINTS_PER_LEVEL[MazeBaseConstant.LEVELS - 1];
 			game.Press('w');
-			Until(game, () => MazeBaseGameState.state == 3);
+			game.FramesUntil(() => MazeBaseGameState.state == 3, 200);
 			game.Press(ConsoleKey.Spacebar, ' ');
 			Assert.Equal(1, MazeBaseGameState.state);
 			Assert.Equal(0, MazeBaseGameState.level);
@@ -146,13 +138,13 @@ namespace Game.Tests
 			GameDriver game = InCorridor();
 			MiniGameUtil.AddEntity(1, 10, 13);
 			Build();
-			Until(game, () => MazeBaseGameState.health == MazeBaseConstant.START_HEALTH - 1);
+			game.FramesUntil(() => MazeBaseGameState.health == MazeBaseConstant.START_HEALTH - 1, 200);
 			Assert.True(MazeBaseGameState.vignetteTicks > 0);
 			Assert.Null(GameState.entities3d[0]);
 			MiniGameUtil.AddEntity(1, 10, 12);
 			Build();
 			MazeBaseGameState.health = 1;
-			Until(game, () => MazeBaseGameState.state == 2);
+			game.FramesUntil(() => MazeBaseGameState.state == 2, 200);
 			game.Press('w');
 			Assert.Equal(10, GameState.player3dZ);
 		}
@@ -163,7 +155,7 @@ namespace Game.Tests
 			GameDriver game = AtTheBar(0);
 			game.Press('a');
 			Assert.Equal(7, GameState.room);
-			Until(game, () => RockBlasterGameState.wave == 1);
+			game.FramesUntil(() => RockBlasterGameState.wave == 1, 200);
 			Assert.Equal(3, RockBlasterGameState.rocks.Count);
 			game.Press(ConsoleKey.RightArrow);
 			Assert.Equal(RockBlasterConstant.TURN, RockBlasterGameState.ship.angle);
@@ -185,7 +177,7 @@ namespace Game.Tests
 			RockBlasterGameState.rocks.Clear();
 			RockBlasterGameState.rocks.Add(new SpaceObject { x = 120, y = 60, size = 3 });
 			game.Press(ConsoleKey.Spacebar, ' ');
-			Until(game, () => RockBlasterGameState.score > 0);
+			game.FramesUntil(() => RockBlasterGameState.score > 0, 200);
 			Assert.Equal(10, RockBlasterGameState.score);
 			Assert.Equal(2, RockBlasterGameState.rocks.Count);
 			Assert.All(RockBlasterGameState.rocks, rock => Assert.Equal(2, rock.size));
@@ -200,7 +192,7 @@ namespace Game.Tests
 			RockBlasterGameState.score = 30;
 			RockBlasterGameState.rocks.Clear();
 			RockBlasterGameState.rocks.Add(new SpaceObject { x = 130, y = 120, size = 1 });
-			Until(game, () => RockBlasterGameState.state == 1);
+			game.FramesUntil(() => RockBlasterGameState.state == 1, 200);
 			game.Press(ConsoleKey.RightArrow);
 			Assert.Equal(0, RockBlasterGameState.ship.angle);
 			game.Press(ConsoleKey.Spacebar, ' ');

@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using Game;
 using Xunit;
 
@@ -11,11 +10,7 @@ namespace Game.Tests
 		private static GameDriver InGame()
 		{
 			var game = new GameDriver();
-			game.ToMenu();
-			CosmosGenerator.GenerateCosmos("Interior", false);
-			ProgramState.transitionCinematicsMode = 0;
-			ProgramState.mode = 5;
-			game.Frames(3);
+			game.InGame("Interior");
 			return game;
 		}
 
@@ -63,25 +58,6 @@ namespace Game.Tests
 			Settle(game);
 		}
 
-		// The frame as the program draws it: characters only, or with their colours
-		private static string Screen(bool colours = false)
-		{
-			new Renderer().Draw();
-			var text = new StringBuilder();
-			for (int y = 0; y < ProgramState.screenHeight; y++)
-			{
-				for (int x = 0; x < ProgramState.screenWidth; x++)
-				{
-					Cell cell = Graphics2D.screen[x, y];
-					text.Append(cell.Character);
-					if (colours)
-						text.Append((char) ('A' + cell.ForeColour)).Append((char) ('A' + cell.BackColour));
-				}
-				text.Append('\n');
-			}
-			return text.ToString();
-		}
-
 		private static (int, int, int) Player() => (GameState.player3dX, GameState.player3dZ, GameState.player3dDirection);
 
 		[Fact]
@@ -105,8 +81,8 @@ namespace Game.Tests
 			Assert.Equal((4, 32, 6), Player());
 			Assert.Equal(2, GameState.wall3dTiles[29, 32]);
 			game.Frames(30);
-			Assert.Contains(ProgramState.language.GetText("sdarsQuarters"), Screen());
-			Assert.DoesNotContain(ProgramState.language.GetText("sdarsBank"), Screen());
+			Assert.Contains(ProgramState.language.GetText("sdarsQuarters"), GameDriver.Screen());
+			Assert.DoesNotContain(ProgramState.language.GetText("sdarsBank"), GameDriver.Screen());
 		}
 
 		[Fact]
@@ -114,16 +90,16 @@ namespace Game.Tests
 		{
 			var game = Docked();
 			game.Frames(30);
-			Assert.Contains(ProgramState.language.GetText("sdarsBank"), Screen());
-			string normal = Screen(true);
+			Assert.Contains(ProgramState.language.GetText("sdarsBank"), GameDriver.Screen());
+			string normal = GameDriver.Screen(true);
 			Assert.Contains("▌", normal);
 			game.Press(ConsoleKey.F4);
-			string antiAliased = Screen(true);
+			string antiAliased = GameDriver.Screen(true);
 			Assert.Equal(1, ProgramState.renderMode3d);
 			Assert.NotEqual(normal, antiAliased);
 			game.Press(ConsoleKey.F6);
 			Assert.False(ProgramState.fogOn3d);
-			Assert.NotEqual(antiAliased, Screen(true));
+			Assert.NotEqual(antiAliased, GameDriver.Screen(true));
 		}
 
 		[Fact]
@@ -293,7 +269,7 @@ namespace Game.Tests
 			Walk(game, ConsoleKey.LeftArrow);
 			Assert.NotNull(GameState.conversation);
 			string text = GameState.conversation.text;
-			Assert.Contains(text.Substring(0, Math.Min(20, text.Length)), Screen());
+			Assert.Contains(text.Substring(0, Math.Min(20, text.Length)), GameDriver.Screen());
 			game.Press(ConsoleKey.Spacebar, ' ');
 			Assert.Null(GameState.conversation);
 		}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using Game;
 using Xunit;
 
@@ -64,19 +63,6 @@ namespace Game.Tests
 
 		private void Key(Action process, char letter) => Key(process, ConsoleKey.A + (letter - 'a'), letter);
 
-		private static string Screen()
-		{
-			new Renderer().Draw();
-			StringBuilder text = new StringBuilder();
-			for (int y = 0; y < ProgramState.screenHeight; y++)
-			{
-				for (int x = 0; x < ProgramState.screenWidth; x++)
-					text.Append(Graphics2D.screen[x, y].Character);
-				text.Append('\n');
-			}
-			return text.ToString();
-		}
-
 		private static string Text(string key, params object[] args) => ProgramState.language.GetText(key, args);
 
 		private static int Index(byte tile)
@@ -87,11 +73,7 @@ namespace Game.Tests
 		[Fact]
 		public void FromTheStationDeckTheScrapyardAndTheBankOpenAndLeave()
 		{
-			game.ToMenu();
-			CosmosGenerator.GenerateCosmos("Station", false);
-			ProgramState.transitionCinematicsMode = 0;
-			ProgramState.mode = 5;
-			game.Frames(3);
+			game.InGame("Station");
 			GameState.inEntity = GameState.targetEntity = Array.FindIndex(GameState.systems[0].entities, e => e.type == 7);
 			GameUtil.SetZoom(500);
 			game.Frames(3);
@@ -101,7 +83,7 @@ namespace Game.Tests
 			game.Press('y');
 			game.Press('y');
 			Assert.Equal(6, GameState.room);
-			Assert.Contains(Text("sdarsScrapShop"), Screen());
+			Assert.Contains(Text("sdarsScrapShop"), GameDriver.Screen());
 			game.Press('l');
 			Assert.Equal(5, GameState.room);
 			int chits = GameState.chits;
@@ -110,7 +92,7 @@ namespace Game.Tests
 			Assert.Equal(10, GameState.room);
 			game.Press(ConsoleKey.RightArrow);
 			Assert.Equal((chits - 1, 1), (GameState.chits, GameState.bankChits));
-			Assert.Contains(Text("bankBalance", 1), Screen());
+			Assert.Contains(Text("bankBalance", 1), GameDriver.Screen());
 		}
 
 		[Fact]
@@ -118,7 +100,7 @@ namespace Game.Tests
 		{
 			Dock(3);
 			GameState.chits = 1234;
-			string screen = Screen();
+			string screen = GameDriver.Screen();
 			Assert.Contains(Text("sdarsPartsShop"), screen);
 			Assert.Contains(ProgramState.language.GetTileName(GameState.currentMenu[0].ItemId), screen);
 			Assert.Contains(GameState.currentMenu[0].BuyPrice.ToString(), screen);
@@ -243,7 +225,7 @@ namespace Game.Tests
 			Dock(1);
 			BarProcessor bar = new BarProcessor(game.input, beeper);
 			GameState.chits = 1000;
-			string screen = Screen();
+			string screen = GameDriver.Screen();
 			Assert.Contains(Text("sdarsBarShop"), screen);
 			Assert.Contains(Text("sdarsTalk"), screen);
 			ShopItem item = GameState.currentMenu[0];
@@ -259,12 +241,12 @@ namespace Game.Tests
 			BarProcessor bar = new BarProcessor(game.input, beeper);
 			Key(() => bar.Process(system, station), 't');
 			Assert.NotNull(GameState.conversation);
-			Assert.Contains(GameState.conversation.text.Split(' ')[0], Screen());
+			Assert.Contains(GameState.conversation.text.Split(' ')[0], GameDriver.Screen());
 			for (int i = 0; i < 500 && !GameState.conversationCanBeRecruited; i++)
 				Key(() => bar.Process(system, station), 't');
 			Assert.True(GameState.conversationCanBeRecruited);
 			int cost = Constant.RECRUIT_ORACOTS[GameState.conversationRecruitPosition];
-			Assert.Contains(Text("barRecruit", cost), Screen());
+			Assert.Contains(Text("barRecruit", cost), GameDriver.Screen());
 			byte species = GameState.conversationRecruitSpecies, position = GameState.conversationRecruitPosition;
 			InventoryUtil.Give(18, (short) (cost + 3));
 			Key(() => bar.Process(system, station), 'e');
@@ -303,7 +285,7 @@ namespace Game.Tests
 			Key(() => bar.Process(system, station), 'o');
 			WorkOrder work = Constant.WORK_TYPES[GameState.jobIndex];
 			Assert.Contains(work.Reward.ToString(), GameState.conversation.text);
-			Assert.Contains(Text("barHandIn", work.Quantity, ProgramState.language.GetTileName(work.Resource)), Screen());
+			Assert.Contains(Text("barHandIn", work.Quantity, ProgramState.language.GetTileName(work.Resource)), GameDriver.Screen());
 			Key(() => bar.Process(system, station), 'h');
 			Assert.Equal(Text("cannotHandIn"), ProgramState.warning);
 			Assert.Equal(0, GameState.chits);
@@ -351,7 +333,7 @@ namespace Game.Tests
 			Key(bank.Process, ConsoleKey.RightArrow);
 			Assert.Equal(0, GameState.chits);
 			Assert.Equal(2500, GameState.bankChits);
-			string screen = Screen();
+			string screen = GameDriver.Screen();
 			Assert.Contains(Text("bankBalance", 2500), screen);
 			Assert.Contains(Text("bankAmount", 1000), screen);
 			Key(bank.Process, ConsoleKey.DownArrow);
@@ -370,7 +352,7 @@ namespace Game.Tests
 			GameState.fine = 1000;
 			GameState.chits = 300;
 			GameState.bankChits = 5000;
-			Assert.Contains(Text("fineDue", 1000), Screen());
+			Assert.Contains(Text("fineDue", 1000), GameDriver.Screen());
 			Key(administration.Process, 'p');
 			Assert.Equal(0, GameState.fine);
 			Assert.Equal(0, GameState.chits);
@@ -403,7 +385,7 @@ namespace Game.Tests
 			GameState.shipCount = 2;
 			GameState.bounties = new List<int> { 0, 1 };
 			InterfaceUtil.UpdateBountyShips();
-			string screen = Screen();
+			string screen = GameDriver.Screen();
 			Assert.Contains("Rascal", screen);
 			Assert.Contains("Scoundrel", screen);
 			Key(administration.Process, ConsoleKey.DownArrow);

@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using Game;
 using Xunit;
 
@@ -14,34 +13,14 @@ namespace Game.Tests
 		// A generated cosmos, in the game at its start (the home system), at the given stage
 		private void InGame(int storyPoint = 0)
 		{
-			game.ToMenu();
-			CosmosGenerator.GenerateCosmos("Story", false);
-			ProgramState.transitionCinematicsMode = 0;
-			ProgramState.mode = 5;
-			game.Frames(3);
+			game.InGame("Story");
 			GameState.storyPoint = storyPoint;
-		}
-
-		private void FramesUntil(Func<bool> done, int millis = 5000)
-		{
-			for (long end = ProgramUtil.GetMillis() + millis; !done() && ProgramUtil.GetMillis() < end;)
-				game.Frame();
 		}
 
 		private static void AssertStage(int stage)
 		{
 			Assert.Equal(stage, GameState.storyPoint);
 			Assert.Equal(ProgramState.language.GetText("story" + stage, StoryConstant.REWARD), TransmissionUtil.GetCurrent().text);
-		}
-
-		private static string Screen()
-		{
-			new Renderer().Draw();
-			var text = new StringBuilder();
-			for (int y = 0; y < ProgramState.screenHeight; y++, text.Append('\n'))
-				for (int x = 0; x < ProgramState.screenWidth; x++)
-					text.Append(Graphics2D.screen[x, y].Character);
-			return text.ToString();
 		}
 
 		// On the surface of the first planet of an ordinary system: its tile under the ship
@@ -84,8 +63,8 @@ namespace Game.Tests
 			AssertStage(StoryConstant.LOOKING_FOR_STATION);
 			Assert.Single(GameState.transmissions);
 			game.Press('r');
-			FramesUntil(() => false, 600);
-			Assert.Contains("Welcome aboard, captain.", Screen());
+			game.FramesFor(600);
+			Assert.Contains("Welcome aboard, captain.", GameDriver.Screen());
 		}
 
 		[Fact]
@@ -96,7 +75,7 @@ namespace Game.Tests
 			GameUtil.SetZoom(500);
 			game.Frames(3);
 			game.Press('i');
-			FramesUntil(() => GameState.perspective == 1);
+			game.FramesFor(5000, () => GameState.perspective == 1);
 			game.Frames(2);
 			AssertStage(StoryConstant.HAVE_FOUND_STATION);
 		}
@@ -130,7 +109,7 @@ namespace Game.Tests
 			GameState.buildChoice = (byte) Array.FindIndex(Constant.BUILD_MENU, t => t.tile == 105);
 			game.Press(ConsoleKey.Spacebar, ' ');
 			Assert.Equal(105, planet.GetAirRaw(x, z));
-			FramesUntil(() => GameState.storyPoint != StoryConstant.HAVE_BOUGHT_STUFF);
+			game.FramesFor(5000, () => GameState.storyPoint != StoryConstant.HAVE_BOUGHT_STUFF);
 			AssertStage(StoryConstant.MINE_ON_MINERAL);
 		}
 
@@ -148,7 +127,7 @@ namespace Game.Tests
 		{
 			InGame(StoryConstant.MINE_ON_MINERAL);
 			Machines(105, 5);
-			FramesUntil(() => GameState.storyPoint != StoryConstant.MINE_ON_MINERAL);
+			game.FramesFor(5000, () => GameState.storyPoint != StoryConstant.MINE_ON_MINERAL);
 			AssertStage(StoryConstant.MINE_POWERED);
 		}
 
@@ -157,7 +136,7 @@ namespace Game.Tests
 		{
 			InGame(StoryConstant.MINE_POWERED);
 			Machines(107, 99);
-			FramesUntil(() => GameState.storyPoint != StoryConstant.MINE_POWERED);
+			game.FramesFor(5000, () => GameState.storyPoint != StoryConstant.MINE_POWERED);
 			AssertStage(StoryConstant.REFINERY_BUILT);
 			game.Frames(3);
 			Assert.Equal(StoryConstant.REFINERY_BUILT, GameState.storyPoint);
@@ -201,14 +180,14 @@ namespace Game.Tests
 			InGame();
 			GameState.headline = "Comet sighted";
 			game.Frames(2);
-			Assert.Contains("Comet sighted", Screen());
+			Assert.Contains("Comet sighted", GameDriver.Screen());
 			GameState.cosmosClock += EventsProcessor.HEADLINE_SECONDS - 1;
 			game.Frames(2);
 			Assert.Equal("Comet sighted", GameState.headline);
 			GameState.cosmosClock += 1;
 			game.Frames(2);
 			Assert.Null(GameState.headline);
-			Assert.DoesNotContain("Comet sighted", Screen());
+			Assert.DoesNotContain("Comet sighted", GameDriver.Screen());
 		}
 	}
 }

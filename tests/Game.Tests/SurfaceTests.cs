@@ -60,25 +60,6 @@ namespace Game.Tests
 			game.Frames(3);
 		}
 
-		private void Wait(int millis)
-		{
-			for (long end = ProgramUtil.GetMillis() + millis; ProgramUtil.GetMillis() < end;)
-				game.Frame();
-		}
-
-		private string Screen()
-		{
-			new Renderer().Draw();
-			var text = new global::System.Text.StringBuilder();
-			for (int y = 0; y < ProgramState.screenHeight; y++)
-			{
-				for (int x = 0; x < ProgramState.screenWidth; x++)
-					text.Append(Graphics2D.screen[x, y].Character);
-				text.Append('\n');
-			}
-			return text.ToString();
-		}
-
 		private void Choose(byte tile)
 		{
 			GameState.buildChoice = (byte) Array.FindIndex(Constant.BUILD_MENU, t => t.tile == tile);
@@ -91,7 +72,7 @@ namespace Game.Tests
 			planet.SetAirRaw(X + 3, Z, 105);
 			game.Press('u');
 			game.Frames(30); // the menus slide in
-			string screen = Screen();
+			string screen = GameDriver.Screen();
 			Assert.Equal('▲', Graphics2D.screen[ProgramState.midScreenX, ProgramState.midScreenY].Character);
 			Assert.Equal('M', Graphics2D.screen[ProgramState.midScreenX + 3, ProgramState.midScreenY].Character);
 			Assert.Contains("Testworld", screen);
@@ -226,7 +207,7 @@ namespace Game.Tests
 			Assert.Equal(106, planet.GetAirRaw(X, Z));
 			game.Press('i');
 			Assert.Equal(106, GameState.showInfoForTile);
-			Assert.Contains(ProgramState.language.GetTileInfo(106).Split("<br/>")[1], Screen());
+			Assert.Contains(ProgramState.language.GetTileInfo(106).Split("<br/>")[1], GameDriver.Screen());
 			game.Press('x');
 			Assert.Equal(-1, GameState.showInfoForTile);
 		}
@@ -241,7 +222,7 @@ namespace Game.Tests
 			game.Press(ConsoleKey.RightArrow);
 			Assert.Equal(-64, GameState.bodyPosX); // held while mining
 			Assert.Contains(GameState.shipParticles, p => p.life > 0);
-			Wait(2300);
+			game.FramesFor(2300);
 			Assert.Equal(0, GameState.mineTick);
 			Assert.Equal(1, InventoryUtil.GetAmount(4));
 			Assert.Equal(4, planet.GetGroundRaw(X, Z));
@@ -315,11 +296,11 @@ namespace Game.Tests
 			Choose(110);
 			game.Press(ConsoleKey.Spacebar, ' ');
 			Assert.Equal(110, planet.GetAirRaw(X, Z));
-			Wait(1200);
+			game.FramesFor(1200);
 			Assert.Contains(GameState.activeTiles, t => t.SystemIndex == 0 && t.EntityIndex == 1 && t.X == X && t.Z == Z);
 			game.Press('o');
 			Assert.Equal(100, GameState.zoom);
-			Wait(2500);
+			game.FramesFor(2500);
 			Assert.Equal(127, planet.GetAirRaw(X + 1, Z));
 			Assert.Equal(127, planet.GetAirRaw(X + 2, Z));
 		}
@@ -396,7 +377,7 @@ namespace Game.Tests
 			Assert.False(ProgramState.typing);
 			Assert.Equal(2, GameState.signCount);
 			Assert.Equal("Hi", GameState.signs[1].text);
-			Assert.Contains("Hi", Screen());
+			Assert.Contains("Hi", GameDriver.Screen());
 			game.Press('n');
 			Assert.Equal(1, GameState.signCount);
 			Assert.Null(GameState.signs[1]);
@@ -451,7 +432,7 @@ namespace Game.Tests
 			Assert.Equal(6, ProgramState.mode);
 			Assert.Equal(2, GameState.cutsceneIndex);
 			Assert.Equal(17, system.type);
-			Assert.Contains(ProgramState.language.GetText("cutscene2Slide0"), Screen());
+			Assert.Contains(ProgramState.language.GetText("cutscene2Slide0"), GameDriver.Screen());
 			game.Press(ConsoleKey.Escape);
 			Assert.Equal(5, ProgramState.mode);
 			Assert.Equal(217, planet.GetAirRaw(X, Z));
@@ -528,7 +509,7 @@ namespace Game.Tests
 			Assert.Equal(2, system.type);
 			for (int i = 0; i < CutsceneProcessor.SLIDES; i++)
 			{
-				Assert.Contains(ProgramState.language.GetText("cutscene1Slide" + i), Screen());
+				Assert.Contains(ProgramState.language.GetText("cutscene1Slide" + i), GameDriver.Screen());
 				game.Press(ConsoleKey.Spacebar, ' ');
 			}
 			Assert.Equal(5, ProgramState.mode);

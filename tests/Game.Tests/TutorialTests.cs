@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using Game;
 using Xunit;
 
@@ -19,8 +18,7 @@ namespace Game.Tests
 
 		private void Stage(int stage)
 		{
-			for (int i = 0; i < 300 && TutorialState.stage < stage; i++)
-				game.Frame();
+			game.FramesUntil(() => TutorialState.stage >= stage);
 			Assert.Equal(stage, TutorialState.stage);
 		}
 
@@ -39,16 +37,6 @@ namespace Game.Tests
 			Assert.Equal(7, ProgramState.mode);
 		}
 
-		private static string Screen()
-		{
-			new Renderer().Draw();
-			var text = new StringBuilder();
-			for (int y = 0; y < Graphics2D.screen.GetLength(1); y++, text.Append('\n'))
-				for (int x = 0; x < Graphics2D.screen.GetLength(0); x++)
-					text.Append(Graphics2D.screen[x, y].Character);
-			return text.ToString();
-		}
-
 		[Fact]
 		public void PlaysFromTheMenuToTheEnd()
 		{
@@ -56,7 +44,7 @@ namespace Game.Tests
 			Assert.Equal(0, TutorialState.stage);
 			Assert.Equal(3, GameState.systems[0].entities.Length);
 			Keys(ConsoleKey.Spacebar);
-			Assert.Contains("Welcome", Screen());
+			Assert.Contains("Welcome", GameDriver.Screen());
 			game.Press('x');
 			Stage(1);
 			game.Press('c');
@@ -67,7 +55,7 @@ namespace Game.Tests
 			game.Press('o');
 			Stage(4);
 			Assert.Equal(100, GameState.zoom);
-			Assert.Contains("Tutoria Prime", Screen());
+			Assert.Contains("Tutoria Prime", GameDriver.Screen());
 			Keys(ConsoleKey.DownArrow);
 			game.Press('g');
 			Stage(5);
@@ -83,7 +71,7 @@ namespace Game.Tests
 			Stage(8);
 			Keys(ConsoleKey.UpArrow, 1, ConsoleModifiers.Control);
 			Stage(9);
-			Assert.Contains("Mine", Screen());
+			Assert.Contains("Mine", GameDriver.Screen());
 			Keys(ConsoleKey.Spacebar);
 			Stage(10);
 			Keys(ConsoleKey.UpArrow, 1, ConsoleModifiers.Control);
@@ -142,7 +130,7 @@ namespace Game.Tests
 			Stage(23);
 			game.Press('y');
 			Stage(24);
-			Assert.Contains("Scrapyard", Screen());
+			Assert.Contains("Scrapyard", GameDriver.Screen());
 			Keys(ConsoleKey.Backspace, 6);
 			Stage(25);
 			Assert.Equal(0, GameState.inventory[0, 1]);
