@@ -9,9 +9,10 @@ namespace Game
 	{
 		private static readonly Random random = new Random();
 
+		// A station, unless the ship is at its petroop pump, which the pump's interface takes
 		public static bool CanDockAt(Entity entity)
 		{
-			return entity != null && entity.type == 7;
+			return entity != null && entity.type == 7 && GameState.transientGroundTile != 126 && GameState.transientAirTile != 126;
 		}
 
 		// A pirate port is a station of subtype 1

@@ -74,8 +74,8 @@ namespace Game
 				case 3: // parts: the materials that building and repairs use
 					return new ShopItem[] {
 						new ShopItem(128, 100, 40), new ShopItem(129, 150, 60), new ShopItem(130, 250, 100), new ShopItem(131, 200, 80),
-						new ShopItem(132, 200, 80), new ShopItem(133, 250, 100), new ShopItem(138, 200, 80), new ShopItem(139, 300, 120),
-						new ShopItem(140, 300, 120), new ShopItem(141, 350, 140)
+						new ShopItem(132, 200, 80), new ShopItem(133, 250, 100), new ShopItem(134, 250, 100), new ShopItem(138, 200, 80),
+						new ShopItem(139, 300, 120), new ShopItem(140, 300, 120), new ShopItem(141, 350, 140)
 					};
 				case 4: // addons: what the cargo bay can fit
 					return new ShopItem[] {

@@ -22,6 +22,7 @@ namespace Game
 			bool docked = EntityUtil.CanDockAt(PlayerUtil.GetCurrentEntity(PlayerUtil.GetCurrentSystem()));
 			SdarsDrawUtil.DrawMenu(docked ? Sdars.INTERIOR_STATION_MENU : Sdars.INTERIOR_SHIP_MENU, ProgramState.screenWidth - 1, ProgramState.screenHeight, false, true, false);
 			UiDrawUtil.DrawButton(ProgramState.language.GetText("moveHelp"), ProgramState.actionInterfaceColour, 0, ProgramState.screenHeight - 1);
+			UiDrawUtil.DrawTransmissions(ProgramState.midScreenX - 13, -1);
 		}
 
 		// The speaker's portrait and words in a box at the foot of the view
