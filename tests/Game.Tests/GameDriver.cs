@@ -67,6 +67,19 @@ namespace Game.Tests
 			Frames(3);
 		}
 
+		// On the surface of the home system's station; the generator may have put its pump where the ship sits,
+		// and I there opens the pump instead of docking, so that tile is cleared
+		public Entity OnStation()
+		{
+			Game.System home = GameState.systems[0];
+			GameState.inEntity = GameState.targetEntity = Array.FindIndex(home.entities, e => e.type == 7);
+			GameUtil.SetZoom(500);
+			Frames(3);
+			home.entities[GameState.inEntity].SetAirRaw(GameState.transientPlayerTileX, GameState.transientPlayerTileZ, 0);
+			Frames(1);
+			return home.entities[GameState.inEntity];
+		}
+
 		// Frames until done holds (at the most the given count), which it must then
 		public void FramesUntil(Func<bool> done, int most = 300)
 		{

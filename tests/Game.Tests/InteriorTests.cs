@@ -18,12 +18,7 @@ namespace Game.Tests
 		private static GameDriver Docked(bool piratePort = false)
 		{
 			var game = InGame();
-			Game.System home = GameState.systems[0];
-			int station = Array.FindIndex(home.entities, e => e.type == 7);
-			home.entities[station].subType = piratePort ? (byte) 1 : (byte) 0;
-			GameState.inEntity = GameState.targetEntity = station;
-			GameUtil.SetZoom(500);
-			game.Frames(3);
+			game.OnStation().subType = piratePort ? (byte) 1 : (byte) 0;
 			game.Press('i');
 			Settle(game);
 			return game;

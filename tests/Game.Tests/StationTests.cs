@@ -74,9 +74,7 @@ namespace Game.Tests
 		public void FromTheStationDeckTheScrapyardAndTheBankOpenAndLeave()
 		{
 			game.InGame("Station");
-			GameState.inEntity = GameState.targetEntity = Array.FindIndex(GameState.systems[0].entities, e => e.type == 7);
-			GameUtil.SetZoom(500);
-			game.Frames(3);
+			game.OnStation();
 			game.Press('i');
 			game.Frames(30);
 			Assert.Equal((1, 5), (GameState.perspective, GameState.room));

@@ -71,9 +71,7 @@ namespace Game.Tests
 		public void DockingAtAStationFindsIt()
 		{
 			InGame();
-			GameState.inEntity = GameState.targetEntity = Array.FindIndex(GameState.systems[0].entities, e => e.type == 7);
-			GameUtil.SetZoom(500);
-			game.Frames(3);
+			game.OnStation();
 			game.Press('i');
 			game.FramesFor(5000, () => GameState.perspective == 1);
 			game.Frames(2);
