@@ -34,7 +34,7 @@ namespace Game
 						Advance(StoryConstant.REFINERY_BUILT);
 					break;
 				case StoryConstant.REFINERY_BUILT:
-					if (TransmissionUtil.GetCurrent() is { seen: true })
+					if (TransmissionUtil.GetCurrent() is { seen: true } && !GameState.transmissionsOpen)
 						Advance(StoryConstant.INTRO_COMPLETE);
 					break;
 				case StoryConstant.LOOKING_FOR_GROG:

@@ -140,6 +140,10 @@ namespace Game.Tests
 			Assert.Equal(StoryConstant.REFINERY_BUILT, GameState.storyPoint);
 			game.Press('r');
 			game.Frames(2);
+			AssertStage(StoryConstant.REFINERY_BUILT);
+			Assert.Equal(TransmissionUtil.GetCurrent(), GameState.transmissions[GameState.transmissionIndex]);
+			game.Press('r');
+			game.Frames(2);
 			AssertStage(StoryConstant.INTRO_COMPLETE);
 		}
 

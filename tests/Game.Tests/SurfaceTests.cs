@@ -469,6 +469,9 @@ namespace Game.Tests
 			game.Press(ConsoleKey.Spacebar, ' ');
 			Assert.Contains((byte) 1, GameState.addons);
 			Assert.Equal(0, InventoryUtil.GetAmount(145));
+			game.Press(ConsoleKey.Spacebar, ' '); // none left in the cargo: the warning must not say it was bought
+			Assert.Equal(ProgramState.language.GetText("purchaseAddon"), ProgramState.warning);
+			Assert.DoesNotContain("bought", ProgramState.warning);
 			game.Press('l');
 			Assert.Equal(0, GameState.userInterface);
 		}
