@@ -29,9 +29,9 @@ namespace Game
 				case 4: DrawPetroopPump(entity); break;
 				default:
 					if (GameState.buildMenuOpen)
-						DrawBuildMenu(ProgramState.screenWidth - 44, 13);
+						DrawBuildMenu(ProgramState.screenWidth - 55, 13);
 					else if (GameState.trackBuildTemplate > -1)
-						DrawTemplate(Constant.BUILD_MENU[GameState.trackBuildTemplate], ProgramState.screenWidth - 44, 13, true);
+						DrawTemplate(Constant.BUILD_MENU[GameState.trackBuildTemplate], ProgramState.screenWidth - 55, 13, true);
 					SdarsDrawUtil.DrawMenu(Sdars.BODY_CONTEXT_MENU, 0, ProgramState.screenHeight, false, false, false);
 					break;
 			}
@@ -134,24 +134,24 @@ namespace Game
 		// Each build with its cost: what the cargo holds of each resource, red where it is short
 		private void DrawBuildMenu(int x, int y)
 		{
-			Graphics2D.DrawRoundedBox(ProgramState.neutralInterfaceColour, x - 1, y - 1, x + 42, y + Constant.BUILD_MENU.Length * 2 + 1);
+			Graphics2D.DrawRoundedBox(ProgramState.neutralInterfaceColour, x - 1, y - 1, x + 53, y + Constant.BUILD_MENU.Length * 2 + 1);
 			Graphics2D.DrawText(ProgramState.language.GetText("buildMenuTitle"), x + 1, y);
 			for (int i = 0; i < Constant.BUILD_MENU.Length; i++)
 			{
 				BuildTemplate template = Constant.BUILD_MENU[i];
 				bool chosen = i == GameState.buildChoice;
 				if (chosen)
-					Graphics2D.DrawBox(ProgramState.actionInterfaceColour, x, y + 1 + i * 2, x + 41, y + 2 + i * 2);
+					Graphics2D.DrawBox(ProgramState.actionInterfaceColour, x, y + 1 + i * 2, x + 52, y + 2 + i * 2);
 				Graphics2D.DrawColouredText((i == GameState.trackBuildTemplate ? "* " : "  ") + ProgramState.language.GetTileName(template.tile), 15, x, y + 1 + i * 2);
-				TileDrawUtil.DrawNormalAirTile(template.tile, x + 40, y + 1 + i * 2, 0, 0, false);
-				DrawCost(template, x + 4, y + 2 + i * 2);
+				TileDrawUtil.DrawNormalAirTile(template.tile, x + 51, y + 1 + i * 2, 0, 0, false);
+				DrawCost(template, x + 2, y + 2 + i * 2);
 			}
 		}
 
 		private void DrawTemplate(BuildTemplate template, int x, int y, bool tracked)
 		{
 			string title = (tracked ? "* " : "") + ProgramState.language.GetTileName(template.tile);
-			Graphics2D.DrawRoundedBox(ProgramState.neutralInterfaceColour, x - 1, y - 1, x + 42, y + 2);
+			Graphics2D.DrawRoundedBox(ProgramState.neutralInterfaceColour, x - 1, y - 1, x + 53, y + 2);
 			Graphics2D.DrawText(title, x + 1, y);
 			DrawCost(template, x + 1, y + 1);
 		}

@@ -78,6 +78,7 @@ namespace Game.Tests
 			Assert.Contains("Testworld", screen);
 			Assert.Contains(ProgramState.language.GetTileName(109), screen);
 			Assert.Contains(ProgramState.language.GetTileName(128) + " 0/1", screen);
+			Assert.Contains(ProgramState.language.GetTileName(132) + " 0/1", screen); // a second material's cost is whole on the screen
 			Assert.Contains(ProgramState.language.GetText("sdarsDeconstruct"), screen);
 		}
 
