@@ -24,6 +24,7 @@ namespace Game
 			this.distance = distance;
 			this.angle = angle;
 			int width = GetWidth(), depth = GetEditableDepth();
+			lastPlayerX = CanFlip() ? -GetEditableWidth() / 2 : 0; // a first landing is in the middle of the near side
 			ground = new byte[width, depth];
 			air = new byte[width, depth];
 			sky = new byte[width, depth];

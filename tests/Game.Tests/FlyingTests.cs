@@ -94,7 +94,7 @@ namespace Game.Tests
 			Assert.Equal(4, GameState.viewPanOffsetX);
 			game.Press('f');
 			Assert.True(GameState.systems[1].flagged);
-			Assert.Contains("> Eastia", GameDriver.Screen());
+			Assert.Contains("> Eastia ⚑", GameDriver.Screen());
 			game.Press('p');
 			Assert.False(GameState.panningView);
 		}
@@ -199,6 +199,19 @@ namespace Game.Tests
 			game.Press('i');
 			Assert.Equal(500, GameState.targetZoom);
 			Assert.Equal(5, GameState.bodyPosX);
+		}
+
+		[Fact]
+		public void AFirstLandingOnAPlanetIsOnItsSurface()
+		{
+			var game = NewGame();
+			game.Press('i');
+			game.Press(ConsoleKey.DownArrow);
+			game.Press('g');
+			game.FramesUntil(() => GameState.bodyAvailable);
+			game.Press('i');
+			game.Frames(2);
+			Assert.InRange(GameState.transientPlayerTileX, 0, GameState.systems[0].entities[0].GetEditableWidth() - 1);
 		}
 
 		[Fact]

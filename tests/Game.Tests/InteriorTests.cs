@@ -114,6 +114,22 @@ namespace Game.Tests
 			Assert.Equal((29, 32, 1), Player());
 		}
 
+		// A game loaded with the player standing on the database's waypoint: E from outside opens engineering, not the database
+		[Fact]
+		public void ARoomKeyFromOutsideAfterLoadingOpensThatRoom()
+		{
+			var game = InGame();
+			GameState.player3dX = 9;
+			GameState.player3dZ = 35;
+			GameState.player3dDirection = 0;
+			GameState.camera3dX = 72;
+			GameState.camera3dZ = 280;
+			GameState.camera3dAngleY = 0;
+			game.Press('e');
+			game.Frames(10);
+			Assert.Equal((1, 15), (GameState.perspective, GameState.room));
+		}
+
 		[Fact]
 		public void WallsAndTheShutAirlockStopThePlayer()
 		{

@@ -185,6 +185,11 @@ namespace Game {
                 InteriorUtil.SetUp3DInterior();
                 interiorBuilt = true;
 
+                // The camera stands where it was saved: no waypoint is reached until it moves or turns
+                lastCamera3dX = (int)GameState.camera3dX;
+                lastCamera3dZ = (int)GameState.camera3dZ;
+                lastCameraAngleY = (int)GameState.camera3dAngleY;
+
                 if(!InteriorUtil.TileIsPassable(GameState.player3dX, GameState.player3dZ)) {
                     InteriorUtil.PutPlayerOnWaypoint(GameState.room == 13 ? 0 : GameState.room == 14 ? 10 : GameState.room == 15 ? 19 : 22);
                 }
