@@ -84,6 +84,7 @@ namespace Game
 		public const int PRIME_DIRECTIVE_BREACH_FINE = 5000;
 		public const int PIRATE_COST = 15000, ISKELBIAN_COST = 5000, BASIC_COST = 10000;
 		public const int NAVIGATION_ORDER = 0, EVADE_ORDER = 1;
+		public const byte HOLDING_ACTION = 6; // an other captain's ship staying in a system: the bounty board can mark it (6 or 7)
 		public const byte DOGGO_PORTRAIT = 27, COOKIE_CUTTER_PORTRAIT = 0;
 		public const int ORE_ROLL_RANGE = 100;
 		public const int ORE_GATHERS_PER_LOAD = 3;

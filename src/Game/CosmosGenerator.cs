@@ -268,7 +268,7 @@ namespace Game
 			for (int i = 0; i < SHIP_COUNT; i++)
 			{
 				System home = GameState.systems[random.Next(GameState.systems.Length)];
-				Ship ship = new Ship {name = "The " + UniqueName(), faction = SHIP_FACTIONS[random.Next(SHIP_FACTIONS.Length)], species = (byte) (1 + random.Next(7)), cosmosX = home.x, cosmosZ = home.z, active = true};
+				Ship ship = new Ship {name = "The " + UniqueName(), faction = SHIP_FACTIONS[random.Next(SHIP_FACTIONS.Length)], species = (byte) (1 + random.Next(7)), cosmosX = home.x, cosmosZ = home.z, active = true, currentAction = Constant.HOLDING_ACTION};
 				for (int order = 1 + random.Next(3); order > 0; order--)
 					ship.orders.Add(new[] {random.Next(GameState.systems.Length), -1, 0, 0, Constant.NAVIGATION_ORDER});
 				GameState.ships[i] = ship;

@@ -372,6 +372,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AGeneratedPirateOnTheBountyBoardCanBeMarked()
+		{
+			game.InGame("Wanted");
+			game.OnStation();
+			game.Press('i');
+			game.Frames(30);
+			Ship pirate = Array.Find(GameState.ships, ship => ship != null && ship.faction == FactionType.Pirate);
+			GameState.bounties = new List<int> { Array.IndexOf(GameState.ships, pirate) };
+			game.Press('i');
+			game.Press('i');
+			Assert.Equal(12, GameState.room);
+			game.Press('m');
+			Assert.Contains(pirate.name, TransmissionUtil.GetCurrent().text);
+		}
+
+		[Fact]
 		public void BountyBoardHandsInTokensAndMarksAShip()
 		{
 			Dock(12);
