@@ -49,6 +49,8 @@ namespace Game
 			Graphics2D.DrawText(ProgramState.language.GetText("petroop") + " " + GameState.petroop + "/" + GameState.maxPetroop, 2, 2);
 			if (GameState.hoveringSystemIndex > -1)
 				Graphics2D.DrawColouredText("> " + GameState.systems[GameState.hoveringSystemIndex].name + (GameState.systems[GameState.hoveringSystemIndex].flagged ? " ⚑" : ""), ProgramState.actionInterfaceColour, 2, 3);
+			if (!ProgramState.showUi)
+				return;
 			SdarsDrawUtil.DrawMenu(Sdars.EXTERIOR_GENERAL_MENU, 1, ProgramState.screenHeight - 2, Sdars.SMALL, Sdars.LEFT, Sdars.BOTTOM);
 			SdarsDrawUtil.DrawMenu(GameState.panningView ? Sdars.COSMOS_PANNING_CONTEXT_MENU : Sdars.COSMOS_NOT_PANNING_CONTEXT_MENU,
 				ProgramState.screenWidth - 2, ProgramState.screenHeight - 2, Sdars.SMALL, Sdars.RIGHT, Sdars.BOTTOM);

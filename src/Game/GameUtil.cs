@@ -32,6 +32,9 @@ namespace Game
 		// The zoom moves there by itself (OverviewProcessor) when transitions zoom, else at once
 		public static void SetZoom(int zoom)
 		{
+			// the system view turns the ship in twelve steps, the cosmos map and the body view in four
+			if ((zoom == 100) != (GameState.targetZoom == 100))
+				GameState.shipDirection = (byte) (zoom == 100 ? GameState.shipDirection * 3 : (GameState.shipDirection + 1) / 3 % 4);
 			GameState.targetZoom = zoom;
 			GameState.panningView = false;
 			if (ProgramState.transitionCinematicsMode != 2)

@@ -44,7 +44,7 @@ namespace Game
 			}
 		}
 
-		// Writes the cells that changed since the last flush
+		// Writes the cells that changed since the last flush, or every cell while the whole terminal is redrawn
 		public static void Flush()
 		{
 			if (output == null)
@@ -73,7 +73,7 @@ namespace Game
 					Cell cell = screen[i, j];
 					if (cell.Character < ' ')
 						cell.Character = ' ';
-					if (cell.Character == shown[i, j].Character && cell.ForeColour == shown[i, j].ForeColour && cell.BackColour == shown[i, j].BackColour)
+					if (!ProgramState.refreshLinuxTerminalOnDraw && cell.Character == shown[i, j].Character && cell.ForeColour == shown[i, j].ForeColour && cell.BackColour == shown[i, j].BackColour)
 						continue;
 					shown[i, j] = cell;
 					if (nextX != i)

@@ -76,7 +76,11 @@ namespace Game
 			{
 				ReadHeader(file, cosmos.Path);
 				WriteUtil.ResetGameState();
-				using (var reader = new BinaryReader(new GZipStream(file.BaseStream, CompressionMode.Decompress)))
+				// saved with the obfuscation, the fields start with GZip's first byte; without, with the first name's length (cosmosName: 10)
+				Stream fields = file.BaseStream;
+				bool compressed = fields.ReadByte() == 0x1f;
+				fields.Position--;
+				using (var reader = new BinaryReader(compressed ? new GZipStream(fields, CompressionMode.Decompress) : fields))
 					ReadFields(reader);
 			}
 		}

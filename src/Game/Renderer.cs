@@ -46,7 +46,7 @@ namespace Game
 				case 2: splash.Draw(); break;
 				case 3: intro.Draw(); break;
 				case 4: menu.Draw(); break;
-				case 5: DrawGame(); hud.Draw(); break;
+				case 5: DrawGame(); hud.Draw(); DrawDebug(); break;
 				case 6: cutscene.Draw(); break;
 				case 7: tutorial.Draw(); break;
 			}
@@ -90,6 +90,17 @@ namespace Game
 				return;
 			}
 			body.Draw();
+		}
+
+		// F1: one line of the state the game runs on, at the screen's bottom edge
+		private void DrawDebug()
+		{
+			if (!ProgramState.showDebug)
+				return;
+			int x = GameState.zoom == 1 ? GameState.cosmosPosX : GameState.zoom == 100 ? GameState.systemPosX : GameState.bodyPosX;
+			int z = GameState.zoom == 1 ? GameState.cosmosPosZ : GameState.zoom == 100 ? GameState.systemPosZ : GameState.bodyPosZ;
+			Graphics2D.DrawCentreText("mode " + ProgramState.mode + (GameState.perspective == 0 ? " zoom " + GameState.zoom : " room " + GameState.room)
+				+ " system " + GameState.inSystem + " body " + GameState.inEntity + " ship " + x + "," + z, ProgramState.midScreenX, ProgramState.screenHeight - 1);
 		}
 
 		// The message or warning line while messageTick > 0; lines split on <br/>

@@ -7,9 +7,12 @@ namespace Game
 	class SpaceDrawUtil
 	{
 		private static readonly short[] SPACE_COLOURS = { 0, 1, 5, 4 };
+		// The bodies' placeholder colours (their art is missing): none of space's colours
+		private static readonly short[] BODY_COLOURS = { 2, 3, 6, 7, 9, 10, 11, 12, 13, 14, 15 };
 		private const int ROUND_ENTITY_RADIUS = 20;
 
-		// Space in the system's colour, with stars that stay in place
+		// Space in the system's colour, with stars that stay in place, and with the background entities on, the system's
+		// other bodies small in the sky, where they stand from the body seen from
 		public static void DrawBackground(System system, Entity entity, bool lit)
 		{
 			Graphics2D.DrawBox(SPACE_COLOURS[system.spaceColour % SPACE_COLOURS.Length], 0, 0, ProgramState.screenWidth - 1, ProgramState.screenHeight - 1);
@@ -22,6 +25,16 @@ namespace Game
 					if (hash % 41 == 0)
 						Graphics2D.DrawCharacter(lit ? (short) 7 : (short) 8, hash % 5 == 0 ? '*' : '.', x, y);
 				}
+			if (ProgramState.drawBackgroundEntities && entity != null)
+				foreach (Entity other in system.entities)
+					if (other != null && other != entity)
+						Graphics2D.DrawCharacter(GetEntityColour(other), '●', ProgramState.midScreenX + (other.x - entity.x) / 4, ProgramState.midScreenY + (other.z - entity.z) / 8);
+		}
+
+		// A body's look by its type and kind (Entity.subType, which the terraformer changes)
+		public static short GetEntityColour(Entity entity)
+		{
+			return BODY_COLOURS[(entity.type * 5 + entity.subType) % BODY_COLOURS.Length];
 		}
 
 		// The body as a turning globe centred on (x, y), its map wrapped round it; a cell is twice as high as wide

@@ -60,7 +60,7 @@ namespace Game
 				GameState.viewPanOffsetX = Math.Min(SYSTEM_RADIUS, GameState.viewPanOffsetX + step);
 			else
 				return;
-			int viewX = GameState.systemPosX + GameState.viewPanOffsetX, viewZ = GameState.systemPosZ + GameState.viewPanOffsetZ;
+			int viewX = GameState.viewPanOffsetX, viewZ = GameState.viewPanOffsetZ;
 			int nearest = -1, nearestDistance = 16 * 16;
 			for (int i = 0; i < system.entities.Length; i++)
 			{

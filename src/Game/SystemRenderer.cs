@@ -36,7 +36,7 @@ namespace Game
 				bool targeted = i == GameState.targetEntity;
 				if (targeted)
 					target = entity;
-				Graphics2D.DrawCharacter(targeted ? ProgramState.actionInterfaceColour : (short) 15, GetEntityCharacter(entity), x, y);
+				Graphics2D.DrawCharacter(SpaceDrawUtil.GetEntityColour(entity), GetEntityCharacter(entity), x, y);
 				Graphics2D.DrawColouredText((entity.flagged ? "⚑ " : "") + entity.name, targeted ? ProgramState.actionInterfaceColour : (short) 7, x + 2, y);
 				if (targeted)
 				{

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 namespace Game
 {
 	/* Saving: the save and generation threads, never null. A save file is a plain header (ReadUtil.ReadHeader)
-	 * and then, compressed, every GameState field that a game changes by name, each value with its length
+	 * and then, compressed while the player's data is obfuscated, every GameState field that a game changes by name, each value with its length
 	 */
 	static class WriteUtil
 	{
@@ -72,7 +72,7 @@ namespace Game
 				file.Write(DateTime.Now.Ticks);
 				file.Write(GameState.doggos);
 				file.Write(GameState.cosmosName);
-				using (var writer = new BinaryWriter(new GZipStream(file.BaseStream, CompressionLevel.Fastest)))
+				using (var writer = new BinaryWriter(ProgramState.obfuscatePlayerData ? new GZipStream(file.BaseStream, CompressionLevel.Fastest) : file.BaseStream))
 					WriteFields(writer);
 			}
 			File.Move(temporary, path, true);

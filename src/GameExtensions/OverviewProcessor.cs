@@ -45,6 +45,12 @@ namespace Game
             if (GameState.zoom != GameState.lastZoom)
             {
                 Sdars.Reset();
+                // leaving a body out of parking orbit: the ship drifts away from it (BodyProcessor.ZoomOut) and G goes back
+                if (GameState.lastZoom == 500 && !GameState.parkingOrbit)
+                {
+                    GameState.targetEntity = GameState.inEntity;
+                    GameState.inEntity = -1;
+                }
                 GameState.lastZoom = GameState.zoom;
             }
 

@@ -180,25 +180,32 @@ namespace Game.Tests
 			Assert.True(GameState.systems[0].entities[1].flagged);
 			game.Press('p');
 			Entity planet = GameState.systems[0].entities[0];
-			GameState.systemRealX = GameState.systemPosX = planet.x - 8;
-			GameState.systemRealZ = GameState.systemPosZ = planet.z;
+			// the body nearest the point under the brackets becomes the target, wherever the ship is
+			GameState.systemRealX = GameState.systemPosX = -planet.x;
+			GameState.systemRealZ = GameState.systemPosZ = -planet.z;
 			GameState.systemVelocityX = GameState.systemVelocityZ = 0;
+			GameState.viewPanOffsetX = planet.x - 8;
+			GameState.viewPanOffsetZ = planet.z;
 			game.Press(ConsoleKey.RightArrow);
 			game.Press(ConsoleKey.RightArrow);
 			Assert.Equal(0, GameState.targetEntity);
 			game.Press('p');
 			Assert.False(GameState.panningView);
 			game.Press(ConsoleKey.UpArrow);
+			Entity station = GameState.systems[0].entities[1];
+			GameState.systemRealX = GameState.systemPosX = station.x - 60; // west of the station: the flight heads east
+			GameState.systemRealZ = GameState.systemPosZ = station.z;
 			game.Press('g');
 			Assert.Equal(1, GameState.inEntity);
 			Assert.Contains("Home station", GameDriver.Screen());
 			game.FramesUntil(() => GameState.bodyAvailable);
-			Entity station = GameState.systems[0].entities[1];
 			Assert.Equal(station.x, GameState.systemPosX);
 			station.lastPlayerX = 5;
 			game.Press('i');
 			Assert.Equal(500, GameState.targetZoom);
 			Assert.Equal(5, GameState.bodyPosX);
+			GameDriver.Screen();
+			Assert.Equal('►', Graphics2D.screen[ProgramState.midScreenX, ProgramState.midScreenY].Character); // the heading in the body view's four steps
 		}
 
 		[Fact]
@@ -281,11 +288,18 @@ namespace Game.Tests
 		public void FunctionKeysToggleTheirSettingsAndF5Saves()
 		{
 			var game = NewGame();
+			ProgramState.showDebug = false;
+			game.Frames(30); // the menus slide in
+			string zoomIn = ProgramState.language.GetText("sdarsZoomIn");
+			Assert.Contains(zoomIn, GameDriver.Screen());
 			bool debug = ProgramState.showDebug, ui = ProgramState.showUi;
 			game.Press(ConsoleKey.F1);
 			game.Press(ConsoleKey.F3);
 			Assert.NotEqual(debug, ProgramState.showDebug);
 			Assert.NotEqual(ui, ProgramState.showUi);
+			string screen = GameDriver.Screen();
+			Assert.DoesNotContain(zoomIn, screen); // the cosmos map's menus hidden
+			Assert.Contains("mode 5 zoom 1 system 0 body -1 ship 0,0", screen);
 			ProgramState.renderMode3d = 2;
 			game.Press(ConsoleKey.F4);
 			Assert.Equal(0, ProgramState.renderMode3d);
@@ -293,8 +307,10 @@ namespace Game.Tests
 			GameState.captainsLog.Add("kept");
 			GameState.systems[1].flagged = true;
 			TransmissionUtil.Send(0, "news");
+			ProgramState.obfuscatePlayerData = false; // the option off: the save is written plain, and loads all the same
 			game.Press(ConsoleKey.F5);
 			game.FramesUntil(() => ProgramState.mode == 5);
+			Assert.Contains("captainsLog", global::System.IO.File.ReadAllText(ReadUtil.GetPath("flyingtest")));
 			GameState.captainsLog.Clear();
 			GameState.transmissions.Clear();
 			ReadUtil.Load(ReadUtil.GetCosmosInfos()[0]);

@@ -112,12 +112,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void OZoomsOutToTheSystem()
+		public void OZoomsOutToTheSystemWhereTheShipDriftsAwayUnlessInParkingOrbit()
 		{
 			Land();
 			game.Press('o');
 			Assert.Equal(100, GameState.zoom);
 			Assert.Equal(1, GameState.lastEntity);
+			Assert.Equal((-1, 1), (GameState.inEntity, GameState.targetEntity)); // off the body; G goes back to it
+			game.Press('g');
+			game.FramesUntil(() => GameState.bodyAvailable);
+			GameState.parkingOrbit = true;
+			game.Press('i');
+			game.Press('o');
+			Assert.Equal(1, GameState.inEntity);
 		}
 
 		[Fact]
@@ -417,6 +424,16 @@ namespace Game.Tests
 			Assert.Equal(3, planet.subType);
 			game.Press(ConsoleKey.Escape);
 			Assert.Equal(0, GameState.userInterface);
+			// the system view draws the body as its kind looks (in parking orbit the ship hovers above it)
+			GameState.parkingOrbit = true;
+			game.Press('o');
+			int x = ProgramState.midScreenX + (int) Math.Round(planet.x * 0.3), y = ProgramState.midScreenY + (int) Math.Round(planet.z * 0.15);
+			GameDriver.Screen();
+			short terraformed = Graphics2D.screen[x, y].ForeColour;
+			planet.subType = 0;
+			GameDriver.Screen();
+			Assert.Equal('O', Graphics2D.screen[x, y].Character);
+			Assert.NotEqual(terraformed, Graphics2D.screen[x, y].ForeColour);
 		}
 
 		[Fact]
