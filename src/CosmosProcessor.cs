@@ -378,14 +378,14 @@ namespace Game
                 }
 
                 GameState.visitedSystems++;
+
+                if (GameState.visitedSystems == 64)
+                {
+                    GameState.headline = ProgramState.language.GetText("eventGrogReveal");
+                }
             }
 
             system.visited = true;
-
-            if (GameState.visitedSystems == 64)
-            {
-                GameState.headline = ProgramState.language.GetText("eventGrogReveal");
-            }
         }
 
         private void ProcessTimers(System system, long currentTime)

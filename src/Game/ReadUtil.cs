@@ -53,7 +53,7 @@ namespace Game
 					using (var reader = new BinaryReader(File.OpenRead(path)))
 						infos.Add(ReadHeader(reader, path));
 				}
-				catch (Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException)
+				catch (Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException || e is FormatException || e is ArgumentException)
 				{
 				}
 			}

@@ -159,7 +159,9 @@ namespace Game
 				foreach (string line in transmission.text.Split("<br/>"))
 					for (string rest = line; rest.Length > 0 && row < top + 13; row++)
 					{
-						int cut = rest.Length <= right - left - 4 ? rest.Length : Math.Max(1, rest.LastIndexOf(' ', right - left - 4));
+						int cut = rest.Length <= right - left - 4 ? rest.Length : rest.LastIndexOf(' ', right - left - 4);
+						if (cut <= 0)
+							cut = right - left - 4;
 						Graphics2D.DrawText(rest.Substring(0, cut).Trim(), left + 2, row);
 						rest = rest.Substring(cut).TrimStart();
 					}

@@ -125,7 +125,10 @@ namespace Game
 		private static void Write(BinaryWriter writer, object value, Type type, Dictionary<object, int> written)
 		{
 			if (type.IsEnum)
+			{
 				type = Enum.GetUnderlyingType(type);
+				value = Convert.ChangeType(value, type);
+			}
 			if (type.IsPrimitive)
 			{
 				WritePrimitive(writer, value);

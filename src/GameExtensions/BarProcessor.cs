@@ -205,7 +205,11 @@ namespace Game
                 {
                     beeper.BeepAcknowledge();
 
-                    InventoryUtil.Take(tile, quantity);
+                    if (!GameState.unlimitedMode)
+                    {
+                        InventoryUtil.Take(tile, quantity);
+                    }
+
                     GameState.chits += work.Reward;
 
                     EntityUtil.ModifyRating(entity, work.Faction, 50);

@@ -269,6 +269,13 @@ namespace Game.Tests
 			game.FramesUntil(() => ProgramState.transitionStage == 0);
 			Assert.Equal(1, GameState.perspective);
 			Assert.Equal(14, GameState.room);
+			// frames less than 10 ms apart (over a hundred a second) move the doors too
+			var processor = new GameProcessor(game.input, new Beeper());
+			GameUtil.Transition(GameState.zoom, 0);
+			for (long end = ProgramUtil.GetMillis() + 5000; ProgramState.transitionStage != 0 && ProgramUtil.GetMillis() < end;)
+				processor.Process();
+			Assert.Equal(0, ProgramState.transitionStage);
+			Assert.Equal(0, GameState.perspective);
 		}
 
 		[Fact]

@@ -95,6 +95,12 @@ namespace Game.Tests
 			game.Press(ConsoleKey.F6);
 			Assert.False(ProgramState.fogOn3d);
 			Assert.NotEqual(antiAliased, GameDriver.Screen(true));
+			// a one-pixel face left of the view is left out; floor and ceiling grids longer one way than the other draw
+			Graphics3D.AddFaceToOpaqueBuffer(0, -2, 50, -2, 70, 0);
+			Graphics3D.AddFaceToAlphaBuffer(0, -2, 50, -2, 70, 0);
+			GameState.floor3dTiles = new byte[64, 30];
+			GameState.ceiling3dTiles = new byte[64, 30];
+			Graphics3D.DrawFloorAndCeiling(20);
 		}
 
 		[Fact]

@@ -186,6 +186,15 @@ namespace Game.Tests
 			var game = ToMenu(() => {
 				Directory.CreateDirectory(ReadUtil.GetSavesDirectory());
 				File.WriteAllText(Path.Combine(ReadUtil.GetSavesDirectory(), "junk" + ReadUtil.SAVE_EXTENSION), "not a cosmos");
+				File.WriteAllBytes(Path.Combine(ReadUtil.GetSavesDirectory(), "length" + ReadUtil.SAVE_EXTENSION), new byte[] { 0xff, 0xff, 0xff, 0xff, 0xff });
+				using (var writer = new BinaryWriter(File.Create(Path.Combine(ReadUtil.GetSavesDirectory(), "date" + ReadUtil.SAVE_EXTENSION))))
+				{
+					writer.Write(WriteUtil.MAGIC);
+					writer.Write(WriteUtil.VERSION);
+					writer.Write(long.MaxValue); // past DateTime's last tick
+					writer.Write(false);
+					writer.Write("Date");
+				}
 				Assert.False(ReadUtil.GetAnyCosmos());
 			});
 			Generate(game, "Zeta", false);

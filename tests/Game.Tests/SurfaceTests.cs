@@ -202,6 +202,10 @@ namespace Game.Tests
 			game.Press('t');
 			Assert.InRange(InventoryUtil.GetAmount(49), 2, 9);
 			Assert.Equal(transmissions + 1, GameState.transmissions.Count);
+			GameState.lintorianSystem = 0; // where the tile menu is hidden, Backspace deconstructs nothing either
+			planet.SetAirRaw(X, Z, 107);
+			game.Press(ConsoleKey.Backspace);
+			Assert.Equal(107, planet.GetAirRaw(X, Z));
 		}
 
 		[Fact]

@@ -83,7 +83,7 @@ namespace Game
 			if (error)
 			{
 				ProgramUtil.Warn(ProgramState.language.GetText("errorNodeOverflow",
-				                                                i.ToString(), j.ToString()));
+				                                                (i - 1).ToString(), (j - 1).ToString()));
 				GameState.recalculating3dGeometry = false;
 				return;
 			}

@@ -450,7 +450,7 @@ namespace Game
                         break;
                 }
 
-                if (input.backSpaceKey)
+                if (input.backSpaceKey && Sdars.availableActions[99])
                 {
                     Sdars.lastAction = 99;
                     if (ActionUtil.CanPerform(18))
@@ -545,7 +545,7 @@ namespace Game
                 if (entity.GetGroundRaw(playerTileX, playerTileZ) == 205 || entity.GetAirRaw(playerTileX, playerTileZ) == 205)
                 {
                     Transmission transmission = TransmissionUtil.GetCurrent();
-                    if (transmission != null && !transmission.text.Equals(ProgramState.language.GetText("primeDirective1")))
+                    if (transmission == null || !transmission.text.Equals(ProgramState.language.GetText("primeDirective1")))
                     {
                         TransmissionUtil.Send((byte) (GameState.doggos ? 27 : 0), GameState.inSystem, GameState.inEntity, ProgramState.language.GetText("primeDirective1"));
                     }
@@ -1169,7 +1169,11 @@ namespace Game
             if (GameState.chits >= saleChits || GameState.unlimitedMode)
             {
                 beeper.BeepAcknowledge();
-                GameState.chits -= saleChits;
+                if (!GameState.unlimitedMode)
+                {
+                    GameState.chits -= saleChits;
+                }
+
                 GameState.petroop++;
                 ProgramUtil.Message(ProgramState.language.GetText("fuelPumpSuccess", saleChits));
             }
@@ -2178,7 +2182,7 @@ namespace Game
                 GameState.headline = ProgramState.language.GetText("eventSpaceStationAttack") + entity.name + ProgramState.language.GetText("eventIn") + system.name + ProgramState.language.GetText("eventSystem");
                 GameState.fine += stationDamageFine;
                 Transmission lastTransmission = TransmissionUtil.GetCurrent();
-                if (lastTransmission != null && !lastTransmission.text.Equals(ProgramState.language.GetText("spaceStationDamage")))
+                if (lastTransmission == null || !lastTransmission.text.Equals(ProgramState.language.GetText("spaceStationDamage")))
                 {
                     TransmissionUtil.Send((byte) 5, GameState.inSystem, GameState.inEntity, ProgramState.language.GetText("spaceStationDamage"));
                 }

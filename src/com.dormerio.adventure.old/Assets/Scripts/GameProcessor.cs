@@ -346,9 +346,9 @@ namespace Game
 						}
 						break;
 				}
-			}
 
-			lastTransitionUpdate = currentTime;
+				lastTransitionUpdate = currentTime;
+			}
 		}
 
 		void ProcessCosmos(long currentTime) {

@@ -604,10 +604,10 @@ namespace Game
                     case 238:
                         {
                             beeper.BeepAcknowledge();
-                            InventoryUtil.Jettison( item );
                             int index = SystemUtil.AddPlanet();
                             if ( index > -1 )
                             {
+                                InventoryUtil.Jettison( item );
                                 TransmissionUtil.Send( ( byte ) ( GameState.doggos ? 27 : 0 ),
                                     GameState.inSystem, index, ProgramState.language.GetText( "planetCreated" ) ); 
                             }
@@ -620,10 +620,10 @@ namespace Game
                     case 237:
                         {
                             beeper.BeepAcknowledge();
-                            InventoryUtil.Jettison( item );
                             int index = SystemUtil.AddStation();
                             if ( index > -1 )
                             {
+                                InventoryUtil.Jettison( item );
                                 TransmissionUtil.Send( ( byte ) ( GameState.doggos ? 27 : 0 ),
                                     GameState.inSystem, index, ProgramState.language.GetText( "stationCreated" ) );
                             }

@@ -592,7 +592,7 @@ namespace Game
 
         static void AddShardToOpaqueBuffer(int distance, int textureX, int textureId, int height, int drawX)
         {
-            if (drawX < ProgramState.doubleScreenX && distance < opaqueBuffer[drawX].Distance)
+            if (drawX >= 0 && drawX < ProgramState.doubleScreenX && distance < opaqueBuffer[drawX].Distance)
             {
                 opaqueBuffer[drawX] = new BufferedShard(distance, textureX, textureId, height, drawX);
             }
@@ -600,7 +600,7 @@ namespace Game
 
         static void AddShardToAlphaBuffer(int distance, int textureX, int textureId, int height, int drawX)
         {
-            if (GameState.alphaShardIndex < 4096 && distance < opaqueBuffer[drawX].Distance)
+            if (GameState.alphaShardIndex < 4096 && drawX >= 0 && drawX < ProgramState.doubleScreenX && distance < opaqueBuffer[drawX].Distance)
             {
                 alphaBuffer[GameState.alphaShardIndex] = new BufferedShard(distance, textureX, textureId, height, drawX);
                 GameState.alphaShardIndex++;
@@ -760,7 +760,7 @@ namespace Game
 
         public static void DrawFloorAndCeiling(int fogRange)
         {
-            int maxTileX = GameState.floor3dTiles.GetLength(0), maxTileY = GameState.floor3dTiles.GetLength(1);
+            int maxTileX = GameState.floor3dTiles.GetLength(1), maxTileY = GameState.floor3dTiles.GetLength(0);
             var cameraX = GameState.camera3dX + Constant.WORLD_UNIT_SIZE / 2;
             var cameraZ = GameState.camera3dZ + Constant.WORLD_UNIT_SIZE / 2;
 
