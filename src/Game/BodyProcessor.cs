@@ -305,19 +305,19 @@ namespace Game
                 }
 
                 bool showTileMenu = (entity.type == 2 || entity.type == 3 || entity.type == 1 || entity.type == 4 || entity.type == 7 || entity.type == 12) && (GameState.inSystem != 0 || GameState.inEntity != 0) && GameState.inSystem != GameState.lintorianSystem && GameState.inSystem != GameState.beeboopSystem && GameState.inSystem != GameState.grogSystem;
-                Sdars.availableActions[62] = showTileMenu && GameState.buildMenuOpen;
-                Sdars.availableActions[96] = showTileMenu && entity.type != 7;
-                Sdars.availableActions[104] = EntityUtil.CanDockAt(entity) || GameState.transientGroundTile == 126 || GameState.transientAirTile == 126 || GameState.transientAirTile == 211 || GameState.transientAirTile == 215 || GameState.transientAirTile == 216 || GameState.transientAirTile == 217 || GameState.transientAirTile == 214;
-                Sdars.availableActions[31] = !Sdars.availableActions[104];
-                Sdars.availableActions[97] = TileUtil.IsTogglable(entity.GetAir(playerTileX, playerTileZ));
-                Sdars.availableActions[98] = entity.CanFlip();
-                Sdars.availableActions[45] = entity.type != 7 && (showTileMenu || GameState.transientAirTile >= 240) && !GameState.buildMenuOpen && !Sdars.availableActions[104];
-                Sdars.availableActions[46] = (entity.type != 7 || (entity.type == 7 && GameState.trackCargo == 126)) && showTileMenu && GameState.trackCargo > -1 && InventoryUtil.GetBay(GameState.trackCargo) > -1;
-                Sdars.availableActions[102] = showTileMenu && GameState.buildMenuOpen;
-                Sdars.availableActions[103] = showTileMenu && entity.type != 7;
-                Sdars.availableActions[99] = showTileMenu;
-                Sdars.availableActions[100] = showTileMenu && entity.type != 7;
-                Sdars.availableActions[101] = showTileMenu && entity.type != 7;
+                Sdars.availableActions[Sdars.ACTION_TRACK] = showTileMenu && GameState.buildMenuOpen;
+                Sdars.availableActions[Sdars.ACTION_PLACE_PLAN] = showTileMenu && entity.type != 7;
+                Sdars.availableActions[Sdars.ACTION_INTERFACE] = EntityUtil.CanDockAt(entity) || GameState.transientGroundTile == 126 || GameState.transientAirTile == 126 || GameState.transientAirTile == 211 || GameState.transientAirTile == 215 || GameState.transientAirTile == 216 || GameState.transientAirTile == 217 || GameState.transientAirTile == 214;
+                Sdars.availableActions[Sdars.ACTION_INFO] = !Sdars.availableActions[Sdars.ACTION_INTERFACE];
+                Sdars.availableActions[Sdars.ACTION_TOGGLE] = TileUtil.IsTogglable(entity.GetAir(playerTileX, playerTileZ));
+                Sdars.availableActions[Sdars.ACTION_FLIP] = entity.CanFlip();
+                Sdars.availableActions[Sdars.ACTION_BEAM_IN] = entity.type != 7 && (showTileMenu || GameState.transientAirTile >= 240) && !GameState.buildMenuOpen && !Sdars.availableActions[Sdars.ACTION_INTERFACE];
+                Sdars.availableActions[Sdars.ACTION_BEAM_OUT] = (entity.type != 7 || (entity.type == 7 && GameState.trackCargo == 126)) && showTileMenu && GameState.trackCargo > -1 && InventoryUtil.GetBay(GameState.trackCargo) > -1;
+                Sdars.availableActions[Sdars.ACTION_BUILD] = showTileMenu && GameState.buildMenuOpen;
+                Sdars.availableActions[Sdars.ACTION_BUILD_MENU_TOGGLE] = showTileMenu && entity.type != 7;
+                Sdars.availableActions[Sdars.ACTION_DECONSTRUCT] = showTileMenu;
+                Sdars.availableActions[Sdars.ACTION_COLLECT] = showTileMenu && entity.type != 7;
+                Sdars.availableActions[Sdars.ACTION_MINE] = showTileMenu && entity.type != 7;
                 if (showTileMenu)
                 {
                     if (GameState.buildMenuOpen)
@@ -331,7 +331,7 @@ namespace Game
 
                 switch (Sdars.GetAction(Sdars.BODY_CONTEXT_MENU))
                 {
-                    case 62:
+                    case Sdars.ACTION_TRACK:
                         if (GameState.trackBuildTemplate == -1)
                         {
                             GameState.trackBuildTemplate = GameState.buildChoice;
@@ -346,10 +346,10 @@ namespace Game
                         }
 
                         break;
-                    case 95:
+                    case Sdars.ACTION_PLACE_SIGN:
                         this.PlaceSign(playerTileX, playerTileZ);
                         break;
-                    case 96:
+                    case Sdars.ACTION_PLACE_PLAN:
                         if (entity.GetAir(playerTileX, playerTileZ) == 239)
                         {
                             this.Deconstruct(system, entity, playerTileX, playerTileZ);
@@ -360,7 +360,7 @@ namespace Game
                         }
 
                         break;
-                    case 31:
+                    case Sdars.ACTION_INFO:
                         if (GameState.buildMenuOpen)
                         {
                             beeper.BeepMessage();
@@ -372,18 +372,18 @@ namespace Game
                         }
 
                         break;
-                    case 104:
+                    case Sdars.ACTION_INTERFACE:
                         this.InterfaceWith(system, entity);
                         break;
-                    case 97:
+                    case Sdars.ACTION_TOGGLE:
                         beeper.BeepAcknowledge();
                         this.ToggleTile(entity, playerTileX, playerTileZ);
                         break;
-                    case 98:
+                    case Sdars.ACTION_FLIP:
                         beeper.BeepMessage();
                         GameState.flipSide = !GameState.flipSide;
                         break;
-                    case 45:
+                    case Sdars.ACTION_BEAM_IN:
                         if (ActionUtil.CanPerform(7))
                         {
                             this.BeamUp(system, entity, playerTileX, playerTileZ);
@@ -394,7 +394,7 @@ namespace Game
                         }
 
                         break;
-                    case 46:
+                    case Sdars.ACTION_BEAM_OUT:
                         if (ActionUtil.CanPerform(8))
                         {
                             InventoryUtil.BeamDown(beeper, InventoryUtil.GetBay(GameState.trackCargo), entity, playerTileX, playerTileZ);
@@ -405,13 +405,13 @@ namespace Game
                         }
 
                         break;
-                    case 102:
+                    case Sdars.ACTION_BUILD:
                         this.Build(entity, playerTileX, playerTileZ);
                         break;
-                    case 103:
+                    case Sdars.ACTION_BUILD_MENU_TOGGLE:
                         this.ToggleBuildMenu();
                         break;
-                    case 99:
+                    case Sdars.ACTION_DECONSTRUCT:
                         if (ActionUtil.CanPerform(18))
                         {
                             this.Deconstruct(system, entity, playerTileX, playerTileZ);
@@ -422,7 +422,7 @@ namespace Game
                         }
 
                         break;
-                    case 100:
+                    case Sdars.ACTION_COLLECT:
                         if (ActionUtil.CanPerform(7))
                         {
                             this.Collect(entity, playerTileX, playerTileZ);
@@ -433,7 +433,7 @@ namespace Game
                         }
 
                         break;
-                    case 101:
+                    case Sdars.ACTION_MINE:
                         if (ActionUtil.CanPerform(21))
                         {
                             this.Mine(entity);
@@ -444,15 +444,15 @@ namespace Game
                         }
 
                         break;
-                    case 25:
+                    case Sdars.ACTION_ZOOM_OUT:
                         beeper.BeepMessage();
                         this.ZoomOut(entity);
                         break;
                 }
 
-                if (input.backSpaceKey && Sdars.availableActions[99])
+                if (input.backSpaceKey && Sdars.availableActions[Sdars.ACTION_DECONSTRUCT])
                 {
-                    Sdars.lastAction = 99;
+                    Sdars.lastAction = Sdars.ACTION_DECONSTRUCT;
                     if (ActionUtil.CanPerform(18))
                     {
                         this.Deconstruct(system, entity, playerTileX, playerTileZ);
@@ -463,11 +463,11 @@ namespace Game
                     }
                 }
 
-                if (Sdars.availableActions[104])
+                if (Sdars.availableActions[Sdars.ACTION_INTERFACE])
                 {
                     if (input.gKey || input.spaceKey || input.kKey)
                     {
-                        Sdars.lastAction = 104;
+                        Sdars.lastAction = Sdars.ACTION_INTERFACE;
                         this.InterfaceWith(system, entity);
                     }
                 }
@@ -803,7 +803,7 @@ namespace Game
         {
             switch (Sdars.GetAction(Sdars.CTRL_VERTICAL_MENU))
             {
-                case 6:
+                case Sdars.ACTION_CTRL_CURSOR_UP:
                     beeper.BeepMessage();
                     if (GameState.buildChoice > 0)
                     {
@@ -815,7 +815,7 @@ namespace Game
                     }
 
                     break;
-                case 7:
+                case Sdars.ACTION_CTRL_CURSOR_DOWN:
                     beeper.BeepMessage();
                     if (GameState.buildChoice < Constant.BUILD_MENU.Length - 1)
                     {
@@ -1212,14 +1212,14 @@ namespace Game
         {
             if (!ProgramState.typing && !ProgramState.keyLock)
             {
-                if (Sdars.GetAction(Sdars.TERRAFORMER_MENU) == 19)
+                if (Sdars.GetAction(Sdars.TERRAFORMER_MENU) == Sdars.ACTION_BACK)
                 {
                     beeper.BeepMessage();
                     GameState.userInterface = 0;
                 }
 
                 int action = Sdars.GetAction(Sdars.HORIZONTAL_MENU);
-                if (action == 4)
+                if (action == Sdars.ACTION_CURSOR_LEFT)
                 {
                     beeper.BeepMessage();
                     if (entity.type == 3)
@@ -1283,7 +1283,7 @@ namespace Game
                         }
                     }
                 }
-                else if (action == 5)
+                else if (action == Sdars.ACTION_CURSOR_RIGHT)
                 {
                     beeper.BeepMessage();
                     if (entity.type == 3)
@@ -1367,14 +1367,14 @@ namespace Game
         {
             if (!ProgramState.typing && !ProgramState.keyLock)
             {
-                Sdars.availableActions[109] = (entity.ratingScience >= 250 || GameState.unlimitedMode) && SystemUtil.HasSun(system);
+                Sdars.availableActions[Sdars.ACTION_CHARGE] = (entity.ratingScience >= 250 || GameState.unlimitedMode) && SystemUtil.HasSun(system);
                 int action = Sdars.GetAction(Sdars.ENERGY_FUNNEL_UNCHARGED_MENU);
-                if (action == 19)
+                if (action == Sdars.ACTION_BACK)
                 {
                     beeper.BeepMessage();
                     GameState.userInterface = 0;
                 }
-                else if (action == 109)
+                else if (action == Sdars.ACTION_CHARGE)
                 {
                     beeper.BeepAcknowledge();
                     ProgramState.mode = 6;
@@ -1404,26 +1404,26 @@ namespace Game
         {
             if (!ProgramState.typing && !ProgramState.keyLock)
             {
-                Sdars.availableActions[109] = false;
+                Sdars.availableActions[Sdars.ACTION_CHARGE] = false;
                 if (system.entities.Length != 0)
                 {
                     Entity aimedEntity = system.entities[GameState.energyFunnelAimEntity];
-                    Sdars.availableActions[109] = aimedEntity != null;
+                    Sdars.availableActions[Sdars.ACTION_CHARGE] = aimedEntity != null;
                 }
 
                 int action = Sdars.GetAction(Sdars.ENERGY_FUNNEL_CHARGED_SYSTEM_MENU);
-                if (action == 25)
+                if (action == Sdars.ACTION_ZOOM_OUT)
                 {
                     beeper.BeepMessage();
                     GameState.energyFunnelZoomedIn = false;
                     Sdars.Reset();
                 }
-                else if (action == 19)
+                else if (action == Sdars.ACTION_BACK)
                 {
                     beeper.BeepMessage();
                     GameState.userInterface = 0;
                 }
-                else if (action == 110 && Sdars.availableActions[109])
+                else if (action == Sdars.ACTION_PURGE && Sdars.availableActions[Sdars.ACTION_CHARGE])
                 {
                     if (GameState.energyFunnelAimSystem == GameState.inSystem && GameState.energyFunnelAimEntity == GameState.inEntity)
                     {
@@ -1436,7 +1436,7 @@ namespace Game
                 }
 
                 action = Sdars.GetAction(Sdars.ENERGY_FUNNEL_CHARGED_SYSTEM_AIM_MENU);
-                if (action == 2)
+                if (action == Sdars.ACTION_CURSOR_UP)
                 {
                     beeper.BeepMessage();
                     if (GameState.energyFunnelAimEntity > 0)
@@ -1448,7 +1448,7 @@ namespace Game
                         GameState.energyFunnelAimEntity = system.entities.Length - 1;
                     }
                 }
-                else if (action == 3)
+                else if (action == Sdars.ACTION_CURSOR_DOWN)
                 {
                     beeper.BeepMessage();
                     if (GameState.energyFunnelAimEntity < system.entities.Length - 1)
@@ -1468,18 +1468,18 @@ namespace Game
             if (!ProgramState.typing && !ProgramState.keyLock)
             {
                 int action = Sdars.GetAction(Sdars.ENERGY_FUNNEL_CHARGED_COSMOS_MENU);
-                if (action == 26)
+                if (action == Sdars.ACTION_ZOOM_IN)
                 {
                     beeper.BeepMessage();
                     GameState.energyFunnelZoomedIn = true;
                     Sdars.Reset();
                 }
-                else if (action == 106)
+                else if (action == Sdars.ACTION_SEARCH)
                 {
                     beeper.BeepAcknowledge();
                     InterfaceUtil.InitialiseSearchForSystem();
                 }
-                else if (action == 19)
+                else if (action == Sdars.ACTION_BACK)
                 {
                     beeper.BeepMessage();
                     GameState.userInterface = 0;
@@ -1488,7 +1488,7 @@ namespace Game
                 action = Sdars.GetAction(Sdars.ENERGY_FUNNEL_CHARGED_COSMOS_AIM_MENU);
                 switch (action)
                 {
-                    case 2:
+                    case Sdars.ACTION_CURSOR_UP:
                         if (aimedSystem.n > -1 && GameState.systems[aimedSystem.n] != null)
                         {
                             beeper.BeepMessage();
@@ -1501,7 +1501,7 @@ namespace Game
                         }
 
                         break;
-                    case 3:
+                    case Sdars.ACTION_CURSOR_DOWN:
                         if (aimedSystem.s > -1 && GameState.systems[aimedSystem.s] != null)
                         {
                             beeper.BeepMessage();
@@ -1514,7 +1514,7 @@ namespace Game
                         }
 
                         break;
-                    case 4:
+                    case Sdars.ACTION_CURSOR_LEFT:
                         if (aimedSystem.w > -1 && GameState.systems[aimedSystem.w] != null)
                         {
                             beeper.BeepMessage();
@@ -1527,7 +1527,7 @@ namespace Game
                         }
 
                         break;
-                    case 5:
+                    case Sdars.ACTION_CURSOR_RIGHT:
                         if (aimedSystem.e > -1 && GameState.systems[aimedSystem.e] != null)
                         {
                             beeper.BeepMessage();
@@ -1599,15 +1599,15 @@ namespace Game
                     GameState.showInfoForTile = -1;
                 }
 
-                Sdars.availableActions[80] = (entity.ratingProduction >= 250 || GameState.unlimitedMode) && GameState.currentMenu[GameState.menuChoice].BuyPrice > -1;
-                Sdars.availableActions[82] = (entity.ratingProduction >= 250 || GameState.unlimitedMode) && GameState.currentMenu[GameState.menuChoice].BuyPrice == -1;
+                Sdars.availableActions[Sdars.ACTION_BUY] = (entity.ratingProduction >= 250 || GameState.unlimitedMode) && GameState.currentMenu[GameState.menuChoice].BuyPrice > -1;
+                Sdars.availableActions[Sdars.ACTION_INSTALL] = (entity.ratingProduction >= 250 || GameState.unlimitedMode) && GameState.currentMenu[GameState.menuChoice].BuyPrice == -1;
 
                 int action = Sdars.GetAction(Sdars.SHIP_FACTORY_MENU);
-                if (action == 80)
+                if (action == Sdars.ACTION_BUY)
                 {
                     this.CommissionShip();
                 }
-                else if (action == 82)
+                else if (action == Sdars.ACTION_INSTALL)
                 {
                     if (ActionUtil.CanPerform(5))
                     {
@@ -1618,12 +1618,12 @@ namespace Game
                         ActionUtil.FlagCannotPerform(beeper);
                     }
                 }
-                else if (action == 31)
+                else if (action == Sdars.ACTION_INFO)
                 {
                     beeper.BeepMessage();
                     GameState.showInfoForTile = (short) GameState.currentMenu[GameState.menuChoice].ItemId;
                 }
-                else if (action == 19)
+                else if (action == Sdars.ACTION_BACK)
                 {
                     beeper.BeepMessage();
                     GameState.currentMenu = null;
@@ -1632,12 +1632,12 @@ namespace Game
                 }
 
                 action = Sdars.GetAction(Sdars.VERTICAL_MENU);
-                if (action == 2)
+                if (action == Sdars.ACTION_CURSOR_UP)
                 {
                     beeper.BeepMessage();
                     ShopUtil.MoveShopChoiceUp();
                 }
-                else if (action == 3)
+                else if (action == Sdars.ACTION_CURSOR_DOWN)
                 {
                     beeper.BeepMessage();
                     ShopUtil.MoveShopChoiceDown();
@@ -1811,17 +1811,17 @@ namespace Game
                     GameState.showInfoForTile = -1;
                 }
 
-                Sdars.availableActions[80] = GameState.petroop < GameState.maxPetroop && ((entity.type != 7 && (entity.ratingScience >= 128 || entity.ratingTourism >= 128 || entity.ratingProduction >= 128)) || entity.type == 7);
+                Sdars.availableActions[Sdars.ACTION_BUY] = GameState.petroop < GameState.maxPetroop && ((entity.type != 7 && (entity.ratingScience >= 128 || entity.ratingTourism >= 128 || entity.ratingProduction >= 128)) || entity.type == 7);
 
                 int action = Sdars.GetAction(Sdars.PETROOP_PUMP_MENU);
-                if (action == 19)
+                if (action == Sdars.ACTION_BACK)
                 {
                     beeper.BeepMessage();
                     GameState.currentMenu = null;
                     GameState.menuChoice = 0;
                     GameState.userInterface = 0;
                 }
-                else if (action == 80)
+                else if (action == Sdars.ACTION_BUY)
                 {
                     this.Refuel(entity);
                 }
