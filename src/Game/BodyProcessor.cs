@@ -79,7 +79,7 @@ namespace Game
                 editableTo = GameState.flipSide ? width : editableWidth;
             }
 
-            bool isStationInSystem = system.type != 1 && system.type != 7 && system.type != 3;
+            bool hasSun = system.type != Constant.CIVILISATION && system.type != Constant.SPACE_STATION && system.type != Constant.ORBITAL_SERVICES;
             if (playerTileX >= editableFrom && playerTileX < editableTo && playerTileZ >= 0 && playerTileZ < editableDepth)
             {
                 GameState.transientGroundTile = entity.GetGroundRaw(playerTileX, playerTileZ);
@@ -120,7 +120,7 @@ namespace Game
 
                         break;
                     case 110:
-                        if (isStationInSystem)
+                        if (hasSun)
                         {
                             if (TileUtil.IsAdjacentToGround(entity, playerTileX, playerTileZ, 101))
                             {
@@ -177,16 +177,16 @@ namespace Game
             {
                 switch (entity.type)
                 {
-                    case 2:
+                    case EntityType.MoonType:
                         this.ProcessMovement(entity, -96, 32, -24, 24);
                         break;
-                    case 3:
+                    case EntityType.PlanetType:
                         this.ProcessMovement(entity, -192, 64, -48, 48);
                         break;
-                    case 4:
+                    case EntityType.GasGiantType:
                         this.ProcessMovement(entity, -128, 128, -64, 64);
                         break;
-                    case 12:
+                    case EntityType.CometType:
                         this.ProcessMovement(entity, -48, 16, -12, 12);
                         break;
                     default:
@@ -304,20 +304,20 @@ namespace Game
                     GameState.showInfoForTile = -1;
                 }
 
-                bool showTileMenu = (entity.type == 2 || entity.type == 3 || entity.type == 1 || entity.type == 4 || entity.type == 7 || entity.type == 12) && (GameState.inSystem != 0 || GameState.inEntity != 0) && GameState.inSystem != GameState.lintorianSystem && GameState.inSystem != GameState.beeboopSystem && GameState.inSystem != GameState.grogSystem;
+                bool showTileMenu = (entity.type == EntityType.MoonType || entity.type == EntityType.PlanetType || entity.type == EntityType.RocksType || entity.type == EntityType.GasGiantType || entity.type == EntityType.StationType || entity.type == EntityType.CometType) && (GameState.inSystem != 0 || GameState.inEntity != 0) && GameState.inSystem != GameState.lintorianSystem && GameState.inSystem != GameState.beeboopSystem && GameState.inSystem != GameState.grogSystem;
                 Sdars.availableActions[Sdars.ACTION_TRACK] = showTileMenu && GameState.buildMenuOpen;
-                Sdars.availableActions[Sdars.ACTION_PLACE_PLAN] = showTileMenu && entity.type != 7;
+                Sdars.availableActions[Sdars.ACTION_PLACE_PLAN] = showTileMenu && entity.type != EntityType.StationType;
                 Sdars.availableActions[Sdars.ACTION_INTERFACE] = EntityUtil.CanDockAt(entity) || GameState.transientGroundTile == 126 || GameState.transientAirTile == 126 || GameState.transientAirTile == 211 || GameState.transientAirTile == 215 || GameState.transientAirTile == 216 || GameState.transientAirTile == 217 || GameState.transientAirTile == 214;
                 Sdars.availableActions[Sdars.ACTION_INFO] = !Sdars.availableActions[Sdars.ACTION_INTERFACE];
                 Sdars.availableActions[Sdars.ACTION_TOGGLE] = TileUtil.IsTogglable(entity.GetAir(playerTileX, playerTileZ));
                 Sdars.availableActions[Sdars.ACTION_FLIP] = entity.CanFlip();
-                Sdars.availableActions[Sdars.ACTION_BEAM_IN] = entity.type != 7 && (showTileMenu || GameState.transientAirTile >= 240) && !GameState.buildMenuOpen && !Sdars.availableActions[Sdars.ACTION_INTERFACE];
-                Sdars.availableActions[Sdars.ACTION_BEAM_OUT] = (entity.type != 7 || (entity.type == 7 && GameState.trackCargo == 126)) && showTileMenu && GameState.trackCargo > -1 && InventoryUtil.GetBay(GameState.trackCargo) > -1;
+                Sdars.availableActions[Sdars.ACTION_BEAM_IN] = entity.type != EntityType.StationType && (showTileMenu || GameState.transientAirTile >= 240) && !GameState.buildMenuOpen && !Sdars.availableActions[Sdars.ACTION_INTERFACE];
+                Sdars.availableActions[Sdars.ACTION_BEAM_OUT] = (entity.type != EntityType.StationType || (entity.type == EntityType.StationType && GameState.trackCargo == 126)) && showTileMenu && GameState.trackCargo > -1 && InventoryUtil.GetBay(GameState.trackCargo) > -1;
                 Sdars.availableActions[Sdars.ACTION_BUILD] = showTileMenu && GameState.buildMenuOpen;
-                Sdars.availableActions[Sdars.ACTION_BUILD_MENU_TOGGLE] = showTileMenu && entity.type != 7;
+                Sdars.availableActions[Sdars.ACTION_BUILD_MENU_TOGGLE] = showTileMenu && entity.type != EntityType.StationType;
                 Sdars.availableActions[Sdars.ACTION_DECONSTRUCT] = showTileMenu;
-                Sdars.availableActions[Sdars.ACTION_COLLECT] = showTileMenu && entity.type != 7;
-                Sdars.availableActions[Sdars.ACTION_MINE] = showTileMenu && entity.type != 7;
+                Sdars.availableActions[Sdars.ACTION_COLLECT] = showTileMenu && entity.type != EntityType.StationType;
+                Sdars.availableActions[Sdars.ACTION_MINE] = showTileMenu && entity.type != EntityType.StationType;
                 if (showTileMenu)
                 {
                     if (GameState.buildMenuOpen)
@@ -561,7 +561,7 @@ namespace Game
                     this.CheckForSpaceStationDamage(system, entity);
                 }
 
-                if (entity.type != 7)
+                if (entity.type != EntityType.StationType)
                 {
                     this.CheckTileDestroyedRatings(entity, entity.GetAirRaw(playerTileX, playerTileZ));
                 }
@@ -651,7 +651,7 @@ namespace Game
 
         private void Mine(Entity entity)
         {
-            if (entity.type != 7 && TileUtil.IsMinableOrExtractable(GameState.transientGroundTile))
+            if (entity.type != EntityType.StationType && TileUtil.IsMinableOrExtractable(GameState.transientGroundTile))
             {
                 if (GameState.shipComponents[3])
                 {
@@ -666,7 +666,7 @@ namespace Game
 
         private void Collect(Entity entity, int x, int z)
         {
-            if (entity.type == 1 || entity.type == 4 || entity.type == 2 || entity.type == 3 || entity.type == 12)
+            if (entity.type == EntityType.RocksType || entity.type == EntityType.GasGiantType || entity.type == EntityType.MoonType || entity.type == EntityType.PlanetType || entity.type == EntityType.CometType)
             {
                 if (GameState.shipComponents[3])
                 {
@@ -865,7 +865,7 @@ namespace Game
                     }
                     else
                     {
-                        canPlaceBuild = entity.type == 1 || entity.type == 4
+                        canPlaceBuild = entity.type == EntityType.RocksType || entity.type == EntityType.GasGiantType
                                                                           ? TileUtil.NeedsGround(buildTemplate.tile) ? GameState.transientGroundTile == 98 || GameState.transientGroundTile == 99
                                                                                             : GameState.transientGroundTile == 0 || GameState.transientGroundTile == 98 || GameState.transientGroundTile == 99
                                                                           : GameState.transientGroundTile == 98 || GameState.transientGroundTile == 99;
@@ -1060,7 +1060,7 @@ namespace Game
 
                 ProgramState.lastMessageResource = tile;
                 ProgramUtil.Message(ProgramState.language.GetText("received", ProgramState.language.GetTileName(tile) + " (x" + ProgramState.messageQuantity + ")"));
-                if (entity.type != 3)
+                if (entity.type != EntityType.PlanetType)
                 {
                     entity.SetGroundRaw(playerTileX, playerTileZ, 98);
                 }
@@ -1222,7 +1222,7 @@ namespace Game
                 if (action == Sdars.ACTION_CURSOR_LEFT)
                 {
                     beeper.BeepMessage();
-                    if (entity.type == 3)
+                    if (entity.type == EntityType.PlanetType)
                     {
                         switch (entity.subType)
                         {
@@ -1286,7 +1286,7 @@ namespace Game
                 else if (action == Sdars.ACTION_CURSOR_RIGHT)
                 {
                     beeper.BeepMessage();
-                    if (entity.type == 3)
+                    if (entity.type == EntityType.PlanetType)
                     {
                         switch (entity.subType)
                         {
@@ -1570,7 +1570,7 @@ namespace Game
             }
 
             byte entityType = system.entities[GameState.energyFunnelAimEntity].type;
-            if (entityType != 2 && entityType != 3)
+            if (entityType != EntityType.MoonType && entityType != EntityType.PlanetType)
             {
                 system.entities[GameState.energyFunnelAimEntity] = null;
             }
@@ -1811,7 +1811,7 @@ namespace Game
                     GameState.showInfoForTile = -1;
                 }
 
-                Sdars.availableActions[Sdars.ACTION_BUY] = GameState.petroop < GameState.maxPetroop && ((entity.type != 7 && (entity.ratingScience >= 128 || entity.ratingTourism >= 128 || entity.ratingProduction >= 128)) || entity.type == 7);
+                Sdars.availableActions[Sdars.ACTION_BUY] = GameState.petroop < GameState.maxPetroop && ((entity.type != EntityType.StationType && (entity.ratingScience >= 128 || entity.ratingTourism >= 128 || entity.ratingProduction >= 128)) || entity.type == EntityType.StationType);
 
                 int action = Sdars.GetAction(Sdars.PETROOP_PUMP_MENU);
                 if (action == Sdars.ACTION_BACK)
@@ -1896,7 +1896,7 @@ namespace Game
             {
                 if (GameState.cosmosTick == 0)
                 {
-                    if (entity.type == 2 || entity.type == 3 || entity.type == 1 || entity.type == 4 || entity.type == 12)
+                    if (entity.type == EntityType.MoonType || entity.type == EntityType.PlanetType || entity.type == EntityType.RocksType || entity.type == EntityType.GasGiantType || entity.type == EntityType.CometType)
                     {
                         ActiveTileUtil.UpdateFirstFree();
                         EntityUtil.CheckForActiveTiles(entity, GameState.inSystem, GameState.inEntity);
@@ -2030,7 +2030,7 @@ namespace Game
 
         private void BlockArea(Entity entity, int x, int z, int size)
         {
-            byte tile = entity.type == 3 ? (byte) 99 : (byte) 98;
+            byte tile = entity.type == EntityType.PlanetType ? (byte) 99 : (byte) 98;
             for (int areaIteratorX = x; areaIteratorX < x + size; areaIteratorX++)
             {
                 for (int areaIteratorZ = z; areaIteratorZ < z + size; areaIteratorZ++)
@@ -2046,7 +2046,7 @@ namespace Game
             const long hiveInterval = 700L;
             if (GameState.cosmosClock > 0L && GameState.cosmosClock % hiveInterval == 0L)
             {
-                if ((GameState.inSystem + GameState.inEntity) % 3 == 2 || system.Contains(13))
+                if ((GameState.inSystem + GameState.inEntity) % 3 == 2 || system.Contains(EntityType.SporeType))
                 {
                     if (GameState.inSystem != 0 || GameState.inEntity != 0)
                     {
@@ -2177,7 +2177,7 @@ namespace Game
         private void CheckForSpaceStationDamage(System system, Entity entity)
         {
             const int stationDamageFine = 1000;
-            if (entity.type == 7 && !EntityUtil.IsPiratePort(system, entity))
+            if (entity.type == EntityType.StationType && !EntityUtil.IsPiratePort(system, entity))
             {
                 GameState.headline = ProgramState.language.GetText("eventSpaceStationAttack") + entity.name + ProgramState.language.GetText("eventIn") + system.name + ProgramState.language.GetText("eventSystem");
                 GameState.fine += stationDamageFine;

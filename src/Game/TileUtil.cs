@@ -108,7 +108,7 @@ namespace Game
 			}
 			if (IsGround(ground) || ground == 205)
 			{
-				entity.SetGround(x, z, entity.type == 3 ? (byte) 99 : (byte) 98);
+				entity.SetGround(x, z, entity.type == EntityType.PlanetType ? (byte) 99 : (byte) 98);
 				return ground;
 			}
 			return 0;
