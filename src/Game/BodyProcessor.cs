@@ -307,11 +307,11 @@ namespace Game
                 bool showTileMenu = (entity.type == EntityType.MoonType || entity.type == EntityType.PlanetType || entity.type == EntityType.RocksType || entity.type == EntityType.GasGiantType || entity.type == EntityType.StationType || entity.type == EntityType.CometType) && (GameState.inSystem != 0 || GameState.inEntity != 0) && GameState.inSystem != GameState.lintorianSystem && GameState.inSystem != GameState.beeboopSystem && GameState.inSystem != GameState.grogSystem;
                 Sdars.availableActions[Sdars.ACTION_TRACK] = showTileMenu && GameState.buildMenuOpen;
                 Sdars.availableActions[Sdars.ACTION_PLACE_PLAN] = showTileMenu && entity.type != EntityType.StationType;
-                Sdars.availableActions[Sdars.ACTION_INTERFACE] = EntityUtil.CanDockAt(entity) || GameState.transientGroundTile == 126 || GameState.transientAirTile == 126 || GameState.transientAirTile == 211 || GameState.transientAirTile == 215 || GameState.transientAirTile == 216 || GameState.transientAirTile == 217 || GameState.transientAirTile == 214;
+                Sdars.availableActions[Sdars.ACTION_INTERFACE] = EntityUtil.CanDockAt(entity) || GameState.transientGroundTile == 126 || GameState.transientAirTile == 126 || GameState.transientAirTile == 211 || GameState.transientAirTile == 215 || GameState.transientAirTile == 216 || GameState.transientAirTile == 217 || GameState.transientAirTile == Constant.TILE_PL_SYSTEM;
                 Sdars.availableActions[Sdars.ACTION_INFO] = !Sdars.availableActions[Sdars.ACTION_INTERFACE];
                 Sdars.availableActions[Sdars.ACTION_TOGGLE] = TileUtil.IsTogglable(entity.GetAir(playerTileX, playerTileZ));
                 Sdars.availableActions[Sdars.ACTION_FLIP] = entity.CanFlip();
-                Sdars.availableActions[Sdars.ACTION_BEAM_IN] = entity.type != EntityType.StationType && (showTileMenu || GameState.transientAirTile >= 240) && !GameState.buildMenuOpen && !Sdars.availableActions[Sdars.ACTION_INTERFACE];
+                Sdars.availableActions[Sdars.ACTION_BEAM_IN] = entity.type != EntityType.StationType && (showTileMenu || GameState.transientAirTile >= Constant.EXT_TYPE_COLLECTIBLE_DEFAULT) && !GameState.buildMenuOpen && !Sdars.availableActions[Sdars.ACTION_INTERFACE];
                 Sdars.availableActions[Sdars.ACTION_BEAM_OUT] = (entity.type != EntityType.StationType || (entity.type == EntityType.StationType && GameState.trackCargo == 126)) && showTileMenu && GameState.trackCargo > -1 && InventoryUtil.GetBay(GameState.trackCargo) > -1;
                 Sdars.availableActions[Sdars.ACTION_BUILD] = showTileMenu && GameState.buildMenuOpen;
                 Sdars.availableActions[Sdars.ACTION_BUILD_MENU_TOGGLE] = showTileMenu && entity.type != EntityType.StationType;
@@ -547,11 +547,11 @@ namespace Game
                     Transmission transmission = TransmissionUtil.GetCurrent();
                     if (transmission == null || !transmission.text.Equals(ProgramState.language.GetText("primeDirective1")))
                     {
-                        TransmissionUtil.Send((byte) (GameState.doggos ? 27 : 0), GameState.inSystem, GameState.inEntity, ProgramState.language.GetText("primeDirective1"));
+                        TransmissionUtil.Send(GameState.doggos ? Constant.DOGGO_PORTRAIT : Constant.COOKIE_CUTTER_PORTRAIT, GameState.inSystem, GameState.inEntity, ProgramState.language.GetText("primeDirective1"));
                     }
 
                     GameState.headline = ProgramState.language.GetText(GameState.doggos ? "eventHiveDestroyDoggo" : "eventHiveDestroyCatto") + entity.name;
-                    GameState.fine += 5000;
+                    GameState.fine += Constant.PRIME_DIRECTIVE_BREACH_FINE;
                     EntityUtil.ModifyRating(entity, 0, -150);
                 }
 
@@ -727,7 +727,7 @@ namespace Game
                 GameState.energyFunnelAimEntity = GameState.inEntity;
                 GameState.userInterface = 2;
             }
-            else if (GameState.transientAirTile == 214)
+            else if (GameState.transientAirTile == Constant.TILE_PL_SYSTEM)
             {
                 GameState.userInterface = 3;
                 GameState.currentMenu = Constant.SHIP_FACTORY_MENU;
@@ -1011,7 +1011,7 @@ namespace Game
             }
 
             string receivedText = ProgramState.language.GetText("received");
-            if (GameState.transientAirTile >= 240)
+            if (GameState.transientAirTile >= Constant.EXT_TYPE_COLLECTIBLE_DEFAULT)
             {
                 beeper.BeepAcknowledge();
                 AttributeUtil.Add(GameState.collectibles, GameState.transientAirTile);
@@ -1198,12 +1198,12 @@ namespace Game
             GameState.buildMenuOpen = false;
             entity.UpdateClearTile();
 
-            if (GameState.storyPoint == 9)
+            if (GameState.storyPoint == StoryConstant.DISCOVERED_GROG_ENERGY_FUNNELS)
             {
                 if (entity.name.Equals("Grog α") || entity.name.Equals("Grog ß"))
                 {
-                    TransmissionUtil.Send((byte) (GameState.doggos ? 27 : 0), ProgramState.language.GetText("grogEnergyFunnels2"));
-                    GameState.storyPoint = 10;
+                    TransmissionUtil.Send(GameState.doggos ? Constant.DOGGO_PORTRAIT : Constant.COOKIE_CUTTER_PORTRAIT, ProgramState.language.GetText("grogEnergyFunnels2"));
+                    GameState.storyPoint = StoryConstant.DEALING_WITH_GROG;
                 }
             }
         }
@@ -1561,11 +1561,11 @@ namespace Game
                     break;
                 case "Grog α":
                     TransmissionUtil.Send((byte) 24, ProgramState.language.GetText("grogADestroyed"));
-                    GameState.storyPoint = 11;
+                    GameState.storyPoint = StoryConstant.GROG_A_DESTROYED;
                     break;
                 case "Grog ß":
                     TransmissionUtil.Send((byte) 24, ProgramState.language.GetText("grogBDestroyed"));
-                    GameState.storyPoint = 12;
+                    GameState.storyPoint = StoryConstant.GROG_B_DESTROYED;
                     break;
             }
 
@@ -1931,7 +1931,7 @@ namespace Game
                             this.BuildParticleAccelerator(entity, areaIterator, areaIterator2);
                             shouldExit = true;
                             break;
-                        case 214:
+                        case Constant.TILE_PL_SYSTEM:
                             this.BuildShipFactory(system, entity, areaIterator, areaIterator2);
                             shouldExit = true;
                             break;
@@ -1997,7 +1997,7 @@ namespace Game
         {
             const int buildEventRange = 3;
             this.BlockArea(entity, x, z, buildEventRange);
-            entity.SetAirRaw(x + 1, z + 1, 214);
+            entity.SetAirRaw(x + 1, z + 1, Constant.TILE_PL_SYSTEM);
         }
 
         private void BuildTerraformer(Entity entity, int x, int z)

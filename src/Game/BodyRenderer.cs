@@ -219,7 +219,7 @@ namespace Game
 				text += "<br/>" + (i == GameState.menuChoice ? "> " : "  ") + language.GetTileName(item.ItemId) + "  "
 					+ (item.BuyPrice > -1 ? item.BuyPrice + " " + language.GetText("chits") : language.GetText("inCargo", InventoryUtil.GetAmount((byte) item.ItemId)));
 			}
-			DrawWindow(language.GetTileName(214), text, Sdars.SHIP_FACTORY_MENU);
+			DrawWindow(language.GetTileName(Constant.TILE_PL_SYSTEM), text, Sdars.SHIP_FACTORY_MENU);
 		}
 
 		private void DrawPetroopPump(Entity entity)
