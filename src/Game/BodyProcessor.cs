@@ -955,7 +955,7 @@ namespace Game
             {
                 for (int i = 0; i < buildTemplate.resources.GetLength(0); i++)
                 {
-                    InventoryUtil.Take(buildTemplate.resources[i, 0], (short) buildTemplate.resources[i, 1]);
+                    InventoryUtil.Take(buildTemplate.resources[i, 0], buildTemplate.resources[i, 1]);
                 }
             }
 
@@ -1560,11 +1560,11 @@ namespace Game
                     TransmissionUtil.Send((byte) (GameState.doggos ? 31 : 26), ProgramState.language.GetText("lintoriansDestroyed"));
                     break;
                 case "Grog α":
-                    TransmissionUtil.Send((byte) 24, ProgramState.language.GetText("grogADestroyed"));
+                    TransmissionUtil.Send(24, ProgramState.language.GetText("grogADestroyed"));
                     GameState.storyPoint = StoryConstant.GROG_A_DESTROYED;
                     break;
                 case "Grog ß":
-                    TransmissionUtil.Send((byte) 24, ProgramState.language.GetText("grogBDestroyed"));
+                    TransmissionUtil.Send(24, ProgramState.language.GetText("grogBDestroyed"));
                     GameState.storyPoint = StoryConstant.GROG_B_DESTROYED;
                     break;
             }
@@ -1576,7 +1576,7 @@ namespace Game
             }
             else
             {
-                system.entities[GameState.energyFunnelAimEntity] = new Entity(ProgramState.language.GetText("debrisField"), (byte) 1, (byte) 0, system.entities[GameState.energyFunnelAimEntity].distance, system.entities[GameState.energyFunnelAimEntity].angle, (byte) 0);
+                system.entities[GameState.energyFunnelAimEntity] = new Entity(ProgramState.language.GetText("debrisField"), EntityType.RocksType, 0, system.entities[GameState.energyFunnelAimEntity].distance, system.entities[GameState.energyFunnelAimEntity].angle, 0);
                 CosmosGenerator.GenerateRocksMap(system.entities[GameState.energyFunnelAimEntity]);
             }
 
@@ -1621,7 +1621,7 @@ namespace Game
                 else if (action == Sdars.ACTION_INFO)
                 {
                     beeper.BeepMessage();
-                    GameState.showInfoForTile = (short) GameState.currentMenu[GameState.menuChoice].ItemId;
+                    GameState.showInfoForTile = GameState.currentMenu[GameState.menuChoice].ItemId;
                 }
                 else if (action == Sdars.ACTION_BACK)
                 {
@@ -1970,11 +1970,11 @@ namespace Game
 
             if (random.Next(2) == 0)
             {
-                planets[planets.Length - 1] = new Entity(LanguageUtil.GenerateUnknownName(), (byte) 8, (byte) 0, random.Next(50, 190), random.Next(36) * 10, true, (byte) 3, (byte) 4, (byte) 100);
+                planets[planets.Length - 1] = new Entity(LanguageUtil.GenerateUnknownName(), EntityType.GuttelusType, 0, random.Next(50, 190), random.Next(36) * 10, true, 3, 4, 100);
             }
             else
             {
-                planets[planets.Length - 1] = new Entity(LanguageUtil.GenerateUnknownName(), (byte) 9, (byte) 0, random.Next(50, 190), random.Next(36) * 10, false, (byte) 20, (byte) 100, (short) (random.Next(9975) + 25));
+                planets[planets.Length - 1] = new Entity(LanguageUtil.GenerateUnknownName(), EntityType.DrengelusType, 0, random.Next(50, 190), random.Next(36) * 10, false, 20, 100, (short) (random.Next(9975) + 25));
             }
 
             system.entities = new Entity[planets.Length];
@@ -2184,7 +2184,7 @@ namespace Game
                 Transmission lastTransmission = TransmissionUtil.GetCurrent();
                 if (lastTransmission == null || !lastTransmission.text.Equals(ProgramState.language.GetText("spaceStationDamage")))
                 {
-                    TransmissionUtil.Send((byte) 5, GameState.inSystem, GameState.inEntity, ProgramState.language.GetText("spaceStationDamage"));
+                    TransmissionUtil.Send(5, GameState.inSystem, GameState.inEntity, ProgramState.language.GetText("spaceStationDamage"));
                 }
             }
         }
