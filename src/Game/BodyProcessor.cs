@@ -1917,34 +1917,34 @@ namespace Game
         private void CheckAreaForSuperStructure(System system, Entity entity, int x, int z)
         {
             bool shouldExit = false;
-            for (int areaIterator = GameState.checkForSuperStructureX - 4; areaIterator <= GameState.checkForSuperStructureX && !shouldExit; areaIterator++)
+            for (int areaIteratorX = GameState.checkForSuperStructureX - 4; areaIteratorX <= GameState.checkForSuperStructureX && !shouldExit; areaIteratorX++)
             {
-                for (int areaIterator2 = GameState.checkForSuperStructureZ - 4; areaIterator2 <= GameState.checkForSuperStructureZ && !shouldExit; areaIterator2++)
+                for (int areaIteratorZ = GameState.checkForSuperStructureZ - 4; areaIteratorZ <= GameState.checkForSuperStructureZ && !shouldExit; areaIteratorZ++)
                 {
-                    switch (TileUtil.FindSuperStructure(entity, areaIterator, areaIterator2))
+                    switch (TileUtil.FindSuperStructure(entity, areaIteratorX, areaIteratorZ))
                     {
                         case 212:
-                            this.BuildVersePortal(system, entity, areaIterator, areaIterator2);
+                            this.BuildVersePortal(system, entity, areaIteratorX, areaIteratorZ);
                             shouldExit = true;
                             break;
                         case 213:
-                            this.BuildParticleAccelerator(entity, areaIterator, areaIterator2);
+                            this.BuildParticleAccelerator(entity, areaIteratorX, areaIteratorZ);
                             shouldExit = true;
                             break;
                         case Constant.TILE_PL_SYSTEM:
-                            this.BuildShipFactory(system, entity, areaIterator, areaIterator2);
+                            this.BuildShipFactory(system, entity, areaIteratorX, areaIteratorZ);
                             shouldExit = true;
                             break;
                         case 215:
-                            this.BuildTerraformer(entity, areaIterator, areaIterator2);
+                            this.BuildTerraformer(entity, areaIteratorX, areaIteratorZ);
                             shouldExit = true;
                             break;
                         case 216:
-                            this.BuildEnergyFunnel(entity, areaIterator, areaIterator2);
+                            this.BuildEnergyFunnel(entity, areaIteratorX, areaIteratorZ);
                             shouldExit = true;
                             break;
                         case 206:
-                            this.BuildGreyOrb(entity, areaIterator, areaIterator2);
+                            this.BuildGreyOrb(entity, areaIteratorX, areaIteratorZ);
                             shouldExit = true;
                             break;
                     }
