@@ -518,12 +518,12 @@ namespace Game
 
                         for (int i = 0; i < Constant.ORE_GATHERS_PER_LOAD; i++)
                         {
-                            int  rnd  = random.Next(Constant.ORE_ROLL_RANGE);
-                            byte roll = 0;
+                            int  roll       = random.Next(Constant.ORE_ROLL_RANGE);
+                            byte lowerBound = 0;
 
                             for (int j = 0; j < Constant.MATERIAL_LOOT_TABLE.GetLength(0); j++)
                             {
-                                if (rnd >= roll && rnd < Constant.MATERIAL_LOOT_TABLE[j, 2])
+                                if (roll >= lowerBound && roll < Constant.MATERIAL_LOOT_TABLE[j, 2])
                                 {
                                     byte   resource    = (byte) Constant.MATERIAL_LOOT_TABLE[j, 0];
                                     short  amount      = (byte) random.Next(1, Constant.MATERIAL_LOOT_TABLE[j, 1] + 1);
@@ -531,7 +531,7 @@ namespace Game
                                     InventoryUtil.Give(resource, amount);
                                     text += "<br/>" + ProgramState.language.GetTileName(resource) + " (x" + amount + ")";
 
-                                    roll = (byte) Constant.MATERIAL_LOOT_TABLE[j, 2];
+                                    lowerBound = (byte) Constant.MATERIAL_LOOT_TABLE[j, 2];
                                 }
                             }
                         }
@@ -1294,13 +1294,13 @@ namespace Game
                 }
             }
 
-            string text2                 = ProgramState.language.GetText("pilotTransmissionNoResource", ship.name);
+            string noResourceText            = ProgramState.language.GetText("pilotTransmissionNoResource", ship.name);
             Transmission currentTransmission = TransmissionUtil.GetCurrent();
 
-            if (currentTransmission == null || !currentTransmission.text.Equals(text2))
+            if (currentTransmission == null || !currentTransmission.text.Equals(noResourceText))
             {
                 ShipUtil.AddLeftBridgeChat(ProgramState.language.GetText("hailedTransmission"), 0);
-                TransmissionUtil.Send(CrewUtil.GetPortraitFrame(ship.species), GameState.inSystem, text2);
+                TransmissionUtil.Send(CrewUtil.GetPortraitFrame(ship.species), GameState.inSystem, noResourceText);
             }
         }
 
