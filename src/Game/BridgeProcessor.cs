@@ -85,7 +85,7 @@ namespace Game
 
                         break;
                     case (int) Sdars.ActionIndex.BridgeToWalkAbout:
-                        GameUtil.Transition(GameState.zoom, (byte) 0);
+                        GameUtil.Transition(GameState.zoom, Constant.MENU_DEFAULT);
 
                         break;
                 }
@@ -103,7 +103,7 @@ namespace Game
                     }
                     else
                     {
-                        GameUtil.Transition(GameState.zoom, (byte) 0);
+                        GameUtil.Transition(GameState.zoom, Constant.MENU_DEFAULT);
                     }
                 }
             }
@@ -1184,7 +1184,7 @@ namespace Game
             }
             else
             {
-                ship.orders[GameState.selectedOrder][4] = 0;
+                ship.orders[GameState.selectedOrder][4] = Constant.NAVIGATION_ORDER;
             }
         }
 
@@ -1387,9 +1387,9 @@ namespace Game
                     TransmissionUtil.Send(CrewUtil.GetPortraitFrame(ship.species), text);
 
                     //Handle the fact we are expecting a story point, but due to random tables they've strayed from the path
-                    if (GameState.storyPoint == 6)
+                    if (GameState.storyPoint == StoryConstant.INTRO_COMPLETE)
                     {
-                        GameState.storyPoint = 7;
+                        GameState.storyPoint = StoryConstant.LOOKING_FOR_PIRATE_STATION;
                     }
                 }
             }
@@ -1466,7 +1466,7 @@ namespace Game
         private void Leave()
         {
             beeper.BeepAcknowledge();
-            GameState.menuChoice = 0;
+            GameState.menuChoice = Constant.MENU_DEFAULT;
             GameState.room       = Constant.DECKPLATE_ROOM;
         }
     }
