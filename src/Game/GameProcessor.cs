@@ -473,14 +473,14 @@ namespace Game
 
 							GameState.headline = ProgramState.language.GetText("eventPollution") + entity.name;
 						} else {
-							bool canCollide = false;
+							bool makesLifeForms = false;
 
 							if(TileUtil.IsAdjacentToGround(entity, x, z, 101) || TileUtil.IsAdjacentToGround(entity, x, z, 100) || TileUtil.IsAdjacentToAir(entity, x, z, 94) || 
 							   TileUtil.IsAdjacentToAir(entity, x, z, 122) || GameState.activeTileTick % 3 == 0) {
-								canCollide = true;
+								makesLifeForms = true;
 							}
 
-							if(canCollide) {
+							if(makesLifeForms) {
 								FloodFillUtil.FindLocationToPlace(entity, x, z, 192);
 
 								if (GameState.lastFilledX > -1 && GameState.lastFilledZ > -1) {
@@ -490,15 +490,15 @@ namespace Game
 						}
 						break;
 					case 110:
-						bool canCollideExhaust = true;
+						bool makesPower = true;
 
 						if(TileUtil.IsAdjacentToGround(entity, x, z, 101) || TileUtil.IsAdjacentToAir(entity, x, z, 17)) {
 							if(GameState.activeTileTick % 3 != 0) {
-								canCollideExhaust = false;
+								makesPower = false;
 							}
 						}
 
-						if(systemLit && canCollideExhaust) {
+						if(systemLit && makesPower) {
 							FloodFillUtil.FindLocationToPlace(entity, x, z, 196);
 
 							if (GameState.lastFilledX > -1 && GameState.lastFilledZ > -1) {
@@ -870,38 +870,38 @@ namespace Game
 						break;
 					case 215:
 						if(entity.HasAtmosphere()) {
-							int hugeX = random.Next(entity.GetWidth());
-							int hugeZ = random.Next(entity.GetEditableDepth());
+							int terraformX = random.Next(entity.GetWidth());
+							int terraformZ = random.Next(entity.GetEditableDepth());
 
-							switch(entity.GetAir(hugeX, hugeZ)) {
+							switch(entity.GetAir(terraformX, terraformZ)) {
 								case 0:
 									break;
 								case 93:
-									entity.SetAir(hugeX, hugeZ, 15);
+									entity.SetAir(terraformX, terraformZ, 15);
 									break;
 								default:
-									switch(entity.GetGround(hugeX, hugeZ)) {
+									switch(entity.GetGround(terraformX, terraformZ)) {
 										case 98:
 										case 102:
-											entity.SetGround(hugeX, hugeZ, 99);
+											entity.SetGround(terraformX, terraformZ, 99);
 											break;
 										case 99:
-											entity.SetGround(hugeX, hugeZ, 100);
+											entity.SetGround(terraformX, terraformZ, 100);
 											break;
 										case 100:
-											if(entity.GetGround(hugeX - 1, hugeZ) == 100 && entity.GetGround(hugeX + 1, hugeZ) == 100 && entity.GetGround(hugeX, hugeZ - 1) == 100 && entity.GetGround(hugeX, hugeZ + 1) == 100) {
-												entity.SetGround(hugeX, hugeZ, 101);
+											if(entity.GetGround(terraformX - 1, terraformZ) == 100 && entity.GetGround(terraformX + 1, terraformZ) == 100 && entity.GetGround(terraformX, terraformZ - 1) == 100 && entity.GetGround(terraformX, terraformZ + 1) == 100) {
+												entity.SetGround(terraformX, terraformZ, 101);
 											}
 											break;
 									}
 									break;
 							}
 						} else {
-							int hugeX = random.Next(entity.GetWidth());
-							int hugeZ = random.Next(entity.GetEditableDepth());
+							int terraformX = random.Next(entity.GetWidth());
+							int terraformZ = random.Next(entity.GetEditableDepth());
 
-							if(entity.GetGround(hugeX, hugeZ) > 0 && entity.GetAir(hugeX, hugeZ) == 0) {
-								entity.SetAir(hugeX, hugeZ, 15);
+							if(entity.GetGround(terraformX, terraformZ) > 0 && entity.GetAir(terraformX, terraformZ) == 0) {
+								entity.SetAir(terraformX, terraformZ, 15);
 
 								byte firstTile = entity.GetClearTile();
 
@@ -1358,11 +1358,11 @@ namespace Game
 		}
 
 		bool TileIsNearby(Entity entity, int x, int z, byte tile) {
-			for (int xDifference = x - 2; xDifference <= x + 2; xDifference++) {
-				for (int zDifference = z - 2; zDifference <= z + 2; zDifference++) {
-					if (entity.GetAir(xDifference, zDifference) == tile) {
-						GameState.pickedFromX2 = xDifference;
-						GameState.pickedFromZ2 = zDifference;
+			for (int nearbyX = x - 2; nearbyX <= x + 2; nearbyX++) {
+				for (int nearbyZ = z - 2; nearbyZ <= z + 2; nearbyZ++) {
+					if (entity.GetAir(nearbyX, nearbyZ) == tile) {
+						GameState.pickedFromX2 = nearbyX;
+						GameState.pickedFromZ2 = nearbyZ;
 
 						return true;
 					}
