@@ -87,7 +87,7 @@ namespace Game
 					GameState.searchingForSystem = false;
 					GameState.searchingForShip = false;
 
-					Sdars.lastAction = 10;
+					Sdars.lastAction = Sdars.ACTION_QUIT;
 					ParticleUtil.Reset();
 
 					Save(4);
@@ -253,7 +253,7 @@ namespace Game
 
 							foreach (Ship ship in GameState.transientSystemShips) {
 								if (ship != null && ship.name.ToLower().Equals(ProgramState.typedString.Trim().ToLower())) {
-									GameState.transmissionStaticUpdate = ProgramUtil.GetMillis() + 500;
+									GameState.transmissionStaticUpdate = ProgramUtil.GetMillis() + Constant.STATIC_LENGTH;
 
 									GameState.selectedOrder = 0;
 									GameState.selectedShip = index;
@@ -268,7 +268,7 @@ namespace Game
 
 								foreach (Ship ship in GameState.transientSystemShips) {
 									if (ship != null && ship.name.ToLower().Contains(ProgramState.typedString.Trim().ToLower())) {
-										GameState.transmissionStaticUpdate = ProgramUtil.GetMillis() + 500;
+										GameState.transmissionStaticUpdate = ProgramUtil.GetMillis() + Constant.STATIC_LENGTH;
 
 										GameState.selectedOrder = 0;
 										GameState.selectedShip = index;
@@ -376,7 +376,7 @@ namespace Game
 			}
 
 			if(currentTime >= lastSmoothedShipUpdate + 20) { // 50 calls per second
-				if(GameState.zoom != 500) {
+				if(GameState.zoom != Constant.HALF_MILE) {
 					int to;
 					if(GameState.zoom == 100) {
 						to = GameState.shipDirection * 30;
@@ -435,7 +435,7 @@ namespace Game
 							byte airTile = entity.GetAir(activeTile.X, activeTile.Z);
 
 							if (ActiveTileUtil.AirTileTypeIsActive(airTile)) {
-								ProcessTile(system, entity, groundTile, airTile, activeTile.X, activeTile.Z, entity.GetClearTile(), system.type != 1 && system.type != 7 && system.type != 3, i);
+								ProcessTile(system, entity, groundTile, airTile, activeTile.X, activeTile.Z, entity.GetClearTile(), system.type != Constant.CIVILISATION && system.type != Constant.SPACE_STATION && system.type != Constant.ORBITAL_SERVICES, i);
 							} else {
 								ActiveTileUtil.ClearActiveTile(i);
 							}
@@ -649,9 +649,9 @@ namespace Game
 						bool plasmaSupply = false;
 
 						if(groundTile == 100 || groundTile == 101 || groundTile == 192 || groundTile == 196) {
-							if(entity.type == 2) {
+							if(entity.type == EntityType.MoonType) {
 								entity.SetGroundRaw(x, z, 98);
-							} else if(entity.type == 3) {
+							} else if(entity.type == EntityType.PlanetType) {
 								entity.SetGroundRaw(x, z, 99);
 							} else {
 								entity.SetGroundRaw(x, z, empty);
@@ -741,9 +741,9 @@ namespace Game
 						break;
 					case 233:
 						if(groundTile == 100 || groundTile == 101) {
-							if(entity.type == 2) {
+							if(entity.type == EntityType.MoonType) {
 								entity.SetGroundRaw(x, z, 98);
-							} else if(entity.type == 3) {
+							} else if(entity.type == EntityType.PlanetType) {
 								entity.SetGroundRaw(x, z, 99);
 							} else {
 								entity.SetGroundRaw(x, z, empty);
