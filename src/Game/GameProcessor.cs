@@ -1153,7 +1153,7 @@ namespace Game
 							break;
 						case 34:
 							GameState.pickedTileResult = 255;
-							GameState.pickedResource = 130;
+							GameState.pickedResource = Constant.EXT_TYPE_CONSUMABLE_PETRO;
 							break;
 						case 35:
 							GameState.pickedTileResult = 255;
@@ -1223,7 +1223,7 @@ namespace Game
 							break;
 						case 65:
 							GameState.pickedTileResult = 255;
-							GameState.pickedResource = 130;
+							GameState.pickedResource = Constant.EXT_TYPE_CONSUMABLE_PETRO;
 							break;
 						case 142:
 							if (TileIsNearby(entity, x, z, 10)) {
