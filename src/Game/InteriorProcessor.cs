@@ -211,70 +211,70 @@ namespace Game {
                 bool isPiratePort = EntityUtil.IsPiratePort(system, entity);
 
                 // Set availability indicators
-                Sdars.availableActions[75] = (GameState.inSystem + GameState.inEntity) % 2 == 0;
-                Sdars.availableActions[74] = (GameState.inSystem + GameState.inEntity) % 2 == 1;
-                Sdars.availableActions[19] = !GameState.destructionSystemOn;
-                Sdars.availableActions[79] = isPiratePort;
-                Sdars.availableActions[78] = !isPiratePort;
+                Sdars.availableActions[Sdars.ACTION_ADDONS_SHOP] = (GameState.inSystem + GameState.inEntity) % 2 == 0;
+                Sdars.availableActions[Sdars.ACTION_PARTS_SHOP] = (GameState.inSystem + GameState.inEntity) % 2 == 1;
+                Sdars.availableActions[Sdars.ACTION_BACK] = !GameState.destructionSystemOn;
+                Sdars.availableActions[Sdars.ACTION_PIRATE_SHOP] = isPiratePort;
+                Sdars.availableActions[Sdars.ACTION_ADMINISTRATION] = !isPiratePort;
 
                 switch(Sdars.GetAction(Sdars.INTERIOR_STATION_MENU)) {
-                    case 32:
+                    case Sdars.ACTION_BRIDGE:
                         SeekWaypoint(0);
                         break;
 
-                    case 35:
+                    case Sdars.ACTION_READYROOM:
                         SeekWaypoint(4);
                         break;
 
-                    case 38:
+                    case Sdars.ACTION_JOHN:
                         SeekWaypoint(8);
                         break;
 
-                    case 33:
+                    case Sdars.ACTION_CARGO_BAY:
                         SeekWaypoint(10);
                         break;
 
-                    case 34:
+                    case Sdars.ACTION_ENGINEERING:
                         SeekWaypoint(19);
                         break;
 
-                    case 36:
+                    case Sdars.ACTION_QUARTERS:
                         SeekWaypoint(15);
                         break;
 
-                    case 37:
+                    case Sdars.ACTION_DATABASE:
                         if(GameState.player3dX < 32)
                             SeekWaypoint(13);
                         else
                             SeekWaypoint(40);
                         break;
 
-                    case 73:
+                    case Sdars.ACTION_BAR_SHOP:
                         SeekWaypoint(28);
                         break;
 
-                    case 74:
-                    case 75:
+                    case Sdars.ACTION_PARTS_SHOP:
+                    case Sdars.ACTION_ADDONS_SHOP:
                         SeekWaypoint(26);
                         break;
 
-                    case 76:
+                    case Sdars.ACTION_SCRAP_SHOP:
                         SeekWaypoint(35);
                         break;
 
-                    case 77:
+                    case Sdars.ACTION_BANK:
                         SeekWaypoint(33);
                         break;
 
-                    case 78:
+                    case Sdars.ACTION_ADMINISTRATION:
                         SeekWaypoint(39);
                         break;
 
-                    case 79:
+                    case Sdars.ACTION_PIRATE_SHOP:
                         SeekWaypoint(37);
                         break;
 
-                    case 19:
+                    case Sdars.ACTION_BACK:
                         NavigateToExit(entity, isPiratePort);
                         break;
                 }
@@ -289,38 +289,38 @@ namespace Game {
 
         private void HandleShipInterior() {
             if(!ProgramState.typing && !ProgramState.keyLock) {
-                Sdars.availableActions[19] = !GameState.destructionSystemOn;
+                Sdars.availableActions[Sdars.ACTION_BACK] = !GameState.destructionSystemOn;
 
                 switch(Sdars.GetAction(Sdars.INTERIOR_SHIP_MENU)) {
-                    case 32:
+                    case Sdars.ACTION_BRIDGE:
                         SeekWaypoint(0);
                         break;
 
-                    case 35:
+                    case Sdars.ACTION_READYROOM:
                         SeekWaypoint(4);
                         break;
 
-                    case 38:
+                    case Sdars.ACTION_JOHN:
                         SeekWaypoint(8);
                         break;
 
-                    case 33:
+                    case Sdars.ACTION_CARGO_BAY:
                         SeekWaypoint(10);
                         break;
 
-                    case 34:
+                    case Sdars.ACTION_ENGINEERING:
                         SeekWaypoint(19);
                         break;
 
-                    case 36:
+                    case Sdars.ACTION_QUARTERS:
                         SeekWaypoint(15);
                         break;
 
-                    case 37:
+                    case Sdars.ACTION_DATABASE:
                         SeekWaypoint(13);
                         break;
 
-                    case 19:
+                    case Sdars.ACTION_BACK:
                         Leave();
                         break;
                 }
@@ -366,7 +366,7 @@ namespace Game {
             if(MathsUtil.IsSimilar(GameState.camera3dX, 8d*GameState.player3dX) && MathsUtil.IsSimilar(GameState.camera3dZ, 8d*GameState.player3dZ)) {
                 playerMoving = false;
 
-                if(GameState.room == 5 && GameState.camera3dAngleY == MathsUtil.WrapValue(GameState.player3dDirection * 45)) {
+                if(GameState.room == Constant.DECKPLATE_ROOM && GameState.camera3dAngleY == MathsUtil.WrapValue(GameState.player3dDirection * 45)) {
                     ProcessMovementControls(entity);
                 }
 
@@ -991,7 +991,7 @@ namespace Game {
 
         private void Leave() {
             beeper.BeepAcknowledge();
-            GameState.room = 5;
+            GameState.room = Constant.ROOM_SHIP_DEFAULT;
             int none = -1;
             GameState.moveToWaypoint = (short)none;
             GameState.seekingWaypoint = (short)none;
