@@ -338,9 +338,8 @@ namespace Game {
                 /*
                  * Already seeking this waypoint: jump straight to it.
                  */
-                int none = -1;
-                GameState.moveToWaypoint = (short)none;
-                GameState.seekingWaypoint = (short)none;
+                GameState.moveToWaypoint = -1;
+                GameState.seekingWaypoint = -1;
 
                 InteriorUtil.PutPlayerOnWaypoint(waypointIndex);
                 DetectWaypoint();
@@ -357,9 +356,8 @@ namespace Game {
 
             if(!ProgramState.typing) {
                 if(input.upKey || input.wKey || input.downKey || input.sKey || input.aKey || input.dKey) {
-                    int none = -1;
-                    GameState.moveToWaypoint = (short)none;
-                    GameState.seekingWaypoint = (short)none;
+                    GameState.moveToWaypoint = -1;
+                    GameState.seekingWaypoint = -1;
                 }
             }
 
@@ -377,8 +375,8 @@ namespace Game {
                 /*
                  * Close corridor
                  */
-                InteriorUtil.ChangeTile(GameState.spaceStationMap, 48, 32, (short)0, (byte)73);
-                InteriorUtil.ChangeTile(GameState.spaceStationMap, 21, 41, (byte)16);
+                InteriorUtil.ChangeTile(GameState.spaceStationMap, 48, 32, 0, 73);
+                InteriorUtil.ChangeTile(GameState.spaceStationMap, 21, 41, 16);
                 GameState.magic = false;
             }
         }
@@ -406,9 +404,8 @@ namespace Game {
                 }
 
                 if(input.leftKey) {
-                    int none = -1;
-                    GameState.moveToWaypoint = (short)none;
-                    GameState.seekingWaypoint = (short)none;
+                    GameState.moveToWaypoint = -1;
+                    GameState.seekingWaypoint = -1;
 
                     if(GameState.player3dDirection > 0) {
                         GameState.player3dDirection--;
@@ -419,9 +416,8 @@ namespace Game {
                 }
 
                 if(input.rightKey) {
-                    int none = -1;
-                    GameState.moveToWaypoint = (short)none;
-                    GameState.seekingWaypoint = (short)none;
+                    GameState.moveToWaypoint = -1;
+                    GameState.seekingWaypoint = -1;
 
                     if(GameState.player3dDirection < 7) {
                         GameState.player3dDirection++;
@@ -441,9 +437,8 @@ namespace Game {
 
         private void AttemptToMoveInDirection(Entity entity, byte direction) {
             playerMoving = true;
-            int none = -1;
-            GameState.moveToWaypoint = (short)none;
-            GameState.seekingWaypoint = (short)none;
+            GameState.moveToWaypoint = -1;
+            GameState.seekingWaypoint = -1;
 
             switch (direction) {
                 case 0:
@@ -553,8 +548,8 @@ namespace Game {
                                 if(isPiratePort) {
                                     ProgramUtil.Message(ObfuscationUtil.Deobfuscate(""));
 
-                                    InteriorUtil.ChangeTile(GameState.spaceStationMap, 48, 32, (short)14, (byte)78);
-                                    InteriorUtil.ChangeTile(GameState.spaceStationMap, 21, 41, (byte)82);
+                                    InteriorUtil.ChangeTile(GameState.spaceStationMap, 48, 32, 14, 78);
+                                    InteriorUtil.ChangeTile(GameState.spaceStationMap, 21, 41, 82);
                                     GameState.magic = true;
                                 }
                                 break;
@@ -672,31 +667,31 @@ namespace Game {
         private void DetectAvatar() {
             switch(GameState.texture3dTiles[GameState.player3dLookingAtX, GameState.player3dLookingAtZ]) {
                 case 62:
-                    Converse(((byte)random.Next(4)));
+                    Converse((byte)random.Next(4));
                     break;
 
                 case 68:
-                    Converse(((byte)(27 + random.Next(4))));
+                    Converse((byte)(27 + random.Next(4)));
                     break;
 
                 case 63:
-                    Converse(((byte)(4 + random.Next(4))));
+                    Converse((byte)(4 + random.Next(4)));
                     break;
 
                 case 64:
-                    Converse(((byte)(8 + random.Next(4))));
+                    Converse((byte)(8 + random.Next(4)));
                     break;
 
                 case 65:
-                    Converse(((byte)(12 + random.Next(4))));
+                    Converse((byte)(12 + random.Next(4)));
                     break;
 
                 case 66:
-                    Converse(((byte)(16 + random.Next(4))));
+                    Converse((byte)(16 + random.Next(4)));
                     break;
 
                 case 67:
-                    Converse(((byte)(20 + random.Next(4))));
+                    Converse((byte)(20 + random.Next(4)));
                     break;
             }
         }
@@ -739,7 +734,7 @@ namespace Game {
                 beeper.BeepMessage();
                 ProgramUtil.Message(ObfuscationUtil.Deobfuscate(""));
 
-                InteriorUtil.ChangeTile(GameState.spaceStationMap, 37, 19, (short)4, (byte)6);
+                InteriorUtil.ChangeTile(GameState.spaceStationMap, 37, 19, 4, 6);
             }
 
             if(GameState.player3dX == 36 && GameState.player3dZ == 20) {
@@ -755,7 +750,7 @@ namespace Game {
                      * Project a path from the nearest waypoint
                      */
                     int minSqrDist = int.MaxValue;
-                    short nearestWaypoint = (short)-1;
+                    short nearestWaypoint = -1;
 
                     for(short w=0; w<InteriorMap.INTERIOR_WAYPOINTS.GetLength(0); w++) {
                         int dx = GameState.player3dX - InteriorMap.INTERIOR_WAYPOINTS[w,0];
@@ -782,39 +777,39 @@ namespace Game {
 
                     if(waypointX == GameState.player3dX) {
                         if(waypointZ < GameState.player3dZ) {
-                            GameState.player3dDirection = (byte)4;
+                            GameState.player3dDirection = 4;
                         }
 
                         if(waypointZ > GameState.player3dZ) {
-                            GameState.player3dDirection = (byte)0;
+                            GameState.player3dDirection = 0;
                         }
                     }
 
                     if(waypointX < GameState.player3dX) {
                         if(waypointZ == GameState.player3dZ) {
-                            GameState.player3dDirection = (byte)6;
+                            GameState.player3dDirection = 6;
                         }
 
                         if(waypointZ < GameState.player3dZ) {
-                            GameState.player3dDirection = (byte)5;
+                            GameState.player3dDirection = 5;
                         }
 
                         if(waypointZ > GameState.player3dZ) {
-                            GameState.player3dDirection = (byte)7;
+                            GameState.player3dDirection = 7;
                         }
                     }
 
                     if(waypointX > GameState.player3dX) {
                         if(waypointZ == GameState.player3dZ) {
-                            GameState.player3dDirection = (byte)2;
+                            GameState.player3dDirection = 2;
                         }
 
                         if(waypointZ < GameState.player3dZ) {
-                            GameState.player3dDirection = (byte)3;
+                            GameState.player3dDirection = 3;
                         }
 
                         if(waypointZ > GameState.player3dZ) {
-                            GameState.player3dDirection = (byte)1;
+                            GameState.player3dDirection = 1;
                         }
                     }
 
@@ -957,7 +952,7 @@ namespace Game {
 
         private void NavigateToExit(Entity entity, bool isPiratePort) {
             int minSqrDist = int.MaxValue;
-            short nearestWaypoint = (short)-1;
+            short nearestWaypoint = -1;
 
             for(short w=0; w<InteriorMap.INTERIOR_WAYPOINTS.GetLength(0); w++) {
                 int dx = GameState.player3dX - InteriorMap.INTERIOR_WAYPOINTS[w,0];
@@ -992,9 +987,8 @@ namespace Game {
         private void Leave() {
             beeper.BeepAcknowledge();
             GameState.room = Constant.ROOM_SHIP_DEFAULT;
-            int none = -1;
-            GameState.moveToWaypoint = (short)none;
-            GameState.seekingWaypoint = (short)none;
+            GameState.moveToWaypoint = -1;
+            GameState.seekingWaypoint = -1;
 
             if(GameState.destructionSystemOn) {
                 ProgramUtil.Message(ProgramState.language.GetText("cannotLeaveDestructOn"));
