@@ -697,17 +697,17 @@ namespace Game {
         }
 
         private void Converse(byte frame) {
-            int i = random.Next(33);
+            int conversationIndex = random.Next(33);
 
-            if(i==0 && (frame<4 || frame>7)) {
-                i = 1 + random.Next(32);
+            if(conversationIndex==0 && (frame<4 || frame>7)) {
+                conversationIndex = 1 + random.Next(32);
             }
 
             if(GameState.doggos && frame>=0 && frame<=3) {
                 frame += 27;
             }
 
-            GameState.conversation = new Transmission(frame, -1, -1, -1, -1, random.Next(5)==0 ? LanguageUtil.GetRandomNonsense() : ProgramState.language.GetText("patronConversation" + i.ToString()));
+            GameState.conversation = new Transmission(frame, -1, -1, -1, -1, random.Next(5)==0 ? LanguageUtil.GetRandomNonsense() : ProgramState.language.GetText("patronConversation" + conversationIndex.ToString()));
             GameState.conversationCanBeRecruited = false;
         }
 
