@@ -97,15 +97,15 @@ namespace Game
 			bool collectibleFound = false;
 			for (byte i = 0; i < 16; i ++)
 			{
-				if (AttributeUtil.Contains(GameState.collectibles, (byte) (i + 240)))
+				if (AttributeUtil.Contains(GameState.collectibles, (byte) (i + Constant.EXT_TYPE_COLLECTIBLE_DEFAULT)))
 				{
 					collectibleFound = true;
-					if      (i <  3) Resource.wallTextures[40].DrawOn(Resource.items[i + 240], i % 3 * 11,14);
-					else if (i <  6) Resource.wallTextures[41].DrawOn(Resource.items[i + 240], i % 3 * 11,14);
-					else if (i <  9) Resource.wallTextures[42].DrawOn(Resource.items[i + 240], i % 3 * 11,14);
-					else if (i < 12) Resource.wallTextures[40].DrawOn(Resource.items[i + 240], i % 3 * 11, 0);
-					else if (i < 15) Resource.wallTextures[41].DrawOn(Resource.items[i + 240], i % 3 * 11, 0);
-					else             Resource.wallTextures[42].DrawOn(Resource.items[i + 240], i % 3 * 11, 0);
+					if      (i <  3) Resource.wallTextures[40].DrawOn(Resource.items[i + Constant.EXT_TYPE_COLLECTIBLE_DEFAULT], i % 3 * 11,14);
+					else if (i <  6) Resource.wallTextures[41].DrawOn(Resource.items[i + Constant.EXT_TYPE_COLLECTIBLE_DEFAULT], i % 3 * 11,14);
+					else if (i <  9) Resource.wallTextures[42].DrawOn(Resource.items[i + Constant.EXT_TYPE_COLLECTIBLE_DEFAULT], i % 3 * 11,14);
+					else if (i < 12) Resource.wallTextures[40].DrawOn(Resource.items[i + Constant.EXT_TYPE_COLLECTIBLE_DEFAULT], i % 3 * 11, 0);
+					else if (i < 15) Resource.wallTextures[41].DrawOn(Resource.items[i + Constant.EXT_TYPE_COLLECTIBLE_DEFAULT], i % 3 * 11, 0);
+					else             Resource.wallTextures[42].DrawOn(Resource.items[i + Constant.EXT_TYPE_COLLECTIBLE_DEFAULT], i % 3 * 11, 0);
 				}
 			}
 			if (!collectibleFound)
@@ -158,13 +158,13 @@ namespace Game
 				{
 					if (x == InteriorMap.QUARTERS_MAP[i, 0] && z == InteriorMap.QUARTERS_MAP[i, 1])
 					{
-						if (GameState.crew[InteriorMap.QUARTERS_MAP[i, 2], 0] == 0)
+						if (GameState.crew[InteriorMap.QUARTERS_MAP[i, 2], Constant.CREW_KEY_TYPE] == 0)
 						{
 							face.textureIndex = 73;
 						}
 						else
 						{
-							face.textureIndex = CrewUtil.GetCrewTexture(GameState.crew[InteriorMap.QUARTERS_MAP[i, 2], 0]);
+							face.textureIndex = CrewUtil.GetCrewTexture(GameState.crew[InteriorMap.QUARTERS_MAP[i, 2], Constant.CREW_KEY_TYPE]);
 						}
 						break;
 					}
