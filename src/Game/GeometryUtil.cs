@@ -88,7 +88,7 @@ namespace Game
 				return;
 			}
 
-			int k = 0;
+			int entityIndex = 0;
 			foreach (Entity3D entity in GameState.entities3d)
 			{
 				if (entity != null)
@@ -104,12 +104,12 @@ namespace Game
 						AddBillboardEntity(ref geometry, entity.tileX, entity.tileZ, geometry.lastNode, MiniGameUtil.GetEntityTextureId(entity));
 					}
 				}
-				k ++;
+				entityIndex ++;
 			}
 
 			if (error)
 			{
-				ProgramUtil.Warn(ProgramState.language.GetText("errorNodeOverflow") + "E: " + k);
+				ProgramUtil.Warn(ProgramState.language.GetText("errorNodeOverflow") + "E: " + entityIndex);
 				GameState.recalculating3dGeometry = false;
 				return;
 			}
