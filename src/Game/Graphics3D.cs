@@ -532,8 +532,7 @@ namespace Game
                 {
                     if (i >= 0 && i < screenWidth)
                     {
-                        double xDiff2 = screenXEnd - screenXStart;
-                        var proportion = (i - screenXStart) / xDiff2;
+                        var proportion = (i - screenXStart) / xDiff;
                         AddShardToOpaqueBuffer((int)(screenYStart + yDiff * (i - screenXStart) / xDiff), (int)(proportion * Texture.RESOLUTION), textureIndex, worldY, i);
                     }
                 }
@@ -582,8 +581,7 @@ namespace Game
                 {
                     if (i >= 0 && i < screenWidth)
                     {
-                        double xDiff2 = screenXEnd - screenXStart;
-                        var proportion = (i - screenXStart) / xDiff2;
+                        var proportion = (i - screenXStart) / xDiff;
                         AddShardToAlphaBuffer((int)(screenYStart + yDiff * (i - screenXStart) / xDiff), (int)(proportion * Texture.RESOLUTION), textureIndex, worldY, i);
                     }
                 }
