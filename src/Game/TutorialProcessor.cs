@@ -28,9 +28,9 @@ namespace Game
       Sdars.availableActions[76] = false;
       Sdars.availableActions[19] = false;
       Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_GENERAL_MENU) != (byte) 10)
+      if (Sdars.GetAction(Sdars.TUTORIAL_GENERAL_MENU) != 10)
         return;
-      ProgramState.mode = (byte) 4;
+      ProgramState.mode = 4;
     }
 
     private void ProcessStageInput(byte stage)
@@ -68,7 +68,7 @@ namespace Game
           break;
         case 8:
           this.ProcessBuildMenu();
-          if (TutorialState.buildMenuChoice != (byte) 3)
+          if (TutorialState.buildMenuChoice != 3)
             break;
           this.NextStage();
           break;
@@ -125,9 +125,9 @@ namespace Game
           this.ProcessLeaveStation();
           break;
       }
-      if (TutorialState.stage <= (byte) 26)
+      if (TutorialState.stage <= 26)
         return;
-      ProgramState.mode = (byte) 4;
+      ProgramState.mode = 4;
     }
 
     private void ProcessGeneralPromptInput()
@@ -138,7 +138,7 @@ namespace Game
       Sdars.availableActions[102] = false;
       Sdars.availableActions[103] = false;
       Sdars.availableActions[25] = false;
-      if ((int) TutorialState.promptCharacters < TutorialState.prompt.Length || !this.input.GetAnyKey())
+      if (TutorialState.promptCharacters < TutorialState.prompt.Length || !this.input.GetAnyKey())
         return;
       this.spaceLock = true;
       this.NextStage();
@@ -146,7 +146,7 @@ namespace Game
 
     private void ProcessActionsInput()
     {
-      if (Sdars.GetAction(Sdars.TUTORIAL_CONTINUE_MENU) != (byte) 113)
+      if (Sdars.GetAction(Sdars.TUTORIAL_CONTINUE_MENU) != 113)
         return;
       this.spaceLock = true;
       this.NextStage();
@@ -156,45 +156,45 @@ namespace Game
     {
       if (this.input.upKey || this.input.wKey)
       {
-        if ((int) TutorialState.upPresses < 10)
+        if (TutorialState.upPresses < 10)
         {
           --TutorialState.bodyPosZ;
           ++TutorialState.gridY;
           ++TutorialState.upPresses;
-          TutorialState.shipDirection = (byte) 0;
+          TutorialState.shipDirection = 0;
         }
       }
       else if (this.input.downKey || this.input.sKey)
       {
-        if ((int) TutorialState.downPresses < 10)
+        if (TutorialState.downPresses < 10)
         {
           ++TutorialState.bodyPosZ;
           --TutorialState.gridY;
           ++TutorialState.downPresses;
-          TutorialState.shipDirection = (byte) 2;
+          TutorialState.shipDirection = 2;
         }
       }
       else if (this.input.leftKey || this.input.aKey)
       {
-        if ((int) TutorialState.leftPresses < 10)
+        if (TutorialState.leftPresses < 10)
         {
           --TutorialState.bodyPosX;
           ++TutorialState.gridX;
           ++TutorialState.leftPresses;
-          TutorialState.shipDirection = (byte) 3;
+          TutorialState.shipDirection = 3;
         }
       }
       else if (this.input.rightKey || this.input.dKey)
       {
-        if ((int) TutorialState.rightPresses < 10)
+        if (TutorialState.rightPresses < 10)
         {
           ++TutorialState.bodyPosX;
           --TutorialState.gridX;
           ++TutorialState.rightPresses;
-          TutorialState.shipDirection = (byte) 1;
+          TutorialState.shipDirection = 1;
         }
       }
-      if ((int) TutorialState.upPresses < 10 || (int) TutorialState.downPresses < 10 || (int) TutorialState.leftPresses < 10 || (int) TutorialState.rightPresses < 10)
+      if (TutorialState.upPresses < 10 || TutorialState.downPresses < 10 || TutorialState.leftPresses < 10 || TutorialState.rightPresses < 10)
         return;
       this.NextStage();
     }
@@ -207,7 +207,7 @@ namespace Game
       Sdars.availableActions[102] = false;
       Sdars.availableActions[103] = false;
       Sdars.availableActions[25] = true;
-      if (Sdars.GetAction(Sdars.TUTORIAL_MINOR_PLANET_MENU) != (byte) 25)
+      if (Sdars.GetAction(Sdars.TUTORIAL_MINOR_PLANET_MENU) != 25)
         return;
       this.NextStage();
     }
@@ -220,59 +220,59 @@ namespace Game
       {
         case 2:
           --TutorialState.targetEntity;
-          if (TutorialState.targetEntity < (sbyte) 0)
+          if (TutorialState.targetEntity < 0)
           {
-            TutorialState.targetEntity = (sbyte) 2;
+            TutorialState.targetEntity = 2;
             break;
           }
           break;
         case 3:
           ++TutorialState.targetEntity;
-          if (TutorialState.targetEntity > (sbyte) 2)
+          if (TutorialState.targetEntity > 2)
           {
-            TutorialState.targetEntity = (sbyte) 0;
+            TutorialState.targetEntity = 0;
             break;
           }
           break;
       }
-      if (Sdars.GetAction(Sdars.TUTORIAL_GO_TO_ENTITY_MENU) == (byte) 105)
+      if (Sdars.GetAction(Sdars.TUTORIAL_GO_TO_ENTITY_MENU) == 105)
       {
         this.beeper.BeepAcknowledge();
-        if (TutorialState.targetEntity == (sbyte) 1)
+        if (TutorialState.targetEntity == 1)
           TutorialState.inEntity = TutorialState.targetEntity;
       }
       if (this.input.spaceKey)
       {
         this.spaceLock = true;
         this.beeper.BeepAcknowledge();
-        if (TutorialState.targetEntity == (sbyte) 1)
+        if (TutorialState.targetEntity == 1)
           TutorialState.inEntity = TutorialState.targetEntity;
       }
-      if (TutorialState.inEntity != (sbyte) 1)
+      if (TutorialState.inEntity != 1)
         return;
-      if ((int) TutorialState.systemPosX > -32)
+      if (TutorialState.systemPosX > -32)
       {
         --TutorialState.systemPosX;
         ++TutorialState.gridX;
-        TutorialState.shipDirection = (byte) 3;
+        TutorialState.shipDirection = 3;
       }
-      else if ((int) TutorialState.systemPosZ > -12)
+      else if (TutorialState.systemPosZ > -12)
       {
         --TutorialState.systemPosZ;
         ++TutorialState.gridY;
-        TutorialState.shipDirection = (byte) 0;
+        TutorialState.shipDirection = 0;
       }
-      else if ((int) TutorialState.systemPosX < -32)
+      else if (TutorialState.systemPosX < -32)
       {
         ++TutorialState.systemPosX;
         --TutorialState.gridX;
-        TutorialState.shipDirection = (byte) 1;
+        TutorialState.shipDirection = 1;
       }
-      else if ((int) TutorialState.systemPosZ < -12)
+      else if (TutorialState.systemPosZ < -12)
       {
         ++TutorialState.systemPosZ;
         --TutorialState.gridY;
-        TutorialState.shipDirection = (byte) 2;
+        TutorialState.shipDirection = 2;
       }
       else
         this.NextStage();
@@ -281,14 +281,14 @@ namespace Game
     private void ProcessZoomIn()
     {
       Sdars.availableActions[105] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_ZOOM_IN_MENU) != (byte) 26)
+      if (Sdars.GetAction(Sdars.TUTORIAL_ZOOM_IN_MENU) != 26)
         return;
       this.NextStage();
     }
 
     private void ProcessGoToMineral()
     {
-      if ((int) TutorialState.bodyPosX != -12 || (int) TutorialState.bodyPosZ != 2)
+      if (TutorialState.bodyPosX != -12 || TutorialState.bodyPosZ != 2)
         return;
       this.NextStage();
     }
@@ -297,42 +297,42 @@ namespace Game
     {
       if (this.input.upKey || this.input.wKey)
       {
-        if ((int) TutorialState.bodyPosZ <= -12)
+        if (TutorialState.bodyPosZ <= -12)
           return;
         --TutorialState.bodyPosZ;
         ++TutorialState.gridY;
-        TutorialState.shipDirection = (byte) 0;
+        TutorialState.shipDirection = 0;
       }
       else if (this.input.downKey || this.input.sKey)
       {
-        if ((int) TutorialState.bodyPosZ >= 12)
+        if (TutorialState.bodyPosZ >= 12)
           return;
         ++TutorialState.bodyPosZ;
         --TutorialState.gridY;
-        TutorialState.shipDirection = (byte) 2;
+        TutorialState.shipDirection = 2;
       }
       else if (this.input.leftKey || this.input.aKey)
       {
-        if ((int) TutorialState.bodyPosX <= -24)
+        if (TutorialState.bodyPosX <= -24)
           return;
         --TutorialState.bodyPosX;
         ++TutorialState.gridX;
-        TutorialState.shipDirection = (byte) 3;
+        TutorialState.shipDirection = 3;
       }
       else
       {
-        if (!this.input.rightKey && !this.input.dKey || (int) TutorialState.bodyPosX >= 24)
+        if (!this.input.rightKey && !this.input.dKey || TutorialState.bodyPosX >= 24)
           return;
         ++TutorialState.bodyPosX;
         --TutorialState.gridX;
-        TutorialState.shipDirection = (byte) 1;
+        TutorialState.shipDirection = 1;
       }
     }
 
     private void ProcessOpenBuildMenu()
     {
       Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_OPEN_BUILD_MENU_MENU) != (byte) 103)
+      if (Sdars.GetAction(Sdars.TUTORIAL_OPEN_BUILD_MENU_MENU) != 103)
         return;
       this.NextStage();
     }
@@ -349,16 +349,16 @@ namespace Game
         case 6:
           this.beeper.BeepAcknowledge();
           --TutorialState.buildMenuChoice;
-          if (TutorialState.buildMenuChoice <= (byte) 3)
+          if (TutorialState.buildMenuChoice <= 3)
             break;
-          TutorialState.buildMenuChoice = (byte) 3;
+          TutorialState.buildMenuChoice = 3;
           break;
         case 7:
           this.beeper.BeepAcknowledge();
           ++TutorialState.buildMenuChoice;
-          if (TutorialState.buildMenuChoice <= (byte) 3)
+          if (TutorialState.buildMenuChoice <= 3)
             break;
-          TutorialState.buildMenuChoice = (byte) 0;
+          TutorialState.buildMenuChoice = 0;
           break;
       }
     }
@@ -367,7 +367,7 @@ namespace Game
     {
       Sdars.availableActions[103] = false;
       Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_BUILD_MENU) != (byte) 102 || TutorialState.buildMenuChoice != (byte) 3)
+      if (Sdars.GetAction(Sdars.TUTORIAL_BUILD_MENU) != 102 || TutorialState.buildMenuChoice != 3)
         return;
       this.spaceLock = true;
       this.NextStage();
@@ -378,26 +378,26 @@ namespace Game
       Sdars.availableActions[102] = true;
       Sdars.availableActions[103] = false;
       Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_BUILD_MENU) != (byte) 102)
+      if (Sdars.GetAction(Sdars.TUTORIAL_BUILD_MENU) != 102)
         return;
       switch (TutorialState.subStage)
       {
         case 0:
-          if (TutorialState.buildMenuChoice != (byte) 2 || TutorialState.bodyPosX != (sbyte) -15 || TutorialState.bodyPosZ != (sbyte) 2)
+          if (TutorialState.buildMenuChoice != 2 || TutorialState.bodyPosX != -15 || TutorialState.bodyPosZ != 2)
             break;
           this.spaceLock = true;
           this.beeper.BeepAcknowledge();
           ++TutorialState.subStage;
           break;
         case 1:
-          if (TutorialState.buildMenuChoice != (byte) 2 || TutorialState.bodyPosX != (sbyte) -14 || TutorialState.bodyPosZ != (sbyte) 2)
+          if (TutorialState.buildMenuChoice != 2 || TutorialState.bodyPosX != -14 || TutorialState.bodyPosZ != 2)
             break;
           this.spaceLock = true;
           this.beeper.BeepAcknowledge();
           ++TutorialState.subStage;
           break;
         case 2:
-          if (TutorialState.buildMenuChoice != (byte) 2 || TutorialState.bodyPosX != (sbyte) -13 || TutorialState.bodyPosZ != (sbyte) 2)
+          if (TutorialState.buildMenuChoice != 2 || TutorialState.bodyPosX != -13 || TutorialState.bodyPosZ != 2)
             break;
           this.spaceLock = true;
           this.NextStage();
@@ -411,7 +411,7 @@ namespace Game
       Sdars.availableActions[102] = false;
       Sdars.availableActions[103] = false;
       Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_DESTROY_MENU) != (byte) 99 || TutorialState.bodyPosX != (sbyte) -11 || TutorialState.bodyPosZ != (sbyte) 2)
+      if (Sdars.GetAction(Sdars.TUTORIAL_DESTROY_MENU) != 99 || TutorialState.bodyPosX != -11 || TutorialState.bodyPosZ != 2)
         return;
       this.NextStage();
     }
@@ -422,26 +422,26 @@ namespace Game
       Sdars.availableActions[102] = true;
       Sdars.availableActions[103] = false;
       Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_DESTROY_MENU) != (byte) 102)
+      if (Sdars.GetAction(Sdars.TUTORIAL_DESTROY_MENU) != 102)
         return;
       switch (TutorialState.subStage)
       {
         case 0:
-          if (TutorialState.buildMenuChoice != (byte) 1 || TutorialState.bodyPosX != (sbyte) -11 || TutorialState.bodyPosZ != (sbyte) 2)
+          if (TutorialState.buildMenuChoice != 1 || TutorialState.bodyPosX != -11 || TutorialState.bodyPosZ != 2)
             break;
           this.spaceLock = true;
           this.beeper.BeepAcknowledge();
           ++TutorialState.subStage;
           break;
         case 1:
-          if (TutorialState.buildMenuChoice != (byte) 1 || TutorialState.bodyPosX != (sbyte) -10 || TutorialState.bodyPosZ != (sbyte) 2)
+          if (TutorialState.buildMenuChoice != 1 || TutorialState.bodyPosX != -10 || TutorialState.bodyPosZ != 2)
             break;
           this.spaceLock = true;
           this.beeper.BeepAcknowledge();
           ++TutorialState.subStage;
           break;
         case 2:
-          if (TutorialState.buildMenuChoice != (byte) 1 || TutorialState.bodyPosX != (sbyte) -9 || TutorialState.bodyPosZ != (sbyte) 2)
+          if (TutorialState.buildMenuChoice != 1 || TutorialState.bodyPosX != -9 || TutorialState.bodyPosZ != 2)
             break;
           this.spaceLock = true;
           this.NextStage();
@@ -455,7 +455,7 @@ namespace Game
       Sdars.availableActions[102] = false;
       Sdars.availableActions[103] = false;
       Sdars.availableActions[25] = false;
-      if ((int) TutorialState.bodyPosX != -9 || (int) TutorialState.bodyPosZ != 3)
+      if (TutorialState.bodyPosX != -9 || TutorialState.bodyPosZ != 3)
         return;
       this.NextStage();
     }
@@ -467,7 +467,7 @@ namespace Game
       Sdars.availableActions[103] = false;
       Sdars.availableActions[25] = false;
       Sdars.availableActions[33] = true;
-      if (Sdars.GetAction(Sdars.TUTORIAL_GENERAL_CARGO_BAY_MENU) != (byte) 33)
+      if (Sdars.GetAction(Sdars.TUTORIAL_GENERAL_CARGO_BAY_MENU) != 33)
         return;
       this.NextStage();
     }
@@ -494,7 +494,7 @@ namespace Game
           break;
       }
       Sdars.availableActions[46] = TutorialState.cargoChoice == 6;
-      if (Sdars.GetAction(Sdars.TUTORIAL_CARGO_BAY_MENU) != (byte) 46)
+      if (Sdars.GetAction(Sdars.TUTORIAL_CARGO_BAY_MENU) != 46)
         return;
       this.NextStage();
     }
@@ -557,47 +557,47 @@ namespace Game
       Sdars.availableActions[102] = true;
       Sdars.availableActions[103] = false;
       Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_DESTROY_MENU) != (byte) 102)
+      if (Sdars.GetAction(Sdars.TUTORIAL_DESTROY_MENU) != 102)
         return;
       switch (TutorialState.subStage)
       {
         case 0:
-          if (TutorialState.buildMenuChoice != (byte) 0 || TutorialState.bodyPosX != (sbyte) -12 || TutorialState.bodyPosZ != (sbyte) 1)
+          if (TutorialState.buildMenuChoice != 0 || TutorialState.bodyPosX != -12 || TutorialState.bodyPosZ != 1)
             break;
           this.spaceLock = true;
           this.beeper.BeepAcknowledge();
           ++TutorialState.subStage;
           break;
         case 1:
-          if (TutorialState.buildMenuChoice != (byte) 0 || TutorialState.bodyPosX != (sbyte) -13 || TutorialState.bodyPosZ != (sbyte) 1)
+          if (TutorialState.buildMenuChoice != 0 || TutorialState.bodyPosX != -13 || TutorialState.bodyPosZ != 1)
             break;
           this.spaceLock = true;
           this.beeper.BeepAcknowledge();
           ++TutorialState.subStage;
           break;
         case 2:
-          if (TutorialState.buildMenuChoice != (byte) 0 || TutorialState.bodyPosX != (sbyte) -13 || TutorialState.bodyPosZ != (sbyte) 0)
+          if (TutorialState.buildMenuChoice != 0 || TutorialState.bodyPosX != -13 || TutorialState.bodyPosZ != 0)
             break;
           this.spaceLock = true;
           this.beeper.BeepAcknowledge();
           ++TutorialState.subStage;
           break;
         case 3:
-          if (TutorialState.buildMenuChoice != (byte) 0 || TutorialState.bodyPosX != (sbyte) -12 || TutorialState.bodyPosZ != (sbyte) 0)
+          if (TutorialState.buildMenuChoice != 0 || TutorialState.bodyPosX != -12 || TutorialState.bodyPosZ != 0)
             break;
           this.spaceLock = true;
           this.beeper.BeepAcknowledge();
           ++TutorialState.subStage;
           break;
         case 4:
-          if (TutorialState.buildMenuChoice != (byte) 0 || TutorialState.bodyPosX != (sbyte) -11 || TutorialState.bodyPosZ != (sbyte) 0)
+          if (TutorialState.buildMenuChoice != 0 || TutorialState.bodyPosX != -11 || TutorialState.bodyPosZ != 0)
             break;
           this.spaceLock = true;
           this.beeper.BeepAcknowledge();
           ++TutorialState.subStage;
           break;
         case 5:
-          if (TutorialState.buildMenuChoice != (byte) 0 || TutorialState.bodyPosX != (sbyte) -11 || TutorialState.bodyPosZ != (sbyte) 1)
+          if (TutorialState.buildMenuChoice != 0 || TutorialState.bodyPosX != -11 || TutorialState.bodyPosZ != 1)
             break;
           this.spaceLock = true;
           this.NextStage();
@@ -613,7 +613,7 @@ namespace Game
       Sdars.availableActions[102] = false;
       Sdars.availableActions[103] = false;
       Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_COLLECT_ORE_MENU) != (byte) 100)
+      if (Sdars.GetAction(Sdars.TUTORIAL_COLLECT_ORE_MENU) != 100)
         return;
       this.NextStage();
     }
@@ -626,59 +626,59 @@ namespace Game
       {
         case 2:
           --TutorialState.targetEntity;
-          if (TutorialState.targetEntity < (sbyte) 0)
+          if (TutorialState.targetEntity < 0)
           {
-            TutorialState.targetEntity = (sbyte) 2;
+            TutorialState.targetEntity = 2;
             break;
           }
           break;
         case 3:
           ++TutorialState.targetEntity;
-          if (TutorialState.targetEntity > (sbyte) 2)
+          if (TutorialState.targetEntity > 2)
           {
-            TutorialState.targetEntity = (sbyte) 0;
+            TutorialState.targetEntity = 0;
             break;
           }
           break;
       }
-      if (Sdars.GetAction(Sdars.TUTORIAL_GO_TO_ENTITY_MENU) == (byte) 105)
+      if (Sdars.GetAction(Sdars.TUTORIAL_GO_TO_ENTITY_MENU) == 105)
       {
         this.beeper.BeepAcknowledge();
-        if (TutorialState.targetEntity == (sbyte) 2)
+        if (TutorialState.targetEntity == 2)
           TutorialState.inEntity = TutorialState.targetEntity;
       }
       if (this.input.spaceKey)
       {
         this.spaceLock = true;
         this.beeper.BeepAcknowledge();
-        if (TutorialState.targetEntity == (sbyte) 2)
+        if (TutorialState.targetEntity == 2)
           TutorialState.inEntity = TutorialState.targetEntity;
       }
-      if (TutorialState.inEntity != (sbyte) 2)
+      if (TutorialState.inEntity != 2)
         return;
-      if ((int) TutorialState.systemPosX > 32)
+      if (TutorialState.systemPosX > 32)
       {
         --TutorialState.systemPosX;
         ++TutorialState.gridX;
-        TutorialState.shipDirection = (byte) 3;
+        TutorialState.shipDirection = 3;
       }
-      else if ((int) TutorialState.systemPosZ > 16)
+      else if (TutorialState.systemPosZ > 16)
       {
         --TutorialState.systemPosZ;
         ++TutorialState.gridY;
-        TutorialState.shipDirection = (byte) 0;
+        TutorialState.shipDirection = 0;
       }
-      else if ((int) TutorialState.systemPosX < 32)
+      else if (TutorialState.systemPosX < 32)
       {
         ++TutorialState.systemPosX;
         --TutorialState.gridX;
-        TutorialState.shipDirection = (byte) 1;
+        TutorialState.shipDirection = 1;
       }
-      else if ((int) TutorialState.systemPosZ < 16)
+      else if (TutorialState.systemPosZ < 16)
       {
         ++TutorialState.systemPosZ;
         --TutorialState.gridY;
-        TutorialState.shipDirection = (byte) 2;
+        TutorialState.shipDirection = 2;
       }
       else
         this.NextStage();
@@ -686,8 +686,8 @@ namespace Game
 
     private void ProcessDockMenu()
     {
-      Sdars.availableActions[104] = TutorialState.bodyPosX == (sbyte) 2 && TutorialState.bodyPosZ == (sbyte) 0;
-      if (Sdars.GetAction(Sdars.TUTORIAL_DOCK_MENU) != (byte) 104)
+      Sdars.availableActions[104] = TutorialState.bodyPosX == 2 && TutorialState.bodyPosZ == 0;
+      if (Sdars.GetAction(Sdars.TUTORIAL_DOCK_MENU) != 104)
         return;
       this.NextStage();
     }
@@ -695,17 +695,17 @@ namespace Game
     private void ProcessGoToScrapyard()
     {
       Sdars.availableActions[76] = true;
-      if (Sdars.GetAction(Sdars.TUTORIAL_STATION_MENU) != (byte) 76)
+      if (Sdars.GetAction(Sdars.TUTORIAL_STATION_MENU) != 76)
         return;
       this.NextStage();
     }
 
     private void ProcessScrapyard()
     {
-      Sdars.availableActions[81] = TutorialState.subStage < (byte) 6;
-      if (Sdars.GetAction(Sdars.TUTORIAL_SELL_MENU) != (byte) 81)
+      Sdars.availableActions[81] = TutorialState.subStage < 6;
+      if (Sdars.GetAction(Sdars.TUTORIAL_SELL_MENU) != 81)
         return;
-      if (TutorialState.subStage >= (byte) 5)
+      if (TutorialState.subStage >= 5)
       {
         this.NextStage();
       }
@@ -719,7 +719,7 @@ namespace Game
     private void ProcessLeaveStation()
     {
       Sdars.availableActions[19] = true;
-      if (Sdars.GetAction(Sdars.TUTORIAL_LEAVE_STATION_MENU) != (byte) 19)
+      if (Sdars.GetAction(Sdars.TUTORIAL_LEAVE_STATION_MENU) != 19)
         return;
       this.NextStage();
     }
@@ -729,21 +729,20 @@ namespace Game
       this.beeper.BeepAcknowledge();
       Sdars.Reset();
       ++TutorialState.stage;
-      TutorialState.subStage = (byte) 0;
+      TutorialState.subStage = 0;
       TutorialUtil.Prompt(ProgramState.language.GetText("tutorialPrompt" + TutorialState.stage.ToString()));
     }
 
     private void ProcessTimers()
     {
-      long millis = ProgramUtil.GetMillis();
-      this.ProcessPromptTimer(millis);
+      this.ProcessPromptTimer(ProgramUtil.GetMillis());
     }
 
     private void ProcessPromptTimer(long currentTime)
     {
       if (!this.spaceLock && this.input.spaceKey)
       {
-        while ((int) TutorialState.promptCharacters < TutorialState.prompt.Length)
+        while (TutorialState.promptCharacters < TutorialState.prompt.Length)
           TutorialUtil.TickPrompt(ProgramState.midScreenX);
       }
       if (!this.input.spaceKey)
