@@ -24,11 +24,11 @@ namespace Game
 
     private void ProcessGeneralInput()
     {
-      Sdars.availableActions[33] = false;
-      Sdars.availableActions[76] = false;
-      Sdars.availableActions[19] = false;
-      Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_GENERAL_MENU) != 10)
+      Sdars.availableActions[Sdars.ACTION_CARGO_BAY] = false;
+      Sdars.availableActions[Sdars.ACTION_SCRAP_SHOP] = false;
+      Sdars.availableActions[Sdars.ACTION_BACK] = false;
+      Sdars.availableActions[Sdars.ACTION_ZOOM_OUT] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_GENERAL_MENU) != Sdars.ACTION_QUIT)
         return;
       ProgramState.mode = 4;
     }
@@ -132,12 +132,12 @@ namespace Game
 
     private void ProcessGeneralPromptInput()
     {
-      Sdars.availableActions[45] = false;
-      Sdars.availableActions[100] = false;
-      Sdars.availableActions[99] = false;
-      Sdars.availableActions[102] = false;
-      Sdars.availableActions[103] = false;
-      Sdars.availableActions[25] = false;
+      Sdars.availableActions[Sdars.ACTION_BEAM_IN] = false;
+      Sdars.availableActions[Sdars.ACTION_COLLECT] = false;
+      Sdars.availableActions[Sdars.ACTION_DECONSTRUCT] = false;
+      Sdars.availableActions[Sdars.ACTION_BUILD] = false;
+      Sdars.availableActions[Sdars.ACTION_BUILD_MENU_TOGGLE] = false;
+      Sdars.availableActions[Sdars.ACTION_ZOOM_OUT] = false;
       if (TutorialState.promptCharacters < TutorialState.prompt.Length || !this.input.GetAnyKey())
         return;
       this.spaceLock = true;
@@ -146,7 +146,7 @@ namespace Game
 
     private void ProcessActionsInput()
     {
-      if (Sdars.GetAction(Sdars.TUTORIAL_CONTINUE_MENU) != 113)
+      if (Sdars.GetAction(Sdars.TUTORIAL_CONTINUE_MENU) != Sdars.ACTION_CONTINUE)
         return;
       this.spaceLock = true;
       this.NextStage();
@@ -201,24 +201,24 @@ namespace Game
 
     private void ProcessZoomOut()
     {
-      Sdars.availableActions[45] = false;
-      Sdars.availableActions[100] = false;
-      Sdars.availableActions[99] = false;
-      Sdars.availableActions[102] = false;
-      Sdars.availableActions[103] = false;
-      Sdars.availableActions[25] = true;
-      if (Sdars.GetAction(Sdars.TUTORIAL_MINOR_PLANET_MENU) != 25)
+      Sdars.availableActions[Sdars.ACTION_BEAM_IN] = false;
+      Sdars.availableActions[Sdars.ACTION_COLLECT] = false;
+      Sdars.availableActions[Sdars.ACTION_DECONSTRUCT] = false;
+      Sdars.availableActions[Sdars.ACTION_BUILD] = false;
+      Sdars.availableActions[Sdars.ACTION_BUILD_MENU_TOGGLE] = false;
+      Sdars.availableActions[Sdars.ACTION_ZOOM_OUT] = true;
+      if (Sdars.GetAction(Sdars.TUTORIAL_MINOR_PLANET_MENU) != Sdars.ACTION_ZOOM_OUT)
         return;
       this.NextStage();
     }
 
     private void ProcessGoToPlanet()
     {
-      Sdars.availableActions[2] = true;
-      Sdars.availableActions[3] = true;
+      Sdars.availableActions[Sdars.ACTION_CURSOR_UP] = true;
+      Sdars.availableActions[Sdars.ACTION_CURSOR_DOWN] = true;
       switch (Sdars.GetAction(Sdars.VERTICAL_MENU))
       {
-        case 2:
+        case Sdars.ACTION_CURSOR_UP:
           --TutorialState.targetEntity;
           if (TutorialState.targetEntity < 0)
           {
@@ -226,7 +226,7 @@ namespace Game
             break;
           }
           break;
-        case 3:
+        case Sdars.ACTION_CURSOR_DOWN:
           ++TutorialState.targetEntity;
           if (TutorialState.targetEntity > 2)
           {
@@ -235,7 +235,7 @@ namespace Game
           }
           break;
       }
-      if (Sdars.GetAction(Sdars.TUTORIAL_GO_TO_ENTITY_MENU) == 105)
+      if (Sdars.GetAction(Sdars.TUTORIAL_GO_TO_ENTITY_MENU) == Sdars.ACTION_GO)
       {
         this.beeper.BeepAcknowledge();
         if (TutorialState.targetEntity == 1)
@@ -280,8 +280,8 @@ namespace Game
 
     private void ProcessZoomIn()
     {
-      Sdars.availableActions[105] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_ZOOM_IN_MENU) != 26)
+      Sdars.availableActions[Sdars.ACTION_GO] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_ZOOM_IN_MENU) != Sdars.ACTION_ZOOM_IN)
         return;
       this.NextStage();
     }
@@ -331,29 +331,29 @@ namespace Game
 
     private void ProcessOpenBuildMenu()
     {
-      Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_OPEN_BUILD_MENU_MENU) != 103)
+      Sdars.availableActions[Sdars.ACTION_ZOOM_OUT] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_OPEN_BUILD_MENU_MENU) != Sdars.ACTION_BUILD_MENU_TOGGLE)
         return;
       this.NextStage();
     }
 
     private void ProcessBuildMenu()
     {
-      Sdars.availableActions[102] = false;
-      Sdars.availableActions[103] = false;
-      Sdars.availableActions[25] = false;
-      Sdars.availableActions[6] = true;
-      Sdars.availableActions[7] = true;
+      Sdars.availableActions[Sdars.ACTION_BUILD] = false;
+      Sdars.availableActions[Sdars.ACTION_BUILD_MENU_TOGGLE] = false;
+      Sdars.availableActions[Sdars.ACTION_ZOOM_OUT] = false;
+      Sdars.availableActions[Sdars.ACTION_CTRL_CURSOR_UP] = true;
+      Sdars.availableActions[Sdars.ACTION_CTRL_CURSOR_DOWN] = true;
       switch (Sdars.GetAction(Sdars.CTRL_VERTICAL_MENU))
       {
-        case 6:
+        case Sdars.ACTION_CTRL_CURSOR_UP:
           this.beeper.BeepAcknowledge();
           --TutorialState.buildMenuChoice;
           if (TutorialState.buildMenuChoice <= 3)
             break;
           TutorialState.buildMenuChoice = 3;
           break;
-        case 7:
+        case Sdars.ACTION_CTRL_CURSOR_DOWN:
           this.beeper.BeepAcknowledge();
           ++TutorialState.buildMenuChoice;
           if (TutorialState.buildMenuChoice <= 3)
@@ -365,9 +365,9 @@ namespace Game
 
     private void ProcessBuildMine()
     {
-      Sdars.availableActions[103] = false;
-      Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_BUILD_MENU) != 102 || TutorialState.buildMenuChoice != 3)
+      Sdars.availableActions[Sdars.ACTION_BUILD_MENU_TOGGLE] = false;
+      Sdars.availableActions[Sdars.ACTION_ZOOM_OUT] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_BUILD_MENU) != Sdars.ACTION_BUILD || TutorialState.buildMenuChoice != 3)
         return;
       this.spaceLock = true;
       this.NextStage();
@@ -375,10 +375,10 @@ namespace Game
 
     private void ProcessBuildConduit()
     {
-      Sdars.availableActions[102] = true;
-      Sdars.availableActions[103] = false;
-      Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_BUILD_MENU) != 102)
+      Sdars.availableActions[Sdars.ACTION_BUILD] = true;
+      Sdars.availableActions[Sdars.ACTION_BUILD_MENU_TOGGLE] = false;
+      Sdars.availableActions[Sdars.ACTION_ZOOM_OUT] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_BUILD_MENU) != Sdars.ACTION_BUILD)
         return;
       switch (TutorialState.subStage)
       {
@@ -407,22 +407,22 @@ namespace Game
 
     private void ProcessDestroyMineral()
     {
-      Sdars.availableActions[99] = true;
-      Sdars.availableActions[102] = false;
-      Sdars.availableActions[103] = false;
-      Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_DESTROY_MENU) != 99 || TutorialState.bodyPosX != -11 || TutorialState.bodyPosZ != 2)
+      Sdars.availableActions[Sdars.ACTION_DECONSTRUCT] = true;
+      Sdars.availableActions[Sdars.ACTION_BUILD] = false;
+      Sdars.availableActions[Sdars.ACTION_BUILD_MENU_TOGGLE] = false;
+      Sdars.availableActions[Sdars.ACTION_ZOOM_OUT] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_DESTROY_MENU) != Sdars.ACTION_DECONSTRUCT || TutorialState.bodyPosX != -11 || TutorialState.bodyPosZ != 2)
         return;
       this.NextStage();
     }
 
     private void ProcessBuildRoad()
     {
-      Sdars.availableActions[99] = false;
-      Sdars.availableActions[102] = true;
-      Sdars.availableActions[103] = false;
-      Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_DESTROY_MENU) != 102)
+      Sdars.availableActions[Sdars.ACTION_DECONSTRUCT] = false;
+      Sdars.availableActions[Sdars.ACTION_BUILD] = true;
+      Sdars.availableActions[Sdars.ACTION_BUILD_MENU_TOGGLE] = false;
+      Sdars.availableActions[Sdars.ACTION_ZOOM_OUT] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_DESTROY_MENU) != Sdars.ACTION_BUILD)
         return;
       switch (TutorialState.subStage)
       {
@@ -451,10 +451,10 @@ namespace Game
 
     private void ProcessGoToDwelling()
     {
-      Sdars.availableActions[99] = false;
-      Sdars.availableActions[102] = false;
-      Sdars.availableActions[103] = false;
-      Sdars.availableActions[25] = false;
+      Sdars.availableActions[Sdars.ACTION_DECONSTRUCT] = false;
+      Sdars.availableActions[Sdars.ACTION_BUILD] = false;
+      Sdars.availableActions[Sdars.ACTION_BUILD_MENU_TOGGLE] = false;
+      Sdars.availableActions[Sdars.ACTION_ZOOM_OUT] = false;
       if (TutorialState.bodyPosX != -9 || TutorialState.bodyPosZ != 3)
         return;
       this.NextStage();
@@ -462,39 +462,39 @@ namespace Game
 
     private void ProcessOpenCargoBay()
     {
-      Sdars.availableActions[99] = false;
-      Sdars.availableActions[102] = false;
-      Sdars.availableActions[103] = false;
-      Sdars.availableActions[25] = false;
-      Sdars.availableActions[33] = true;
-      if (Sdars.GetAction(Sdars.TUTORIAL_GENERAL_CARGO_BAY_MENU) != 33)
+      Sdars.availableActions[Sdars.ACTION_DECONSTRUCT] = false;
+      Sdars.availableActions[Sdars.ACTION_BUILD] = false;
+      Sdars.availableActions[Sdars.ACTION_BUILD_MENU_TOGGLE] = false;
+      Sdars.availableActions[Sdars.ACTION_ZOOM_OUT] = false;
+      Sdars.availableActions[Sdars.ACTION_CARGO_BAY] = true;
+      if (Sdars.GetAction(Sdars.TUTORIAL_GENERAL_CARGO_BAY_MENU) != Sdars.ACTION_CARGO_BAY)
         return;
       this.NextStage();
     }
 
     private void ProcessCargoBay()
     {
-      Sdars.availableActions[2] = true;
-      Sdars.availableActions[3] = true;
-      Sdars.availableActions[4] = true;
-      Sdars.availableActions[5] = true;
+      Sdars.availableActions[Sdars.ACTION_CURSOR_UP] = true;
+      Sdars.availableActions[Sdars.ACTION_CURSOR_DOWN] = true;
+      Sdars.availableActions[Sdars.ACTION_CURSOR_LEFT] = true;
+      Sdars.availableActions[Sdars.ACTION_CURSOR_RIGHT] = true;
       switch (Sdars.GetAction(Sdars.CARDINAL_MOVEMENT_MENU))
       {
-        case 2:
+        case Sdars.ACTION_CURSOR_UP:
           this.MoveCargoBaySelectorUp();
           break;
-        case 3:
+        case Sdars.ACTION_CURSOR_DOWN:
           this.MoveCargoBaySelectorDown();
           break;
-        case 4:
+        case Sdars.ACTION_CURSOR_LEFT:
           this.MoveCargoBaySelectorLeft();
           break;
-        case 5:
+        case Sdars.ACTION_CURSOR_RIGHT:
           this.MoveCargoBaySelectorRight();
           break;
       }
-      Sdars.availableActions[46] = TutorialState.cargoChoice == 6;
-      if (Sdars.GetAction(Sdars.TUTORIAL_CARGO_BAY_MENU) != 46)
+      Sdars.availableActions[Sdars.ACTION_BEAM_OUT] = TutorialState.cargoChoice == 6;
+      if (Sdars.GetAction(Sdars.TUTORIAL_CARGO_BAY_MENU) != Sdars.ACTION_BEAM_OUT)
         return;
       this.NextStage();
     }
@@ -553,11 +553,11 @@ namespace Game
 
     private void ProcessBuildYard()
     {
-      Sdars.availableActions[99] = false;
-      Sdars.availableActions[102] = true;
-      Sdars.availableActions[103] = false;
-      Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_DESTROY_MENU) != 102)
+      Sdars.availableActions[Sdars.ACTION_DECONSTRUCT] = false;
+      Sdars.availableActions[Sdars.ACTION_BUILD] = true;
+      Sdars.availableActions[Sdars.ACTION_BUILD_MENU_TOGGLE] = false;
+      Sdars.availableActions[Sdars.ACTION_ZOOM_OUT] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_DESTROY_MENU) != Sdars.ACTION_BUILD)
         return;
       switch (TutorialState.subStage)
       {
@@ -607,24 +607,24 @@ namespace Game
 
     private void ProcessCollectOre()
     {
-      Sdars.availableActions[45] = false;
-      Sdars.availableActions[100] = true;
-      Sdars.availableActions[99] = false;
-      Sdars.availableActions[102] = false;
-      Sdars.availableActions[103] = false;
-      Sdars.availableActions[25] = false;
-      if (Sdars.GetAction(Sdars.TUTORIAL_COLLECT_ORE_MENU) != 100)
+      Sdars.availableActions[Sdars.ACTION_BEAM_IN] = false;
+      Sdars.availableActions[Sdars.ACTION_COLLECT] = true;
+      Sdars.availableActions[Sdars.ACTION_DECONSTRUCT] = false;
+      Sdars.availableActions[Sdars.ACTION_BUILD] = false;
+      Sdars.availableActions[Sdars.ACTION_BUILD_MENU_TOGGLE] = false;
+      Sdars.availableActions[Sdars.ACTION_ZOOM_OUT] = false;
+      if (Sdars.GetAction(Sdars.TUTORIAL_COLLECT_ORE_MENU) != Sdars.ACTION_COLLECT)
         return;
       this.NextStage();
     }
 
     private void ProcessGoToStation()
     {
-      Sdars.availableActions[2] = true;
-      Sdars.availableActions[3] = true;
+      Sdars.availableActions[Sdars.ACTION_CURSOR_UP] = true;
+      Sdars.availableActions[Sdars.ACTION_CURSOR_DOWN] = true;
       switch (Sdars.GetAction(Sdars.VERTICAL_MENU))
       {
-        case 2:
+        case Sdars.ACTION_CURSOR_UP:
           --TutorialState.targetEntity;
           if (TutorialState.targetEntity < 0)
           {
@@ -632,7 +632,7 @@ namespace Game
             break;
           }
           break;
-        case 3:
+        case Sdars.ACTION_CURSOR_DOWN:
           ++TutorialState.targetEntity;
           if (TutorialState.targetEntity > 2)
           {
@@ -641,7 +641,7 @@ namespace Game
           }
           break;
       }
-      if (Sdars.GetAction(Sdars.TUTORIAL_GO_TO_ENTITY_MENU) == 105)
+      if (Sdars.GetAction(Sdars.TUTORIAL_GO_TO_ENTITY_MENU) == Sdars.ACTION_GO)
       {
         this.beeper.BeepAcknowledge();
         if (TutorialState.targetEntity == 2)
@@ -686,24 +686,24 @@ namespace Game
 
     private void ProcessDockMenu()
     {
-      Sdars.availableActions[104] = TutorialState.bodyPosX == 2 && TutorialState.bodyPosZ == 0;
-      if (Sdars.GetAction(Sdars.TUTORIAL_DOCK_MENU) != 104)
+      Sdars.availableActions[Sdars.ACTION_INTERFACE] = TutorialState.bodyPosX == 2 && TutorialState.bodyPosZ == 0;
+      if (Sdars.GetAction(Sdars.TUTORIAL_DOCK_MENU) != Sdars.ACTION_INTERFACE)
         return;
       this.NextStage();
     }
 
     private void ProcessGoToScrapyard()
     {
-      Sdars.availableActions[76] = true;
-      if (Sdars.GetAction(Sdars.TUTORIAL_STATION_MENU) != 76)
+      Sdars.availableActions[Sdars.ACTION_SCRAP_SHOP] = true;
+      if (Sdars.GetAction(Sdars.TUTORIAL_STATION_MENU) != Sdars.ACTION_SCRAP_SHOP)
         return;
       this.NextStage();
     }
 
     private void ProcessScrapyard()
     {
-      Sdars.availableActions[81] = TutorialState.subStage < 6;
-      if (Sdars.GetAction(Sdars.TUTORIAL_SELL_MENU) != 81)
+      Sdars.availableActions[Sdars.ACTION_SELL] = TutorialState.subStage < 6;
+      if (Sdars.GetAction(Sdars.TUTORIAL_SELL_MENU) != Sdars.ACTION_SELL)
         return;
       if (TutorialState.subStage >= 5)
       {
@@ -718,8 +718,8 @@ namespace Game
 
     private void ProcessLeaveStation()
     {
-      Sdars.availableActions[19] = true;
-      if (Sdars.GetAction(Sdars.TUTORIAL_LEAVE_STATION_MENU) != 19)
+      Sdars.availableActions[Sdars.ACTION_BACK] = true;
+      if (Sdars.GetAction(Sdars.TUTORIAL_LEAVE_STATION_MENU) != Sdars.ACTION_BACK)
         return;
       this.NextStage();
     }
