@@ -48,7 +48,7 @@ namespace Game
 
         public void Converse(System system, Entity entity)
         {
-            bool isTycoon = EntityUtil.IsPiratePort(system, entity);
+            bool isPiratePort = EntityUtil.IsPiratePort(system, entity);
             GameState.jobIndex = -1;
             int conversation = random.Next(33);
 
@@ -69,7 +69,7 @@ namespace Game
                     case 2: { GameState.conversationRecruitSpecies = 4; break; }
                 }
 
-                if (isTycoon)
+                if (isPiratePort)
                 {
                     switch (random.Next(2))
                     {
@@ -152,7 +152,7 @@ namespace Game
 
                                 if (!GameState.unlimitedMode)
                                 {
-                                    InventoryUtil.Take((byte)18, (short)Constant.RECRUIT_ORACOTS[GameState.conversationRecruitPosition]);
+                                    InventoryUtil.Take(18, (short)Constant.RECRUIT_ORACOTS[GameState.conversationRecruitPosition]);
                                 }
 
                                 ProgramUtil.Message(ProgramState.language.GetText("recruited", CrewUtil.GetName(GameState.conversationRecruitSpecies, GameState.conversationRecruitPosition), Constant.RECRUIT_ORACOTS[GameState.conversationRecruitPosition]));
@@ -242,7 +242,7 @@ namespace Game
                 if (Sdars.GetAction(Sdars.SHOP_LEFT_MENU) == 31)
                 {
                     beeper.BeepAcknowledge();
-                    GameState.showInfoForTile = (short)GameState.currentMenu[GameState.menuChoice].ItemId;
+                    GameState.showInfoForTile = GameState.currentMenu[GameState.menuChoice].ItemId;
                 }
 
                 switch (Sdars.GetAction(Sdars.SHOP_RIGHT_MENU))
