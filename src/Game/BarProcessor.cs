@@ -102,7 +102,7 @@ namespace Game
             {
                 if (GameState.doggos && (frame >= 0 && frame <= 3))
                 {
-                    frame = (byte)(27 + frame);
+                    frame = (byte)(Constant.DOGGO_PORTRAIT + frame);
                 }
 
                 GameState.conversation = new Transmission(frame, -1, -1, -1, -1, (random.Next(5) == 0) ? LanguageUtil.GetRandomNonsense() : ProgramState.language.GetText("patronConversation" + conversation));
@@ -239,7 +239,7 @@ namespace Game
                     GameState.showInfoForTile = -1;
                 }
 
-                if (Sdars.GetAction(Sdars.SHOP_LEFT_MENU) == 31)
+                if (Sdars.GetAction(Sdars.SHOP_LEFT_MENU) == Sdars.SHOP_LEFT_INFO)
                 {
                     beeper.BeepAcknowledge();
                     GameState.showInfoForTile = GameState.currentMenu[GameState.menuChoice].ItemId;
@@ -247,13 +247,13 @@ namespace Game
 
                 switch (Sdars.GetAction(Sdars.SHOP_RIGHT_MENU))
                 {
-                    case 80:
+                    case Sdars.SHOP_RIGHT_BUY:
                         {
                             ShopUtil.BuyFromShop(entity, beeper);
 
                             break;
                         }
-                    case 81:
+                    case Sdars.SHOP_RIGHT_SELL:
                         {
                             ShopUtil.SellToShop(entity, beeper);
 
@@ -263,14 +263,14 @@ namespace Game
 
                 switch (Sdars.GetAction(Sdars.VERTICAL_MENU))
                 {
-                    case 2:
+                    case Sdars.VERTICAL_MENU_UP:
                         {
                             beeper.BeepMessage();
                             ShopUtil.MoveShopChoiceUp();
 
                             break;
                         }
-                    case 3:
+                    case Sdars.VERTICAL_MENU_DOWN:
                         {
                             beeper.BeepMessage();
                             ShopUtil.MoveShopChoiceDown();
@@ -285,25 +285,25 @@ namespace Game
         {
             if (!ProgramState.typing && !ProgramState.keyLock)
             {
-                Sdars.availableActions[86] = ((GameState.inSystem + GameState.inEntity) % 3) == 0 || ((GameState.inSystem + GameState.inEntity) % 3) == 1;
+                Sdars.availableActions[Sdars.ACTION_ARCADE] = ((GameState.inSystem + GameState.inEntity) % 3) == 0 || ((GameState.inSystem + GameState.inEntity) % 3) == 1;
 
                 switch (Sdars.GetAction(Sdars.BAR_CONTEXT_MENU))
                 {
-                    case 86:
+                    case Sdars.ACTION_ARCADE:
                         {
                             beeper.BeepMessage();
                             EnterArcadeCabinet();
 
                             break;
                         }
-                    case 83:
+                    case Sdars.ACTION_TALK:
                         {
                             beeper.BeepMessage();
                             Converse(system, entity);
 
                             break;
                         }
-                    case 84:
+                    case Sdars.ACTION_SPACEJACK:
                         {
                             beeper.BeepMessage();
                             MiniGameUtil.ResetSpacejack();
@@ -311,14 +311,14 @@ namespace Game
 
                             break;
                         }
-                    case 85:
+                    case Sdars.ACTION_WORK:
                         {
                             beeper.BeepMessage();
                             ProposeJob(entity);
 
                             break;
                         }
-                    case 19:
+                    case Sdars.ACTION_BACK:
                         {
                             beeper.BeepAcknowledge();
                             Leave();
@@ -332,7 +332,7 @@ namespace Game
         private void Leave()
         {
             GameState.menuChoice = 0;
-            GameState.room = 5;
+            GameState.room = Constant.ROOM_SHIP_DEFAULT;
         }
     }
 }
