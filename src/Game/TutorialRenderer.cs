@@ -31,7 +31,7 @@ namespace Game
 				cargoBay.Draw();
 			else if (GameState.perspective == 1)
 				UiDrawUtil.DrawShop(ProgramState.language.GetText("sdarsScrapShop"), ProgramState.midScreenX - 35, ProgramState.midScreenY - 10);
-			else if (GameState.zoom < 500)
+			else if (GameState.zoom < Constant.CLOSE_POD_ZOOM)
 				systemView.Draw();
 			else
 			{

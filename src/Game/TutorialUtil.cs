@@ -31,9 +31,9 @@ namespace Game
 			TutorialState.systemPosZ = 32;
 			System system = new System(language.GetText("tutorialSystem"), 2, 0, 0, 0);
 			system.entities = new Entity[] {
-				MakeBody(language.GetText("tutorialMinorPlanet"), 1, 0, 32, 98),
-				MakeBody(language.GetText("tutorialPlanet"), 3, -32, -12, 99),
-				MakeBody(language.GetText("tutorialStation"), 7, 32, 16, 104)
+				MakeBody(language.GetText("tutorialMinorPlanet"), EntityType.RocksType, 0, 32, 98),
+				MakeBody(language.GetText("tutorialPlanet"), EntityType.PlanetType, -32, -12, 99),
+				MakeBody(language.GetText("tutorialStation"), EntityType.StationType, 32, 16, 104)
 			};
 			GameState.systems = new System[] { system };
 			GameState.systemCount = 1;
@@ -82,7 +82,7 @@ namespace Game
 			bool system = stage == 4 || stage == 5 || stage == 20 || stage == 21;
 			GameState.perspective = (byte) (stage == 15 || stage == 24 || stage == 25 ? 1 : 0);
 			GameState.room = (byte) (stage == 15 ? 14 : 6);
-			GameState.zoom = GameState.targetZoom = system ? 100 : 500;
+			GameState.zoom = GameState.targetZoom = system ? 100 : Constant.CLOSE_POD_ZOOM;
 			GameState.inEntity = GameState.lastEntity = TutorialState.inEntity;
 			GameState.targetEntity = system ? TutorialState.targetEntity : TutorialState.inEntity;
 			Entity entity = GameState.systems[0].entities[TutorialState.inEntity];
@@ -96,7 +96,7 @@ namespace Game
 			GameState.buildMenuOpen = stage >= 8 && stage <= 12 || stage == 16;
 			GameState.cargoChoice = TutorialState.cargoChoice;
 			Entity planet = GameState.systems[0].entities[1];
-			SetAir(planet, -12, 2, stage > 9 ? (byte) 105 : (byte) 0);
+			SetAir(planet, -12, 2, stage > 9 ? BUILDS[3] : (byte) 0);
 			SetAir(planet, -11, 2, stage > 11 ? (byte) 0 : OBSTACLE);
 			for (int i = 0; i < 3; i++)
 			{
