@@ -46,9 +46,9 @@ namespace Game
             }
             else
             {
-                Sdars.availableActions[63] =
-                Sdars.availableActions[64] =
-                Sdars.availableActions[46] = false;
+                Sdars.availableActions[Sdars.ACTION_FILL_YARD] =
+                Sdars.availableActions[Sdars.ACTION_FIT_ADDON] =
+                Sdars.availableActions[Sdars.ACTION_BEAM_OUT] = false;
             }
 
             ProcessContextControls();
@@ -61,12 +61,12 @@ namespace Game
         {
             if ( !ProgramState.typing && !ProgramState.keyLock )
             {
-                Sdars.availableActions[39] = GameState.destructionSystemOn == false;
+                Sdars.availableActions[Sdars.ROOM_MENU_MEDITATE] = GameState.destructionSystemOn == false;
 
                 int action = Sdars.GetAction( Sdars.ROOM_GENERAL_MENU );
-                if ( action == 19 )
+                if ( action == Sdars.ACTION_BACK )
                     Leave();
-                else if ( action == 39 )
+                else if ( action == Sdars.ROOM_MENU_MEDITATE )
                     GameUtil.Transition( GameState.zoom, 0 );
 
                 if ( input.vKey && GameState.destructionSystemOn )
@@ -91,16 +91,16 @@ namespace Game
             {
                 switch ( Sdars.GetAction( Sdars.CARDINAL_MOVEMENT_MENU ) )
                 {
-                    case 2:
+                    case Sdars.ACTION_CURSOR_UP:
                         MoveSelectorUp();
                         break;
-                    case 3:
+                    case Sdars.ACTION_CURSOR_DOWN:
                         MoveSelectorDown();
                         break;
-                    case 4:
+                    case Sdars.ACTION_CURSOR_LEFT:
                         MoveSelectorLeft();
                         break;
-                    case 5:
+                    case Sdars.ACTION_CURSOR_RIGHT:
                         MoveSelectorRight();
                         break;
                     default:
@@ -192,8 +192,8 @@ namespace Game
                 case 7:
                     playerTileX = GameState.bodyPosX + 16;
                     playerTileZ = GameState.bodyPosZ + 8;
-                    Sdars.availableActions[63] =
-                        Sdars.availableActions[64] = false;
+                    Sdars.availableActions[Sdars.ACTION_FILL_YARD] =
+                        Sdars.availableActions[Sdars.ACTION_FIT_ADDON] = false;
                     break;
                 default:
                     break;
@@ -217,9 +217,9 @@ namespace Game
                 bool hasCargo = GameState.inventory[GameState.cargoChoice, 0] != 0 &&
                                 GameState.inventory[GameState.cargoChoice, 1] > 0;
 
-                Sdars.availableActions[63] = GameState.zoom == 500 && hasCargo &&
+                Sdars.availableActions[Sdars.ACTION_FILL_YARD] = GameState.zoom == 500 && hasCargo &&
                                              entity.GetGround( playerTileX, playerTileZ ) == 109;
-                Sdars.availableActions[64] = GameState.zoom == 500 && hasCargo &&
+                Sdars.availableActions[Sdars.ACTION_FIT_ADDON] = GameState.zoom == 500 && hasCargo &&
                                              TileUtil.IsAddon( GameState.inventory[
                                                  GameState.cargoChoice, 0] ) &&
                                              ( entity.GetAir( playerTileX - 1,
@@ -237,7 +237,7 @@ namespace Game
                                                entity.GetAir( playerTileX, playerTileZ + 1 ) == 214 ||
                                                entity.GetAir( playerTileX + 1,
                                                    playerTileZ + 1 ) == 214 );
-                Sdars.availableActions[46] =
+                Sdars.availableActions[Sdars.ACTION_BEAM_OUT] =
                     GameState.zoom == 500 && hasCargo &&
                     ( entity.type != 7 ||
                       ( entity.type == 7 &&
@@ -247,7 +247,7 @@ namespace Game
 
                 switch ( Sdars.GetAction( Sdars.CARGO_BAY_CONTEXT_MENU ) )
                 {
-                    case 63:
+                    case Sdars.ACTION_FILL_YARD:
                         if ( ActionUtil.CanPerform( 8 ) )
                         {
                             FillYard( entity, playerTileX, playerTileZ );
@@ -256,7 +256,7 @@ namespace Game
                             ActionUtil.FlagCannotPerform( beeper );
 
                         break;
-                    case 64:
+                    case Sdars.ACTION_FIT_ADDON:
                         if ( ActionUtil.CanPerform( 5 ) )
                         {
                             FitAddon( ( byte ) GameState.inventory[GameState.cargoChoice, 0] );
@@ -265,7 +265,7 @@ namespace Game
                             ActionUtil.FlagCannotPerform( beeper );
 
                         break;
-                    case 46:
+                    case Sdars.ACTION_BEAM_OUT:
                         if ( ActionUtil.CanPerform( 8 ) )
                             InventoryUtil.BeamDown( beeper, GameState.cargoChoice, entity, playerTileX, playerTileZ );
                         else
@@ -293,16 +293,16 @@ namespace Game
                 bool hasCargo = GameState.inventory[GameState.cargoChoice, 0] != 0 &&
                                 GameState.inventory[GameState.cargoChoice, 1] > 0;
 
-                Sdars.availableActions[62] =
+                Sdars.availableActions[Sdars.ACTION_TRACK] =
                     hasCargo || GameState.trackCargo > -1;
-                Sdars.availableActions[31] = hasCargo;
-                Sdars.availableActions[65] = hasCargo && GameState.pickedUpCargo == -1;
-                Sdars.availableActions[66] = GameState.pickedUpCargo > -1;
-                Sdars.availableActions[67] = hasCargo;
+                Sdars.availableActions[Sdars.ACTION_INFO] = hasCargo;
+                Sdars.availableActions[Sdars.ACTION_MOVE_CARGO] = hasCargo && GameState.pickedUpCargo == -1;
+                Sdars.availableActions[Sdars.ACTION_PLACE_CARGO] = GameState.pickedUpCargo > -1;
+                Sdars.availableActions[Sdars.ACTION_JETTISON] = hasCargo;
 
                 switch ( Sdars.GetAction( Sdars.CARGO_BAY_CONTEXT_MENU ) )
                 {
-                    case 62:
+                    case Sdars.ACTION_TRACK:
                         beeper.BeepAcknowledge();
                         if ( GameState.inventory[GameState.cargoChoice, 0] == GameState.trackCargo )
                             GameState.trackCargo = -1;
@@ -313,13 +313,13 @@ namespace Game
                                 GameState.inventory[GameState.cargoChoice, 0];
 
                         break;
-                    case 31:
+                    case Sdars.ACTION_INFO:
                         beeper.BeepAcknowledge();
                         GameState.showInfoForTile =
                             GameState.inventory[GameState.cargoChoice, 0];
                         break;
-                    case 65:
-                    case 66:
+                    case Sdars.ACTION_MOVE_CARGO:
+                    case Sdars.ACTION_PLACE_CARGO:
                         if ( ActionUtil.CanPerform( 8 ) )
                         {
                             MoveOrPlaceCargo();
@@ -329,7 +329,7 @@ namespace Game
 
                         ProgramState.keyLock = true;
                         break;
-                    case 67:
+                    case Sdars.ACTION_JETTISON:
                         GameState.pickedUpCargo = -1;
                         if ( ActionUtil.CanPerform( 18 ) )
                         {
@@ -339,8 +339,8 @@ namespace Game
                             ActionUtil.FlagCannotPerform( beeper );
 
                         break;
-                    case 63:
-                    case 64:
+                    case Sdars.ACTION_FILL_YARD:
+                    case Sdars.ACTION_FIT_ADDON:
                         /** Handled in ProcessContextAboveBodyControls. */
                         break;
                     default:
