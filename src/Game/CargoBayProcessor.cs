@@ -37,10 +37,10 @@ namespace Game
             ProcessCursorControls();
 
             Entity entity = PlayerUtil.GetCurrentEntity();
-            if ( GameState.zoom == 500 && entity != null &&
-                 ( entity.type == 2 || entity.type == 3 ||
-                   entity.type == 1 || entity.type == 4 ||
-                   entity.type == 7 || entity.type == 12 ) )
+            if ( GameState.zoom == Constant.CLOSE_POD_ZOOM && entity != null &&
+                 ( entity.type == EntityType.MoonType || entity.type == EntityType.PlanetType ||
+                   entity.type == EntityType.RocksType || entity.type == EntityType.GasGiantType ||
+                   entity.type == EntityType.StationType || entity.type == EntityType.CometType ) )
             {
                 ProcessContextAboveBodyControls( entity );
             }
@@ -166,30 +166,30 @@ namespace Game
             int playerTileX = 0, playerTileZ = 0;
             switch ( entity.type )
             {
-                case 1:
+                case EntityType.RocksType:
                     playerTileX = GameState.bodyPosX + 32;
                     playerTileZ = GameState.bodyPosZ + 16;
                     break;
-                case 4:
+                case EntityType.GasGiantType:
                     playerTileX = GameState.bodyPosX + 64;
                     playerTileZ = GameState.bodyPosZ + 32;
                     break;
-                case 12:
+                case EntityType.CometType:
                     playerTileX = GameState.bodyPosX + 32 +
                                  ( GameState.flipSide ? 32 : 0 );
                     playerTileZ = GameState.bodyPosZ + 8;
                     break;
-                case 2:
+                case EntityType.MoonType:
                     playerTileX = GameState.bodyPosX + 64 +
                                  ( GameState.flipSide ? 64 : 0 );
                     playerTileZ = GameState.bodyPosZ + 16;
                     break;
-                case 3:
+                case EntityType.PlanetType:
                     playerTileX = GameState.bodyPosX + 128 +
                                  ( GameState.flipSide ? 128 : 0 );
                     playerTileZ = GameState.bodyPosZ + 32;
                     break;
-                case 7:
+                case EntityType.StationType:
                     playerTileX = GameState.bodyPosX + 16;
                     playerTileZ = GameState.bodyPosZ + 8;
                     Sdars.availableActions[Sdars.ACTION_FILL_YARD] =
@@ -209,38 +209,38 @@ namespace Game
                 }
 
                 bool energyWalls =
-                    ( entity.type == 2 || entity.type == 3 ||
-                      entity.type == 1 || entity.type == 4 ||
-                      entity.type == 7 || entity.type == 12 ) && ( GameState.inSystem != 0 || GameState.inEntity != 0 ) &&
+                    ( entity.type == EntityType.MoonType || entity.type == EntityType.PlanetType ||
+                      entity.type == EntityType.RocksType || entity.type == EntityType.GasGiantType ||
+                      entity.type == EntityType.StationType || entity.type == EntityType.CometType ) && ( GameState.inSystem != 0 || GameState.inEntity != 0 ) &&
                     GameState.inSystem != GameState.lintorianSystem && GameState.inSystem != GameState.beeboopSystem &&
                     GameState.inSystem != GameState.grogSystem;
                 bool hasCargo = GameState.inventory[GameState.cargoChoice, 0] != 0 &&
                                 GameState.inventory[GameState.cargoChoice, 1] > 0;
 
-                Sdars.availableActions[Sdars.ACTION_FILL_YARD] = GameState.zoom == 500 && hasCargo &&
+                Sdars.availableActions[Sdars.ACTION_FILL_YARD] = GameState.zoom == Constant.CLOSE_POD_ZOOM && hasCargo &&
                                              entity.GetGround( playerTileX, playerTileZ ) == 109;
-                Sdars.availableActions[Sdars.ACTION_FIT_ADDON] = GameState.zoom == 500 && hasCargo &&
+                Sdars.availableActions[Sdars.ACTION_FIT_ADDON] = GameState.zoom == Constant.CLOSE_POD_ZOOM && hasCargo &&
                                              TileUtil.IsAddon( GameState.inventory[
                                                  GameState.cargoChoice, 0] ) &&
                                              ( entity.GetAir( playerTileX - 1,
-                                                   playerTileZ - 1 ) == 214 ||
-                                               entity.GetAir( playerTileX, playerTileZ - 1 ) == 214 ||
+                                                   playerTileZ - 1 ) == Constant.TILE_PL_SYSTEM ||
+                                               entity.GetAir( playerTileX, playerTileZ - 1 ) == Constant.TILE_PL_SYSTEM ||
                                                entity.GetAir( playerTileX + 1,
-                                                   playerTileZ - 1 ) == 214 ||
+                                                   playerTileZ - 1 ) == Constant.TILE_PL_SYSTEM ||
                                                entity.GetAir( playerTileX - 1,
-                                                   playerTileZ ) == 214 ||
-                                               entity.GetAir( playerTileX, playerTileZ ) == 214 ||
+                                                   playerTileZ ) == Constant.TILE_PL_SYSTEM ||
+                                               entity.GetAir( playerTileX, playerTileZ ) == Constant.TILE_PL_SYSTEM ||
                                                entity.GetAir( playerTileX + 1,
-                                                   playerTileZ ) == 214 ||
+                                                   playerTileZ ) == Constant.TILE_PL_SYSTEM ||
                                                entity.GetAir( playerTileX - 1,
-                                                   playerTileZ + 1 ) == 214 ||
-                                               entity.GetAir( playerTileX, playerTileZ + 1 ) == 214 ||
+                                                   playerTileZ + 1 ) == Constant.TILE_PL_SYSTEM ||
+                                               entity.GetAir( playerTileX, playerTileZ + 1 ) == Constant.TILE_PL_SYSTEM ||
                                                entity.GetAir( playerTileX + 1,
-                                                   playerTileZ + 1 ) == 214 );
+                                                   playerTileZ + 1 ) == Constant.TILE_PL_SYSTEM );
                 Sdars.availableActions[Sdars.ACTION_BEAM_OUT] =
-                    GameState.zoom == 500 && hasCargo &&
-                    ( entity.type != 7 ||
-                      ( entity.type == 7 &&
+                    GameState.zoom == Constant.CLOSE_POD_ZOOM && hasCargo &&
+                    ( entity.type != EntityType.StationType ||
+                      ( entity.type == EntityType.StationType &&
                         GameState.inventory[GameState.cargoChoice, 0] == 126 &&
                         GameState.inventory[GameState.cargoChoice, 1] > 0 ) ) &&
                     energyWalls;
@@ -412,61 +412,61 @@ namespace Game
 
                     break;
                 case 145:
-                    if ( AttributeUtil.Contains( GameState.addons, 1 ) )
+                    if ( AttributeUtil.Contains( GameState.addons, ( byte ) Addon.BeamMeUpScotty ) )
                         ProgramUtil.Warn( ProgramState.language.GetText( "alreadyInstalled" ) );
                     else
                     {
-                        AttributeUtil.Add( GameState.addons, 1 );
+                        AttributeUtil.Add( GameState.addons, ( byte ) Addon.BeamMeUpScotty );
                         InventoryUtil.Take( addonTile );
                     }
 
                     break;
                 case 146:
-                    if ( AttributeUtil.Contains( GameState.addons, 2 ) )
+                    if ( AttributeUtil.Contains( GameState.addons, ( byte ) Addon.Wormhole ) )
                         ProgramUtil.Warn( ProgramState.language.GetText( "alreadyInstalled" ) );
                     else
                     {
-                        AttributeUtil.Add( GameState.addons, 2 );
+                        AttributeUtil.Add( GameState.addons, ( byte ) Addon.Wormhole );
                         InventoryUtil.Take( addonTile );
                     }
 
                     break;
                 case 150:
-                    if ( AttributeUtil.Contains( GameState.addons, 6 ) )
+                    if ( AttributeUtil.Contains( GameState.addons, ( byte ) Addon.ZoomDrive ) )
                         ProgramUtil.Warn( ProgramState.language.GetText( "alreadyInstalled" ) );
                     else
                     {
-                        AttributeUtil.Add( GameState.addons, 6 );
+                        AttributeUtil.Add( GameState.addons, ( byte ) Addon.ZoomDrive );
                         InventoryUtil.Take( addonTile );
                     }
 
                     break;
                 case 151:
-                    if ( AttributeUtil.Contains( GameState.addons, 7 ) )
+                    if ( AttributeUtil.Contains( GameState.addons, ( byte ) Addon.RadiationCompensator ) )
                         ProgramUtil.Warn( ProgramState.language.GetText( "alreadyInstalled" ) );
                     else
                     {
-                        AttributeUtil.Add( GameState.addons, 7 );
+                        AttributeUtil.Add( GameState.addons, ( byte ) Addon.RadiationCompensator );
                         InventoryUtil.Take( addonTile );
                     }
 
                     break;
                 case 152:
-                    if ( AttributeUtil.Contains( GameState.addons, 8 ) )
+                    if ( AttributeUtil.Contains( GameState.addons, ( byte ) Addon.FuelInjector ) )
                         ProgramUtil.Warn( ProgramState.language.GetText( "alreadyInstalled" ) );
                     else
                     {
-                        AttributeUtil.Add( GameState.addons, 8 );
+                        AttributeUtil.Add( GameState.addons, ( byte ) Addon.FuelInjector );
                         InventoryUtil.Take( addonTile );
                     }
 
                     break;
                 case 153:
-                    if ( AttributeUtil.Contains( GameState.addons, 9 ) )
+                    if ( AttributeUtil.Contains( GameState.addons, ( byte ) Addon.ZippEngine ) )
                         ProgramUtil.Warn( ProgramState.language.GetText( "alreadyInstalled" ) );
                     else
                     {
-                        AttributeUtil.Add( GameState.addons, 9 );
+                        AttributeUtil.Add( GameState.addons, ( byte ) Addon.ZippEngine );
                         InventoryUtil.Take( addonTile );
                     }
 
@@ -565,7 +565,7 @@ namespace Game
                 switch ( item )
                 {
                     case 97:
-                        if ( entity != null && entity.type == 7 )
+                        if ( entity != null && entity.type == EntityType.StationType )
                         {
                             beeper.BeepAcknowledge();
                             InventoryUtil.Jettison( item );
@@ -580,11 +580,11 @@ namespace Game
                     case 140:
                         beeper.BeepAcknowledge();
                         InventoryUtil.Jettison( item );
-                        if ( entity != null && entity.type == 8 && entity.varA == false &&
+                        if ( entity != null && entity.type == EntityType.GuttelusType && entity.varA == false &&
                              entity.varC == 0 )
                         {
                             PlayerUtil.GetCurrentSystem().entities[GameState.inEntity] =
-                                new Entity( ProgramState.language.GetText( "husk" ), 11, 0, entity.distance,
+                                new Entity( ProgramState.language.GetText( "husk" ), EntityType.HuskType, 0, entity.distance,
                                     entity.angle );
                         }
 
@@ -592,12 +592,12 @@ namespace Game
                     case 19:
                         beeper.BeepAcknowledge();
                         InventoryUtil.Jettison( item );
-                        if ( entity != null && entity.type == 9 && !InventoryUtil.Contains( 207 ) &&
-                            AttributeUtil.Contains( GameState.addons, 1 ) )
+                        if ( entity != null && entity.type == EntityType.DrengelusType && !InventoryUtil.Contains( Constant.DRENGELUS_SEEDS ) &&
+                            AttributeUtil.Contains( GameState.addons, ( byte ) Addon.BeamMeUpScotty ) )
                         {
                             ProgramUtil.Message( ProgramState.language.GetText( "pickedUp",
-                                ProgramState.language.GetTileName( 207 ), 1 ) );
-                            InventoryUtil.Give( 207 );
+                                ProgramState.language.GetTileName( Constant.DRENGELUS_SEEDS ), 1 ) );
+                            InventoryUtil.Give( Constant.DRENGELUS_SEEDS );
                         }
 
                         break;
@@ -608,7 +608,7 @@ namespace Game
                             if ( index > -1 )
                             {
                                 InventoryUtil.Jettison( item );
-                                TransmissionUtil.Send( ( byte ) ( GameState.doggos ? 27 : 0 ),
+                                TransmissionUtil.Send( GameState.doggos ? Constant.DOGGO_PORTRAIT : Constant.COOKIE_CUTTER_PORTRAIT,
                                     GameState.inSystem, index, ProgramState.language.GetText( "planetCreated" ) ); 
                             }
                             else
@@ -624,7 +624,7 @@ namespace Game
                             if ( index > -1 )
                             {
                                 InventoryUtil.Jettison( item );
-                                TransmissionUtil.Send( ( byte ) ( GameState.doggos ? 27 : 0 ),
+                                TransmissionUtil.Send( GameState.doggos ? Constant.DOGGO_PORTRAIT : Constant.COOKIE_CUTTER_PORTRAIT,
                                     GameState.inSystem, index, ProgramState.language.GetText( "stationCreated" ) );
                             }
                             else
@@ -692,8 +692,8 @@ namespace Game
             beeper.BeepAcknowledge();
             InteriorUtil.UpdateInteriorCargoBay();
             GameState.pickedUpCargo = -1;
-            GameState.menuChoice = 0;
-            GameState.room = 5;
+            GameState.menuChoice = Constant.MENU_DEFAULT;
+            GameState.room = Constant.ROOM_SHIP_DEFAULT;
         }
     }
 }
