@@ -208,7 +208,7 @@ namespace Game
                     GameState.showInfoForTile = -1;
                 }
 
-                bool energyWalls =
+                bool editableBody =
                     ( entity.type == EntityType.MoonType || entity.type == EntityType.PlanetType ||
                       entity.type == EntityType.RocksType || entity.type == EntityType.GasGiantType ||
                       entity.type == EntityType.StationType || entity.type == EntityType.CometType ) && ( GameState.inSystem != 0 || GameState.inEntity != 0 ) &&
@@ -243,7 +243,7 @@ namespace Game
                       ( entity.type == EntityType.StationType &&
                         GameState.inventory[GameState.cargoChoice, 0] == 126 &&
                         GameState.inventory[GameState.cargoChoice, 1] > 0 ) ) &&
-                    energyWalls;
+                    editableBody;
 
                 switch ( Sdars.GetAction( Sdars.CARGO_BAY_CONTEXT_MENU ) )
                 {
