@@ -283,11 +283,11 @@ namespace Game
             if ( input.lKey || input.escapeKey )
             {
                 Leave();
-                if ( pirateBase && GameState.player3dZ < 32 && GameState.storyPoint == 7 )
+                if ( pirateBase && GameState.player3dZ < 32 && GameState.storyPoint == StoryConstant.LOOKING_FOR_PIRATE_STATION )
                 {
                     TransmissionUtil.Send( 24, GameState.grogSystem,
                         ProgramState.language.GetText( "grogEnergySignature" ) );
-                    GameState.storyPoint = 8;
+                    GameState.storyPoint = StoryConstant.LOOKING_FOR_GROG;
                 }
             }
             else if ( input.oKey || input.vKey )
@@ -360,8 +360,8 @@ namespace Game
         private void Leave()
         {
             beeper.BeepAcknowledge();
-            GameState.menuChoice = 0;
-            GameState.room = 5;
+            GameState.menuChoice = Constant.MENU_DEFAULT;
+            GameState.room = Constant.ROOM_SHIP_DEFAULT;
             SetCurrentPage( Resource.database );
             GameState.currentDatabasePage.open = false;
             GameState.currentDatabasePage.navigation = 0;
