@@ -44,7 +44,7 @@ namespace Game {
             break;
         }
         Graphics2D.DrawText(ProgramState.language.GetText("loading") + dots, x + 46, y + 37);
-        Graphics2D.DrawVerticalLine('█', 15, 15, x + 88, y + 38 - (int)((float)GameState.databaseIntroScale * 20.0f), y + 38);
+        Graphics2D.DrawVerticalLine('█', 15, 15, x + 88, y + 38 - (int)(GameState.databaseIntroScale * 20.0f), y + 38);
         Graphics2D.DrawVerticalLine('█', 15, 15, x + 92, y + 38 - GameState.databaseIntroSequence / 6, y + 38);
         Graphics2D.DrawVerticalLine('█', 15, 15, x + 96, y + 38 - GameState.databaseIntroSequence / 10, y + 38);
         Graphics2D.DrawHorizontalLine('■', 15, 15, x + 5, y + 28, x + 5 + ((GameState.databaseIntroSequence / 10) % 10));
