@@ -26,9 +26,9 @@ namespace Game {
                 int action = Sdars.GetAction(Sdars.ROOM_GENERAL_MENU);
 
                 // Look down at yourself, or leave room
-                if (action == 19) {
+                if (action == Sdars.ACTION_BACK) {
                     Leave();
-                } else if (action == 39) {
+                } else if (action == Sdars.ROOM_MENU_MEDITATE) {
                     GameUtil.Transition(GameState.zoom, Constant.MENU_DEFAULT);
                 }
                 if ((input.vKey && GameState.destructionSystemOn)) {
