@@ -63,39 +63,39 @@ namespace Game {
         }
 
         void ProcessContextAboveBodyControls(Entity entity) {
-            int modX;
-            int modZ;
+            int playerTileX;
+            int playerTileZ;
             switch (entity.type) {
                 case Constant.INT_TYPE_SHIP_STA:
-                    modX = GameState.bodyPosX + 64;
-                    modZ = GameState.bodyPosZ + 32;
+                    playerTileX = GameState.bodyPosX + 64;
+                    playerTileZ = GameState.bodyPosZ + 32;
                     break;
                 case Constant.INT_TYPE_SHIP_STAT:
-                    modX = GameState.bodyPosX + 32;
-                    modZ = GameState.bodyPosZ + 16;
+                    playerTileX = GameState.bodyPosX + 32;
+                    playerTileZ = GameState.bodyPosZ + 16;
                     break;
                 case Constant.INT_TYPE_SHIP_FTR:
-                    modX = GameState.bodyPosX + 64 + (GameState.flipSide ? 64 : 0);
-                    modZ = GameState.bodyPosZ + 16;
+                    playerTileX = GameState.bodyPosX + 64 + (GameState.flipSide ? 64 : 0);
+                    playerTileZ = GameState.bodyPosZ + 16;
                     break;
                 case Constant.INT_TYPE_SHIP_WLD:
-                    modX = GameState.bodyPosX + 128 + (GameState.flipSide ? 128 : 0);
-                    modZ = GameState.bodyPosZ + 32;
+                    playerTileX = GameState.bodyPosX + 128 + (GameState.flipSide ? 128 : 0);
+                    playerTileZ = GameState.bodyPosZ + 32;
                     break;
                 case Constant.INT_TYPE_SHIP_SHT:
-                    modX = GameState.bodyPosX + 32 + (GameState.flipSide ? 32 : 0);
-                    modZ = GameState.bodyPosZ + 8;
+                    playerTileX = GameState.bodyPosX + 32 + (GameState.flipSide ? 32 : 0);
+                    playerTileZ = GameState.bodyPosZ + 8;
                     break;
                 default:
-                    (modX, modZ) = (0, 0);
+                    (playerTileX, playerTileZ) = (0, 0);
                     break;
             }
-            UpdateGroundAndAir(entity, modX, modZ);
+            UpdateGroundAndAir(entity, playerTileX, playerTileZ);
             if (!ProgramState.typing && !ProgramState.keyLock) {
                 if (input.GetAnyKey()) {
                     GameState.showInfoForTile = -1; // Turn off info panel        
                 }
-                Sdars.availableActions[Sdars.ENGINEERING_CONTEXT_REMOVE] = GameState.componentChoice >= Constant.ENGINEERING_MENU_ADDON_OFFSET && GameState.addons[GameState.componentChoice - Constant.ENGINEERING_MENU_ADDON_OFFSET] > 0 && (entity.GetAir(modX - 1, modZ - 1) == Constant.TILE_PL_SYSTEM || entity.GetAir(modX, modZ - 1) == Constant.TILE_PL_SYSTEM || entity.GetAir(modX + 1, modZ - 1) == Constant.TILE_PL_SYSTEM || entity.GetAir(modX - 1, modZ) == Constant.TILE_PL_SYSTEM || entity.GetAir(modX, modZ) == Constant.TILE_PL_SYSTEM || entity.GetAir(modX + 1, modZ) == Constant.TILE_PL_SYSTEM || entity.GetAir(modX - 1, modZ + 1) == Constant.TILE_PL_SYSTEM || entity.GetAir(modX, modZ + 1) == Constant.TILE_PL_SYSTEM || entity.GetAir(modX + 1, modZ + 1) == Constant.TILE_PL_SYSTEM);
+                Sdars.availableActions[Sdars.ENGINEERING_CONTEXT_REMOVE] = GameState.componentChoice >= Constant.ENGINEERING_MENU_ADDON_OFFSET && GameState.addons[GameState.componentChoice - Constant.ENGINEERING_MENU_ADDON_OFFSET] > 0 && (entity.GetAir(playerTileX - 1, playerTileZ - 1) == Constant.TILE_PL_SYSTEM || entity.GetAir(playerTileX, playerTileZ - 1) == Constant.TILE_PL_SYSTEM || entity.GetAir(playerTileX + 1, playerTileZ - 1) == Constant.TILE_PL_SYSTEM || entity.GetAir(playerTileX - 1, playerTileZ) == Constant.TILE_PL_SYSTEM || entity.GetAir(playerTileX, playerTileZ) == Constant.TILE_PL_SYSTEM || entity.GetAir(playerTileX + 1, playerTileZ) == Constant.TILE_PL_SYSTEM || entity.GetAir(playerTileX - 1, playerTileZ + 1) == Constant.TILE_PL_SYSTEM || entity.GetAir(playerTileX, playerTileZ + 1) == Constant.TILE_PL_SYSTEM || entity.GetAir(playerTileX + 1, playerTileZ + 1) == Constant.TILE_PL_SYSTEM);
                 if (Sdars.GetAction(Sdars.ENGINEERING_CONTEXT_MENU) == Sdars.ENGINEERING_CONTEXT_REMOVE) {
                     if (ActionUtil.CanPerform(Constant.HOST_ADDON_UNINSTALL)) {
                         AttributeUtil.Remove(GameState.addons, GameState.addons[GameState.componentChoice - Constant.ENGINEERING_MENU_ADDON_OFFSET]);
