@@ -181,7 +181,7 @@ namespace Game {
                 GameState.shipComponents[GameState.componentChoice] = false;
                 if (!GameState.unlimitedMode) {
                     for (int i = 0; i < component.resources.GetLength(0); i++) {
-                        InventoryUtil.Take(component.resources[i, 0], (short)component.resources[i, 1]);
+                        InventoryUtil.Take(component.resources[i, 0], component.resources[i, 1]);
                     }
                 }
             } else {
@@ -194,7 +194,7 @@ namespace Game {
             if (InventoryUtil.GetAmount(Constant.EXT_TYPE_CONSUMABLE_PETRO) >= Constant.CONSUME_PETROTALL || GameState.unlimitedMode) {
                 beeper.BeepAcknowledge();
                 if (!GameState.unlimitedMode) {
-                    InventoryUtil.Take(Constant.EXT_TYPE_CONSUMABLE_PETRO, (short)Constant.CONSUME_PETROTALL);
+                    InventoryUtil.Take(Constant.EXT_TYPE_CONSUMABLE_PETRO, Constant.CONSUME_PETROTALL);
                 }
                 GameState.maxPetroop++;
                 ProgramUtil.Message(ProgramState.language.GetText("petroopUpgradeSuccess", Constant.CONSUME_PETROTALL, ProgramState.language.GetTileName(Constant.EXT_TYPE_CONSUMABLE_PETRO))); // successfully upgraded petroop storage
@@ -223,13 +223,12 @@ namespace Game {
                 GameState.transientGroundTileWest = entity.GetGround(playerTileX - 1, playerTileZ);
                 GameState.transientAirTile = entity.GetAirRaw(playerTileX, playerTileZ);
             } else {
-                byte b = Constant.ZERO;
-                GameState.transientAirTile = b;
-                GameState.transientGroundTileWest = b;
-                GameState.transientGroundTileSouth = b;
-                GameState.transientGroundTileEast = b;
-                GameState.transientGroundTileNorth = b;
-                GameState.transientGroundTile = b;
+                GameState.transientAirTile = Constant.ZERO;
+                GameState.transientGroundTileWest = Constant.ZERO;
+                GameState.transientGroundTileSouth = Constant.ZERO;
+                GameState.transientGroundTileEast = Constant.ZERO;
+                GameState.transientGroundTileNorth = Constant.ZERO;
+                GameState.transientGroundTile = Constant.ZERO;
             }
         }
 
