@@ -17,7 +17,7 @@ namespace Game {
 
     private void DrawPetroopConversionPie(int x, int y) {
       Graphics2D.DrawRoundedBox(ProgramState.actionInterfaceColour, x - 6 - 2, y - 3 - 1, x + 6 + 3, y + 3 + 2);
-      var ticks = AttributeUtil.Contains(GameState.addons, 8) ? 50 : 100;
+      var ticks = AttributeUtil.Contains(GameState.addons, (byte) Addon.FuelInjector) ? 50 : 100;
       var angle = (int)(((float)GameState.fuelConversionTicks / ticks) * 360);
       SpaceDrawUtil.DrawFilledCircle(8, x, y, 6);
       SpaceDrawUtil.DrawPieSlice(1, x, y, 6, 0, angle);
@@ -54,22 +54,22 @@ namespace Game {
       for (short i=0; i<GameState.addons.Length; i++) {
         if (GameState.addons[i] > 0) {
           switch (GameState.addons[i]) {
-            case 1:
+            case (byte) Addon.BeamMeUpScotty:
               Graphics2D.DrawText(ProgramState.language.GetText("grabberAddon"), ProgramState.midScreenX - 27, ProgramState.midScreenY + i - 2);
               break;
-            case 2:
+            case (byte) Addon.Wormhole:
               Graphics2D.DrawText(ProgramState.language.GetText("wormholeAddon"), ProgramState.midScreenX - 27, ProgramState.midScreenY + i - 2);
               break;
-            case 6:
+            case (byte) Addon.ZoomDrive:
               Graphics2D.DrawText(ProgramState.language.GetText("zoomDriveAddon"), ProgramState.midScreenX - 27, ProgramState.midScreenY + i - 2);
               break;
-            case 7:
+            case (byte) Addon.RadiationCompensator:
               Graphics2D.DrawText(ProgramState.language.GetText("radiationCompensatorAddon"), ProgramState.midScreenX - 27, ProgramState.midScreenY + i - 2);
               break;
-            case 8:
+            case (byte) Addon.FuelInjector:
               Graphics2D.DrawText(ProgramState.language.GetText("fuelInjectorAddon"), ProgramState.midScreenX - 27, ProgramState.midScreenY + i - 2);
               break;
-            case 9:
+            case (byte) Addon.ZippEngine:
               Graphics2D.DrawText(ProgramState.language.GetText("zippEngineAddon"), ProgramState.midScreenX - 27, ProgramState.midScreenY + i - 2);
               break;
           }
@@ -77,7 +77,7 @@ namespace Game {
         }
       }
       Graphics2D.DrawLine(15, ProgramState.midScreenX - 29, ProgramState.midScreenY + 4, ProgramState.midScreenX + 29, ProgramState.midScreenY + 4);
-      if (GameState.componentChoice < 4 && GameState.shipComponents[GameState.componentChoice]) {
+      if (GameState.componentChoice < Constant.ENGINEERING_MENU_ADDON_OFFSET && GameState.shipComponents[GameState.componentChoice]) {
         var menu = Constant.REPAIR_MENU[GameState.componentChoice];
         Graphics2D.DrawText(ProgramState.language.GetText("repairCost"), ProgramState.midScreenX - 29, ProgramState.midScreenY + 5, 'p');
         for (int i=0; i<menu.resources.GetLength(0); i++) {
@@ -94,12 +94,12 @@ namespace Game {
       }
       Graphics2D.DrawText(GameState.petroop + "/" + GameState.maxPetroop, ProgramState.midScreenX + (GameState.maxPetroop * 2) - 28, ProgramState.midScreenY + 11);
       Graphics2D.DrawLine(15, ProgramState.midScreenX - 29, ProgramState.midScreenY + 13, ProgramState.midScreenX + 29, ProgramState.midScreenY + 13);
-      if (GameState.maxPetroop < 25 && ActionUtil.CanPerform(5)) {
+      if (GameState.maxPetroop < Constant.PETRO_MAXIMUM && ActionUtil.CanPerform(5)) {
         Graphics2D.DrawText(ProgramState.language.GetText("upgradePetroop"), ProgramState.midScreenX - 29, ProgramState.midScreenY + 14, 'g');
-        Graphics2D.DrawText("(" + ProgramState.language.GetTileName(130) + " " + InventoryUtil.GetAmount(130) + "/" + 10 + ")", ProgramState.midScreenX - 28, ProgramState.midScreenY + 15);
+        Graphics2D.DrawText("(" + ProgramState.language.GetTileName(Constant.EXT_TYPE_CONSUMABLE_PETRO) + " " + InventoryUtil.GetAmount(Constant.EXT_TYPE_CONSUMABLE_PETRO) + "/" + Constant.CONSUME_PETROTALL + ")", ProgramState.midScreenX - 28, ProgramState.midScreenY + 15);
       }
       UiDrawUtil.DrawTrafficLight(GameState.convertFuelToPetroop, ProgramState.midScreenX - 29, ProgramState.midScreenY + 16);
-      if (ActionUtil.CanPerform(6)) {
+      if (ActionUtil.CanPerform(Constant.HOST_FUEL_TO_PETROOP_TOGGLE)) {
         Graphics2D.DrawText(ProgramState.language.GetText(GameState.convertFuelToPetroop ? "convertFuelOn" : "convertFuelOff"), ProgramState.midScreenX - 27, ProgramState.midScreenY + 16, 'f');
       } else {
         Graphics2D.DrawText(ProgramState.language.GetText(GameState.convertFuelToPetroop ? "convertFuelOn" : "convertFuelOff"), ProgramState.midScreenX - 27, ProgramState.midScreenY + 16);
