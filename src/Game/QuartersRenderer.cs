@@ -52,16 +52,16 @@ namespace Game {
             break;
         }
         if (GameState.selectedCrewMember == i) {
-          if (GameState.crew[GameState.selectedCrewMember, 0] > 0) {
+          if (GameState.crew[GameState.selectedCrewMember, Constant.CREW_KEY_TYPE] > 0) {
             Graphics2D.DrawRoundedBox(ProgramState.actionInterfaceColour, x - 1, y - 2, x + 7, y + 5);
-            UiDrawUtil.DrawButton(CrewUtil.GetName(GameState.crew[i, 0], GameState.crew[i, 1]), ProgramState.actionInterfaceColour, x - 1, y - 4);
+            UiDrawUtil.DrawButton(CrewUtil.GetName(GameState.crew[i, Constant.CREW_KEY_TYPE], GameState.crew[i, Constant.CREW_KEY_RANK]), ProgramState.actionInterfaceColour, x - 1, y - 4);
           } else if (ProgramState.flash) {
             Graphics2D.DrawRoundedBox(ProgramState.neutralInterfaceColour, x - 1, y - 2, x + 7, y + 5);
           }
-          if (GameState.crew[i, 0] > 0) {
+          if (GameState.crew[i, Constant.CREW_KEY_TYPE] > 0) {
             ImageDrawUtil.DrawCharacterFrame(GameState.crewFrames[i], x, ProgramState.flash ? y : y - 1);
           }
-        } else if (GameState.crew[i, 0] > 0) {
+        } else if (GameState.crew[i, Constant.CREW_KEY_TYPE] > 0) {
           ImageDrawUtil.DrawCharacterFrame(GameState.crewFrames[i], x, y);
         }
       }
