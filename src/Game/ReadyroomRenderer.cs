@@ -18,27 +18,27 @@ namespace Game {
             Graphics2D.DrawRoundedBox(ProgramState.neutralInterfaceColour, x - 1, y - 1, x + 81, y + 18);
             Graphics2D.DrawBox(7, x, y, x + 80, y + 17);
 
-            for(byte i = 0; i < (byte)16; i++) {
+            for(byte i = 0; i < 16; i++) {
                 if(GameState.lookingAtCollectible == i && ProgramState.flash && ProgramState.showUi) {
                     if(i >= 8) { Graphics2D.DrawCharacter(1, '▼', x + 5 + ((i - 8) * 10), y + 0); }
                     else { Graphics2D.DrawCharacter(1, '▼', x + 5 + (i * 10), y + 8); }
                 }
 
-                if(AttributeUtil.Contains(GameState.collectibles, (byte)(i + 240))) {
+                if(AttributeUtil.Contains(GameState.collectibles, (byte)(i + Constant.EXT_TYPE_COLLECTIBLE_DEFAULT))) {
                     wasNotEmpty = true;
 
-                    if(i >= 8) { ImageDrawUtil.DrawImage(Resource.items[i + 240], x + ((i - 8) * 10), y + 1); }
-                    else { ImageDrawUtil.DrawImage(Resource.items[i + 240], x + (i * 10), y + 9); }
+                    if(i >= 8) { ImageDrawUtil.DrawImage(Resource.items[i + Constant.EXT_TYPE_COLLECTIBLE_DEFAULT], x + ((i - 8) * 10), y + 1); }
+                    else { ImageDrawUtil.DrawImage(Resource.items[i + Constant.EXT_TYPE_COLLECTIBLE_DEFAULT], x + (i * 10), y + 9); }
 
                     if(GameState.lookingAtCollectible == i && ProgramState.showUi) {
-                        UiDrawUtil.DrawButton(ProgramState.language.GetTileName((byte)(i + 240)), ProgramState.actionInterfaceColour, x, y + 18);
+                        UiDrawUtil.DrawButton(ProgramState.language.GetTileName((byte)(i + Constant.EXT_TYPE_COLLECTIBLE_DEFAULT)), ProgramState.actionInterfaceColour, x, y + 18);
                     }
                 }
             }
 
-            for(byte i = 0; i < (byte)16; i++) {
+            for(byte i = 0; i < 16; i++) {
                 if(wasNotEmpty) {
-                    if(!AttributeUtil.Contains(GameState.collectibles, (byte)(i + 240))) {
+                    if(!AttributeUtil.Contains(GameState.collectibles, (byte)(i + Constant.EXT_TYPE_COLLECTIBLE_DEFAULT))) {
                         if(GameState.lookingAtCollectible == i && ProgramState.showUi) {
                             UiDrawUtil.DrawButton(ProgramState.language.GetText("noCollectible"), ProgramState.actionInterfaceColour, x, y + 18);
                         }
