@@ -35,15 +35,15 @@ namespace Game
             {
                 switch (Sdars.GetAction(Sdars.ADMINISTRATION_FINE_MENU))
                 {
-                    case 19:
+                    case Sdars.ACTION_BACK:
                         {
                             Leave();
                             break;
                         }
-                    case 93:
+                    case Sdars.ACTION_PAY_FINE:
                         {
                             PayFine();
-                            GameState.room = 5;
+                            GameState.room = Constant.ROOM_SHIP_DEFAULT;
                             break;
                         }
                 }
@@ -61,7 +61,7 @@ namespace Game
             {
                 int fine = GameState.fine;
 
-                for (int a = 0; a < fine; a++)
+                for (int i = 0; i < fine; i++)
                 {
                     if (GameState.chits <= 0)
                     {
@@ -74,7 +74,7 @@ namespace Game
 
                 fine = GameState.fine;
 
-                for (int a = 0; a < fine; a++)
+                for (int i = 0; i < fine; i++)
                 {
                     if (GameState.bankChits <= 0)
                     {
@@ -87,7 +87,7 @@ namespace Game
             }
             else
             {
-                GameState.room = 5;
+                GameState.room = Constant.ROOM_SHIP_DEFAULT;
                 GameState.seekingWaypoint = GameState.moveToWaypoint = -1;
 
                 if (GameState.destructionSystemOn)
@@ -105,7 +105,7 @@ namespace Game
         {
             beeper.BeepAcknowledge();
             GameState.menuChoice = 0;
-            GameState.room = 5;
+            GameState.room = Constant.ROOM_SHIP_DEFAULT;
         }
 
         private void ProcessBountiesControls()
@@ -114,10 +114,10 @@ namespace Game
             {
                 switch (Sdars.GetAction(Sdars.VERTICAL_MENU))
                 {
-                    case 2:
+                    case Sdars.VERTICAL_MENU_UP:
                         {
                             beeper.BeepMessage();
-                            GameState.transmissionStaticUpdate = ProgramUtil.GetMillis() + 500;
+                            GameState.transmissionStaticUpdate = ProgramUtil.GetMillis() + Constant.STATIC_LENGTH;
                             GameState.selectedOrder = 0;
 
                             if (GameState.selectedShip > 0)
@@ -132,10 +132,10 @@ namespace Game
                             Sdars.Reset();
                             break;
                         }
-                    case 3:
+                    case Sdars.VERTICAL_MENU_DOWN:
                         {
                             beeper.BeepMessage();
-                            GameState.transmissionStaticUpdate = ProgramUtil.GetMillis() + 500;
+                            GameState.transmissionStaticUpdate = ProgramUtil.GetMillis() + Constant.STATIC_LENGTH;
                             GameState.selectedOrder = 0;
 
                             if (GameState.selectedShip < GameState.transientBountyShips.Count - 1)
@@ -158,23 +158,23 @@ namespace Game
                     ship = GameState.transientBountyShips[GameState.selectedShip];
                 }
 
-                Sdars.availableActions[87] = InventoryUtil.Contains(236);
-                Sdars.availableActions[94] = GameState.transientBountyShips != null && GameState.transientBountyShips.Count > 0 && ship != null && (ship.currentAction == 6 || ship.currentAction == 7);
+                Sdars.availableActions[Sdars.ACTION_HAND_IN] = InventoryUtil.Contains(Constant.BOUNTY_COMPLETE_TOKEN);
+                Sdars.availableActions[Sdars.ACTION_MARK] = GameState.transientBountyShips != null && GameState.transientBountyShips.Count > 0 && ship != null && (ship.currentAction == Constant.HOLDING_ACTION || ship.currentAction == 7);
 
                 switch (Sdars.GetAction(Sdars.ADMINISTRATION_BOUNTIES_MENU))
                 {
-                    case 87:
+                    case Sdars.ACTION_HAND_IN:
                         {
-                            int amount = InventoryUtil.GetAmount(236);
+                            int amount = InventoryUtil.GetAmount(Constant.BOUNTY_COMPLETE_TOKEN);
 
                             GameState.chits += amount * 5000;
-                            InventoryUtil.Take((byte)236, (short)amount);
+                            InventoryUtil.Take(Constant.BOUNTY_COMPLETE_TOKEN, (short)amount);
 
                             ProgramUtil.Message(ProgramState.language.GetText("allApologies", amount * 5000, amount));
 
                             break;
                         }
-                    case 94:
+                    case Sdars.ACTION_MARK:
                         {
                             Transmission transmission = TransmissionUtil.GetCurrent();
 
@@ -185,7 +185,7 @@ namespace Game
 
                                 if (index > -1 && system != null)
                                 {
-                                    TransmissionUtil.Send(((GameState.doggos == false) ? (byte)0 : (byte)27), index, ProgramState.language.GetText("bounty" + random.Next(5), ship.name, system.name));
+                                    TransmissionUtil.Send(GameState.doggos ? Constant.DOGGO_PORTRAIT : Constant.COOKIE_CUTTER_PORTRAIT, index, ProgramState.language.GetText("bounty" + random.Next(5), ship.name, system.name));
                                 }
                             }
 
