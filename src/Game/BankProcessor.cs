@@ -23,31 +23,31 @@ namespace Game
             {
                 switch (Sdars.GetAction(Sdars.BANK_MENU))
                 {
-                    case 89:
+                    case Sdars.ACTION_INCREASE:
                         {
                             IncreaseBankTransactionSize();
 
                             break;
                         }
-                    case 90:
+                    case Sdars.ACTION_DECREASE:
                         {
                             DecreaseBankTransactionSize();
 
                             break;
                         }
-                    case 91:
+                    case Sdars.ACTION_WITHDRAW:
                         {
                             Withdraw();
 
                             break;
                         }
-                    case 92:
+                    case Sdars.ACTION_DEPOSIT:
                         {
                             Deposit();
 
                             break;
                         }
-                    case 19:
+                    case Sdars.ACTION_BACK:
                         {
                             Leave();
 
@@ -163,7 +163,7 @@ namespace Game
         {
             beeper.BeepAcknowledge();
             GameState.menuChoice = 0;
-            GameState.room = 5;
+            GameState.room = Constant.ROOM_SHIP_DEFAULT;
         }
     }
 }
