@@ -73,24 +73,24 @@ namespace Game
         {
             if (!ProgramState.typing && !ProgramState.keyLock)
             {
-                Sdars.availableActions[19] = !GameState.destructionSystemOn;
+                Sdars.availableActions[Sdars.ACTION_BACK] = !GameState.destructionSystemOn;
 
                 switch (Sdars.GetAction(Sdars.EXTERIOR_GENERAL_MENU))
                 {
-                    case 32:
+                    case Sdars.ACTION_BRIDGE:
                         {
                             ShipUtil.ResetBridge();
                             GameUtil.Transition(GameState.zoom, 1, 13);
 
                             break;
                         }
-                    case 33:
+                    case Sdars.ACTION_CARGO_BAY:
                         {
                             GameUtil.Transition(GameState.zoom, 1, 14);
 
                             break;
                         }
-                    case 34:
+                    case Sdars.ACTION_ENGINEERING:
                         {
                             GameUtil.Transition(GameState.zoom, 1, 15);
 
