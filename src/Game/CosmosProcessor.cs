@@ -117,7 +117,7 @@ namespace Game
         {
             if (!ProgramState.typing && !ProgramState.keyLock)
             {
-                Sdars.availableActions[(int)Sdars.Actions.FLAG] = GameState.hoveringSystemIndex > -1;
+                Sdars.availableActions[Sdars.Actions.FLAG] = GameState.hoveringSystemIndex > -1;
                 switch (Sdars.GetAction(Sdars.COSMOS_PANNING_CONTEXT_MENU))
                 {
                     case Sdars.Actions.SYSTEM_SEARCH:
@@ -310,9 +310,9 @@ namespace Game
         {
             if (GameState.perspective == 0 && !ProgramState.typing && !ProgramState.keyLock)
             {
-                Sdars.availableActions[(int)Sdars.Actions.OPERATE_WORMHOLE_GENERATOR] = system.type == 3 && AttributeUtil.Contains(GameState.addons, 2);
-                Sdars.availableActions[(int)Sdars.Actions.INSPECT] = GameState.systemAvailable;
-                Sdars.availableActions[(int)Sdars.Actions.FLAG] = GameState.systemAvailable;
+                Sdars.availableActions[Sdars.Actions.OPERATE_WORMHOLE_GENERATOR] = system.type == 3 && AttributeUtil.Contains(GameState.addons, (byte) Addon.Wormhole);
+                Sdars.availableActions[Sdars.Actions.INSPECT] = GameState.systemAvailable;
+                Sdars.availableActions[Sdars.Actions.FLAG] = GameState.systemAvailable;
                 switch (Sdars.GetAction(Sdars.COSMOS_NOT_PANNING_CONTEXT_MENU))
                 {
                     case Sdars.Actions.SCAN:
@@ -354,8 +354,8 @@ namespace Game
             GameState.wormholeTargetSystem = -1;
 
             int angle = random.Next(8) * 45;
-            GameState.systemRealX = GameState.systemPosX = (int)(64 * Math.Sin(angle * (Math.PI / 180)));
-            GameState.systemRealZ = GameState.systemPosZ = (int)(64 * Math.Cos(angle * (Math.PI / 180)));
+            GameState.systemRealX = GameState.systemPosX = (int)(64 * Math.Sin(angle * Constant.DEGS_TO_RADS));
+            GameState.systemRealZ = GameState.systemPosZ = (int)(64 * Math.Cos(angle * Constant.DEGS_TO_RADS));
 
             GameState.systemVelocityX = random.Next(-10, 10) * 0.05F;
             GameState.systemVelocityZ = random.Next(-10, 10) * 0.05F;
@@ -396,7 +396,7 @@ namespace Game
 
         private void ProcessMovementTimer(System system, long currentTime)
         {
-            if (currentTime >= lastMovementUpdate + (AttributeUtil.Contains(GameState.addons, 6) ? 10 : 100))
+            if (currentTime >= lastMovementUpdate + (AttributeUtil.Contains(GameState.addons, (byte) Addon.ZoomDrive) ? 10 : 100))
             {
                 if (GameState.systems.Length > 0)
                 {
