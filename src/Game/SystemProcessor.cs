@@ -103,7 +103,7 @@ namespace Game
 			Entity target = GameState.targetEntity > -1 && GameState.targetEntity < system.entities.Length ? system.entities[GameState.targetEntity] : null;
 			Entity current = PlayerUtil.GetCurrentEntity(system);
 			Sdars.availableActions[Sdars.ACTION_GO] = target != null && (GameState.targetEntity != GameState.inEntity || !GameState.bodyAvailable);
-			Sdars.availableActions[Sdars.ACTION_WORMHOLE] = system.type == 3 && AttributeUtil.Contains(GameState.addons, 2);
+			Sdars.availableActions[Sdars.ACTION_WORMHOLE] = system.type == 3 && AttributeUtil.Contains(GameState.addons, (byte) Addon.Wormhole);
 			Sdars.availableActions[Sdars.ACTION_FLAG] = target != null;
 			Sdars.availableActions[Sdars.ACTION_ZOOM_IN] = GameState.bodyAvailable && current != null && HasMap(current);
 			Sdars.availableActions[Sdars.ACTION_ZOOM_OUT] = true;
