@@ -80,7 +80,7 @@ namespace Game
 
 			System system = PlayerUtil.GetCurrentSystem();
 
-			InventoryUtil.Take((byte)39);
+			InventoryUtil.Take(39);
 			
 			ProgramUtil.Message(ProgramState.language.GetText("wormholed", system.name));
 
@@ -93,7 +93,7 @@ namespace Game
 
 			if (!GameState.hasWormholed)
 			{
-				TransmissionUtil.Send(GameState.doggos ? (byte)27 : (byte)0, ProgramState.language.GetText("firstWormhole", (short)10000));
+				TransmissionUtil.Send(GameState.doggos ? Constant.DOGGO_PORTRAIT : Constant.COOKIE_CUTTER_PORTRAIT, ProgramState.language.GetText("firstWormhole", (short)10000));
 				GameState.chits += 10000;
 			}
 
