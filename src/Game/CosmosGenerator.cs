@@ -74,7 +74,7 @@ namespace Game
 				foreach (Entity entity in system.entities)
 				{
 					bodies++;
-					if (entity.type == 7)
+					if (entity.type == EntityType.StationType)
 						stations++;
 				}
 			GameState.cosmosReadout = ProgramState.language.GetText("generationReadoutTitle") + "<br/>" + ProgramState.language.GetText("readout", name, count, bodies, stations, SHIP_COUNT);
@@ -139,15 +139,15 @@ namespace Game
 			List<Entity> entities = new List<Entity>();
 			int distance = 25;
 			if (index == 0)
-				entities.Add(MakeBody(doggos ? "Doggus Prime" : "Cattus Prime", 3, distance += 20, true));
+				entities.Add(MakeBody(doggos ? "Doggus Prime" : "Cattus Prime", EntityType.PlanetType, distance += 20, true));
 			else if (index == GameState.lintorianSystem)
-				entities.Add(MakeBody("Lintor Prime", 3, distance += 20, true));
+				entities.Add(MakeBody("Lintor Prime", EntityType.PlanetType, distance += 20, true));
 			else if (index == GameState.beeboopSystem)
-				entities.Add(MakeBody("Beep bop", 3, distance += 20, true));
+				entities.Add(MakeBody("Beep bop", EntityType.PlanetType, distance += 20, true));
 			else if (index == GameState.grogSystem)
 				foreach (string grog in new[] {"Grog α", "Grog ß"})
 				{
-					Entity planet = MakeBody(grog, 3, distance += 20, false);
+					Entity planet = MakeBody(grog, EntityType.PlanetType, distance += 20, false);
 					for (int i = 0; i < 3; i++)
 						PlaceOnFreeGround(planet, 216);
 					entities.Add(planet);
@@ -157,7 +157,7 @@ namespace Game
 				entities.Add(MakeBody(system.name + " " + NUMERALS[entities.Count], BODY_TYPES[random.Next(BODY_TYPES.Length)], distance += 15 + random.Next(20), false));
 			if (index == 0 || (lit && random.Next(10) < 4))
 			{
-				Entity station = MakeBody(system.name + " station", 7, index == 0 ? 60 : distance += 15, false);
+				Entity station = MakeBody(system.name + " station", EntityType.StationType, index == 0 ? 60 : distance += 15, false);
 				if (index != 0 && random.Next(4) == 0)
 				{
 					station.subType = 1;
@@ -166,9 +166,9 @@ namespace Game
 				entities.Add(station);
 			}
 			if (index != 0 && random.Next(25) == 0)
-				entities.Add(new Entity("Guttelus", 8, 0, 50 + random.Next(140), random.Next(36) * 10, true, 3, 4, 100));
+				entities.Add(new Entity("Guttelus", EntityType.GuttelusType, 0, 50 + random.Next(140), random.Next(36) * 10, true, 3, 4, 100));
 			if (index != 0 && random.Next(25) == 0)
-				entities.Add(new Entity("Drengelus", 9, 0, 50 + random.Next(140), random.Next(36) * 10, false, 20, 100, (short) (random.Next(9975) + 25)));
+				entities.Add(new Entity("Drengelus", EntityType.DrengelusType, 0, 50 + random.Next(140), random.Next(36) * 10, false, 20, 100, (short) (random.Next(9975) + 25)));
 			system.entities = entities.ToArray();
 			foreach (Entity entity in system.entities)
 			{
@@ -184,10 +184,10 @@ namespace Game
 			bool atmosphere = homely || random.Next(2) == 0;
 			switch (type)
 			{
-				case 1:
+				case EntityType.RocksType:
 					GenerateRocksMap(entity);
 					break;
-				case 3:
+				case EntityType.PlanetType:
 					if (homely || random.Next(3) == 0)
 						GenerateWaterWorldPlanetMap(entity, atmosphere, homely || random.Next(2) == 0, 8, 20);
 					else
@@ -195,12 +195,12 @@ namespace Game
 					if (random.Next(4) == 0)
 						GeneratePlanetPetroopStation(entity, false);
 					break;
-				case 4:
+				case EntityType.GasGiantType:
 					FillMap(entity, 0, true);
 					for (int i = 10 + random.Next(20); i > 0; i--)
 						AddBlob(entity, 93, 0, 2 + random.Next(6));
 					break;
-				case 7:
+				case EntityType.StationType:
 					entity.subType = 0;
 					FillMap(entity, 104, false);
 					for (int x = 0; x < entity.GetWidth(); x++)
@@ -212,12 +212,12 @@ namespace Game
 					atmosphere = false;
 					break;
 				default:
-					GenerateBarrenPlanetMap(entity, false, false, 2, type == 2 ? 12 : 6, false);
+					GenerateBarrenPlanetMap(entity, false, false, 2, type == EntityType.MoonType ? 12 : 6, false);
 					atmosphere = false;
 					break;
 			}
 			if (atmosphere)
-				GenerateSkyMap(entity, (byte) (16 + random.Next(type == 4 ? 96 : 48)));
+				GenerateSkyMap(entity, (byte) (16 + random.Next(type == EntityType.GasGiantType ? 96 : 48)));
 			return entity;
 		}
 
@@ -228,12 +228,12 @@ namespace Game
 			for (int i = 1; i < GameState.systems.Length; i++)
 				if (i != GameState.lintorianSystem && i != GameState.beeboopSystem && i != GameState.grogSystem)
 					foreach (Entity entity in GameState.systems[i].entities)
-						if (entity.GetWidth() > 0 && entity.type != 7)
+						if (entity.GetWidth() > 0 && entity.type != EntityType.StationType)
 						{
 							surfaces.Add(entity);
 							if (random.Next(8) == 0)
 								PlaceOnFreeGround(entity, 235);
-							if (entity.type == 3 && entity.GetClearTile() == 15 && random.Next(12) == 0)
+							if (entity.type == EntityType.PlanetType && entity.GetClearTile() == 15 && random.Next(12) == 0)
 								PlaceOnFreeGround(entity, 205);
 						}
 			for (int collectible = 240; collectible <= 255; collectible++)
@@ -243,15 +243,15 @@ namespace Game
 			foreach (System system in GameState.systems)
 				port ??= Array.Find(system.entities, entity => EntityUtil.IsPiratePort(system, entity));
 			while (port == null)
-				port = Array.Find(GameState.systems[RandomOtherSystem()].entities, entity => entity.type == 7);
+				port = Array.Find(GameState.systems[RandomOtherSystem()].entities, entity => entity.type == EntityType.StationType);
 			port.subType = 1;
 			PlaceOnFreeGround(port, 253);
 			System dark = GameState.systems[RandomOtherSystem()];
 			dark.type = 1;
-			Entity rocks = Array.Find(dark.entities, entity => entity.type == 1);
+			Entity rocks = Array.Find(dark.entities, entity => entity.type == EntityType.RocksType);
 			if (rocks == null)
 			{
-				rocks = MakeBody(dark.name + " rocks", 1, 180, false);
+				rocks = MakeBody(dark.name + " rocks", EntityType.RocksType, 180, false);
 				rocks.x = (int) Math.Round(rocks.distance * Math.Sin(rocks.angle * Math.PI / 180));
 				rocks.z = (int) Math.Round(rocks.distance * Math.Cos(rocks.angle * Math.PI / 180));
 				dark.entities = new List<Entity>(dark.entities) { rocks }.ToArray();
@@ -307,7 +307,7 @@ namespace Game
 		// Bare ground with min to max ore deposits and as many loose raw materials; hot: lava fields too
 		public static void GenerateBarrenPlanetMap(Entity entity, bool atmosphere, bool life, int minFeatures, int maxFeatures, bool hot)
 		{
-			byte bare = entity.type == 3 ? (byte) 99 : (byte) 98;
+			byte bare = entity.type == EntityType.PlanetType ? (byte) 99 : (byte) 98;
 			FillMap(entity, bare, atmosphere);
 			int features = random.Next(minFeatures, maxFeatures + 1);
 			for (int i = 0; i < features; i++)
