@@ -236,7 +236,7 @@ namespace Game
 							if (entity.type == EntityType.PlanetType && entity.GetClearTile() == 15 && random.Next(12) == 0)
 								PlaceOnFreeGround(entity, 205);
 						}
-			for (int collectible = 240; collectible <= 255; collectible++)
+			for (int collectible = Constant.EXT_TYPE_COLLECTIBLE_DEFAULT; collectible <= 255; collectible++)
 				if (collectible != 253)
 					PlaceOnFreeGround(surfaces[random.Next(surfaces.Count)], (byte) collectible);
 			Entity port = null;
@@ -278,7 +278,7 @@ namespace Game
 		// At home, in the system view beside the home world, with a crew of the chosen species
 		private static void StartPlayer(bool doggos)
 		{
-			byte species = doggos ? CrewSpecies.Doggo : (byte) 1;
+			byte species = doggos ? CrewSpecies.Doggo : CrewSpecies.Iskelbian;
 			CrewUtil.Add(species, 1);
 			CrewUtil.Add(species, 2);
 			CrewUtil.Add(species, 3);
@@ -287,7 +287,7 @@ namespace Game
 			GameState.chits = 1000;
 			GameState.petroop = GameState.maxPetroop = 10;
 			GameState.perspective = 0;
-			GameState.room = 5;
+			GameState.room = Constant.ROOM_SHIP_DEFAULT;
 			GameState.zoom = GameState.targetZoom = 100;
 			GameState.zoomReal = 100;
 			GameState.inSystem = GameState.lastSystem = 0;
