@@ -157,7 +157,7 @@ namespace Game
 		// Rocks, moons, planets, gas giants, stations and comets have a surface to zoom into
 		public static bool HasMap(Entity entity)
 		{
-			return entity.type <= 4 || entity.type == 7 || entity.type == 12;
+			return entity.type <= EntityType.GasGiantType || entity.type == EntityType.StationType || entity.type == EntityType.CometType;
 		}
 
 		// The orbits turn every 100 ms; at zoom 100 the ship flies to its body, or drifts
