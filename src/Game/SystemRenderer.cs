@@ -81,13 +81,13 @@ namespace Game
 		{
 			switch (entity.type)
 			{
-				case 1: return ':';
-				case 2: return 'o';
-				case 3: return 'O';
-				case 4: return 'G';
-				case 7: return '#';
-				case 8: case 9: return '§';
-				case 12: return '*';
+				case EntityType.RocksType: return ':';
+				case EntityType.MoonType: return 'o';
+				case EntityType.PlanetType: return 'O';
+				case EntityType.GasGiantType: return 'G';
+				case EntityType.StationType: return '#';
+				case EntityType.GuttelusType: case EntityType.DrengelusType: return '§';
+				case EntityType.CometType: return '*';
 				default: return '?';
 			}
 		}
