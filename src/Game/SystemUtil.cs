@@ -37,13 +37,13 @@ namespace Game
 		// A cloud of spores (13) drifts into the system
 		public static void AddSpores(System system)
 		{
-			Add(system, new Entity(ProgramState.language.GetText("spores"), 13, 0, 40 + random.Next(150), random.Next(360)));
+			Add(system, new Entity(ProgramState.language.GetText("spores"), EntityType.SporeType, 0, 40 + random.Next(150), random.Next(360)));
 		}
 
 		// A planet kit makes a barren planet in the current system; its index, or -1 when the system is full
 		public static int AddPlanet()
 		{
-			Entity planet = new Entity(LanguageUtil.GenerateUnknownName(), 3, 0, 40 + random.Next(150), random.Next(360));
+			Entity planet = new Entity(LanguageUtil.GenerateUnknownName(), EntityType.PlanetType, 0, 40 + random.Next(150), random.Next(360));
 			CosmosGenerator.GenerateBarrenPlanetMap(planet, false, false, 10, 30, false);
 			return Add(PlayerUtil.GetCurrentSystem(), planet);
 		}
@@ -51,7 +51,7 @@ namespace Game
 		// A station kit makes a station (floor 104 walled with 218 above and below) with a petroop pump
 		public static int AddStation()
 		{
-			Entity station = new Entity(PlayerUtil.GetCurrentSystem().name + " " + ProgramState.language.GetText("station"), 7, 0, 40 + random.Next(150), random.Next(360));
+			Entity station = new Entity(PlayerUtil.GetCurrentSystem().name + " " + ProgramState.language.GetText("station"), EntityType.StationType, 0, 40 + random.Next(150), random.Next(360));
 			for (int x = 0; x < station.GetWidth(); x++)
 				for (int z = 0; z < station.GetEditableDepth(); z++)
 				{
