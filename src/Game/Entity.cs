@@ -72,9 +72,9 @@ namespace Game
 		{
 			switch (type)
 			{
-				case 1: case 2: return 64;
-				case 3: case 4: return 128;
-				case 7: case 12: return 32;
+				case EntityType.RocksType: case EntityType.MoonType: return 64;
+				case EntityType.PlanetType: case EntityType.GasGiantType: return 128;
+				case EntityType.StationType: case EntityType.CometType: return 32;
 				default: return 0;
 			}
 		}
@@ -86,7 +86,7 @@ namespace Game
 
 		public bool CanFlip()
 		{
-			return type == 2 || type == 3 || type == 12;
+			return type == EntityType.MoonType || type == EntityType.PlanetType || type == EntityType.CometType;
 		}
 
 		public byte GetClearTile()
