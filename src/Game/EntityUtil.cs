@@ -12,13 +12,13 @@ namespace Game
 		// A station, unless the ship is at its petroop pump, which the pump's interface takes
 		public static bool CanDockAt(Entity entity)
 		{
-			return entity != null && entity.type == 7 && GameState.transientGroundTile != 126 && GameState.transientAirTile != 126;
+			return entity != null && entity.type == EntityType.StationType && GameState.transientGroundTile != 126 && GameState.transientAirTile != 126;
 		}
 
 		// A pirate port is a station of subtype 1
 		public static bool IsPiratePort(System system, Entity entity)
 		{
-			return entity != null && entity.type == 7 && entity.subType == 1;
+			return entity != null && entity.type == EntityType.StationType && entity.subType == 1;
 		}
 
 		// Ratings: 0 science, 1 tourism, 2 production, each 0..255
