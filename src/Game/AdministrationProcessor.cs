@@ -104,7 +104,7 @@ namespace Game
         private void Leave()
         {
             beeper.BeepAcknowledge();
-            GameState.menuChoice = 0;
+            GameState.menuChoice = Constant.MENU_DEFAULT;
             GameState.room = Constant.ROOM_SHIP_DEFAULT;
         }
 
