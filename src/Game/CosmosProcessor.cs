@@ -364,17 +364,17 @@ namespace Game
             {
                 if (GameState.inSystem == GameState.lintorianSystem)
                 {
-                    TransmissionUtil.Send((byte) 12, GameState.inSystem, ProgramState.language.GetText("lintorianWelcome"));
+                    TransmissionUtil.Send(12, GameState.inSystem, ProgramState.language.GetText("lintorianWelcome"));
                 }
 
                 if (GameState.inSystem == GameState.beeboopSystem)
                 {
-                    TransmissionUtil.Send((byte) 5, GameState.inSystem, ProgramState.language.GetText(GameState.doggos ? "beeboopWelcomeDoggo" : "beeboopWelcomeCatto"));
+                    TransmissionUtil.Send(5, GameState.inSystem, ProgramState.language.GetText(GameState.doggos ? "beeboopWelcomeDoggo" : "beeboopWelcomeCatto"));
                 }
 
                 if (GameState.inSystem == GameState.grogSystem)
                 {
-                    TransmissionUtil.Send((byte) 24, GameState.inSystem, ProgramState.language.GetText("grogWelcome"));
+                    TransmissionUtil.Send(24, GameState.inSystem, ProgramState.language.GetText("grogWelcome"));
                 }
 
                 GameState.visitedSystems++;
@@ -402,10 +402,10 @@ namespace Game
                 {
                     if (moveTicks <= 0)
                     {
-                        int ofX = Math.Abs(GameState.cosmosPosX - system.x);
-                        int ofZ = Math.Abs(GameState.cosmosPosZ - system.z);
+                        int distanceX = Math.Abs(GameState.cosmosPosX - system.x);
+                        int distanceZ = Math.Abs(GameState.cosmosPosZ - system.z);
 
-                        if (ofX > ofZ)
+                        if (distanceX > distanceZ)
                         {
                             if (GameState.cosmosPosX < system.x)
                             {
