@@ -48,29 +48,29 @@ namespace Game
       this.cutsceneProcessor = new CutsceneProcessor(input);
       this.tutorialProcessor = new TutorialProcessor(input, beeper);
       this.sdarsProcessor = new SdarsProcessor();
-      GameState.menuSystem = new System("Menu Land", (byte) 12, (byte) 0, 0, 0);
+      GameState.menuSystem = new System("Menu Land", 12, 0, 0, 0);
       GameState.menuSystem.entities = new Entity[1];
-      GameState.menuPlanet = new Entity("Menu Prime", (byte) 3, (byte) 0, 100, 0);
+      GameState.menuPlanet = new Entity("Menu Prime", EntityType.PlanetType, 0, 100, 0);
       GameState.menuSystem.entities[0] = GameState.menuPlanet;
       if (Processor.random.Next(2) == 0)
         CosmosGenerator.GenerateBarrenPlanetMap(GameState.menuPlanet, true, false, 5, 15, Processor.random.Next(5) == 0);
       else
         CosmosGenerator.GenerateWaterWorldPlanetMap(GameState.menuPlanet, true, false, 5, 15);
       CosmosGenerator.GeneratePlanetPetroopStation(GameState.menuPlanet, false);
-      CosmosGenerator.GenerateSkyMap(GameState.menuPlanet, (byte) 32);
+      CosmosGenerator.GenerateSkyMap(GameState.menuPlanet, 32);
     }
 
     public void Start()
     {
-      while (ProgramState.mode != (byte) 0)
+      while (ProgramState.mode != 0)
       {
         long millis = ProgramUtil.GetMillis();
         this.Process();
         if (ProgramState.isWindows)
           this.ProcessMusic();
-        int num = (int) (ProgramUtil.GetMillis() - millis);
-        if (num < 15)
-          Thread.Sleep(15 - num);
+        int elapsed = (int) (ProgramUtil.GetMillis() - millis);
+        if (elapsed < 15)
+          Thread.Sleep(15 - elapsed);
       }
     }
 
@@ -82,7 +82,7 @@ namespace Game
         this.lastProcessFromUnityUpdate = millis;
         this.Process();
       }
-      if (ProgramState.mode != (byte) 0)
+      if (ProgramState.mode != 0)
         return;
       UnityConsole.Quit();
     }
@@ -96,7 +96,7 @@ namespace Game
           if (WriteUtil.saveThread.IsCompleted)
           {
             ProgramState.mode = ProgramState.transitionToMode;
-            if (ProgramState.mode == (byte) 4)
+            if (ProgramState.mode == 4)
             {
               GameState.flipSide = false;
               break;
@@ -109,13 +109,13 @@ namespace Game
           this.splashProcessor.Process();
           break;
         case 3:
-          ProgramState.musicTrack = (sbyte) 0;
+          ProgramState.musicTrack = 0;
           this.introProcessor.Process();
           break;
         case 4:
           GameState.bodyCamPosX = 0;
           GameState.bodyCamPosZ = 0;
-          GameState.inEntity = (byte) 0;
+          GameState.inEntity = 0;
           this.menuProcessor.Process();
           break;
         case 5:
@@ -137,18 +137,18 @@ namespace Game
     {
       long millis = ProgramUtil.GetMillis();
       this.beeper.on = ProgramState.beeperOn;
-      if (ProgramState.mode != (byte) 2 && millis >= this.lastMessageUpdate + 100L)
+      if (ProgramState.mode != 2 && millis >= this.lastMessageUpdate + 100L)
       {
-        if (ProgramState.messageTick > (byte) 0)
+        if (ProgramState.messageTick > 0)
         {
           --ProgramState.messageTick;
         }
         else
         {
-          ProgramState.lastMessageResource = (byte) 0;
-          ProgramState.messageQuantity = (short) 1;
-          ProgramState.message = (string) null;
-          ProgramState.warning = (string) null;
+          ProgramState.lastMessageResource = 0;
+          ProgramState.messageQuantity = 1;
+          ProgramState.message = null;
+          ProgramState.warning = null;
         }
         this.lastMessageUpdate = millis;
       }
@@ -156,24 +156,24 @@ namespace Game
       {
         ProgramState.flash = !ProgramState.flash;
         ++GameState.tileFrame;
-        if (GameState.tileFrame > (byte) 2)
-          GameState.tileFrame = (byte) 0;
+        if (GameState.tileFrame > 2)
+          GameState.tileFrame = 0;
         this.lastFlashUpdate = millis;
       }
       if (millis >= this.lastMarqueeUpdate + 150L)
       {
         ++ProgramState.marqueeIndex;
-        if (ProgramState.marqueeIndex > (short) 1023)
-          ProgramState.marqueeIndex = (short) 0;
+        if (ProgramState.marqueeIndex > 1023)
+          ProgramState.marqueeIndex = 0;
         this.lastMarqueeUpdate = millis;
       }
       if (millis >= this.lastGeneralAngleUpdate + 50L)
       {
-        ProgramState.generalAngle += (short) 2;
-        if (ProgramState.generalAngle >= (short) 360)
-          ProgramState.generalAngle = (short) 0;
-        GameState.animatedFlatSampleU = Math.Cos((double) ProgramState.generalAngle * 0.017453292519943295) * -Math.Sin((double) ProgramState.generalAngle * 0.017453292519943295) * 0.3;
-        GameState.animatedFlatSampleV = Math.Cos((double) ProgramState.generalAngle * 0.017453292519943295) * 0.3;
+        ProgramState.generalAngle += 2;
+        if (ProgramState.generalAngle >= 360)
+          ProgramState.generalAngle = 0;
+        GameState.animatedFlatSampleU = Math.Cos(ProgramState.generalAngle * Constant.DEGREES_TO_RAD) * -Math.Sin(ProgramState.generalAngle * Constant.DEGREES_TO_RAD) * 0.3;
+        GameState.animatedFlatSampleV = Math.Cos(ProgramState.generalAngle * Constant.DEGREES_TO_RAD) * 0.3;
         this.lastGeneralAngleUpdate = millis;
       }
     }
@@ -183,23 +183,23 @@ namespace Game
       switch (ProgramState.musicMode)
       {
         case 1:
-          if (ProgramState.lastMusicMode == (byte) 0)
+          if (ProgramState.lastMusicMode == 0)
           {
-            ProgramState.musicTrack = (sbyte) 2;
+            ProgramState.musicTrack = 2;
             break;
           }
           break;
         case 2:
-          if (ProgramState.lastMusicMode == (byte) 0)
+          if (ProgramState.lastMusicMode == 0)
           {
-            ProgramState.musicTrack = (sbyte) 2;
+            ProgramState.musicTrack = 2;
             break;
           }
           break;
         default:
-          if ((int) ProgramState.musicMode != (int) ProgramState.lastMusicMode)
+          if (ProgramState.musicMode != ProgramState.lastMusicMode)
           {
-            ProgramState.musicTrack = (sbyte) -1;
+            ProgramState.musicTrack = -1;
             this.StopAllMusic();
             break;
           }
