@@ -49,11 +49,11 @@ namespace Game
       ReadUtil.GetAnyCosmos();
       if (this.anyCosmosExists)
       {
-        ProgramState.musicTrack = (sbyte) 1;
-        ProgramState.mode = (byte) 4;
+        ProgramState.musicTrack = 1;
+        ProgramState.mode = 4;
       }
       else
-        ProgramState.mode = (byte) 3;
+        ProgramState.mode = 3;
     }
   }
 }
