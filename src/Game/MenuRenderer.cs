@@ -21,12 +21,12 @@ namespace Game{
 				DrawMenuBar();
 				if(ProgramState.loading){
 					Graphics2D.DrawRoundedBox(ProgramState.actionInterfaceColour, ProgramState.midScreenX - 10, ProgramState.midScreenY - 2, ProgramState.midScreenX + 10, ProgramState.midScreenY + 9);
-					UiDrawUtil.DrawButton(ProgramState.language.GetText("loading"), 0, ProgramState.midScreenX - ProgramState.language.GetText("loading").Length / 2 - 3, (int) ProgramState.midScreenY, 2);
+					UiDrawUtil.DrawButton(ProgramState.language.GetText("loading"), 0, ProgramState.midScreenX - ProgramState.language.GetText("loading").Length / 2 - 3, ProgramState.midScreenY, 2);
 					UiDrawUtil.DrawLoadingSpinner(ProgramState.midScreenX - 2, ProgramState.midScreenY + 5);
 				} else {
 					switch(ProgramState.menuMode){
 						case 0:
-							Graphics2D.DrawCentreText(ProgramState.language.GetText("discord"), (int) ProgramState.midScreenX, (int) ProgramState.menuButtonPosition - 2, 'd');
+							Graphics2D.DrawCentreText(ProgramState.language.GetText("discord"), ProgramState.midScreenX, (int) ProgramState.menuButtonPosition - 2, 'd');
 							break;
 						case 1:
 							UiDrawUtil.DrawWindow(ProgramState.language.GetText("chooseCosmos"), ProgramState.actionInterfaceColour, 10, 10, ProgramState.screenWidth - 10, ProgramState.screenHeight - 10);
@@ -63,8 +63,7 @@ namespace Game{
 				if(GameState.displayMenuHelp){
 					UiDrawUtil.DrawButton(ProgramState.language.GetText("menuHelp"), ProgramState.actionInterfaceColour, ProgramState.midScreenX - (ProgramState.language.GetText("menuHelp").Length / 2) - 2, 1, 2);
 				}
-				string version = "v0.130";
-				Graphics2D.DrawText(version, 0, ProgramState.screenHeight - 4 - 1);
+				Graphics2D.DrawText(WriteUtil.VERSION, 0, ProgramState.screenHeight - 4 - 1);
 				Graphics2D.DrawRightText(ProgramState.language.GetText("credits1") + " " + ProgramState.language.GetText("credits2"), ProgramState.screenWidth - 1, ProgramState.screenHeight - 4 - 1);
 			}
 		}
@@ -109,7 +108,7 @@ namespace Game{
 			int i = 0;
 			int drawn = 0;
 			if(GameState.cosmosInfos.Length == 0){
-				Graphics2D.DrawCentreText(ProgramState.language.GetText("noCosmos"), (int) ProgramState.midScreenX, (int) ProgramState.midScreenY);
+				Graphics2D.DrawCentreText(ProgramState.language.GetText("noCosmos"), ProgramState.midScreenX, ProgramState.midScreenY);
 			}
 			else{
 				int topEnd = GameState.highlightedCosmos - 2;
@@ -127,7 +126,7 @@ namespace Game{
 					}
 					i++;
 				}
-				Graphics2D.DrawCentreText(ProgramState.language.GetText("cosmosListHelp"), (int) ProgramState.midScreenX, ProgramState.screenHeight - 12);
+				Graphics2D.DrawCentreText(ProgramState.language.GetText("cosmosListHelp"), ProgramState.midScreenX, ProgramState.screenHeight - 12);
 			}
 		}
 
@@ -149,7 +148,7 @@ namespace Game{
 			Graphics2D.DrawRightText(ProgramState.language.GetText("playAs"), ProgramState.midScreenX - 1, 15);
 			Graphics2D.DrawText(ProgramState.language.GetText("cattos"), ProgramState.midScreenX + 1, 15, 'c');
 			Graphics2D.DrawText(ProgramState.language.GetText("doggos"), ProgramState.midScreenX + (ProgramState.language.GetText("cattos").Length) + 3, 15, 'd');
-			Graphics2D.DrawCharacter((short) 4, '→', GameState.doggos ? ProgramState.midScreenX + (ProgramState.language.GetText("cattos").Length) + 2 : ProgramState.midScreenX, 15);
+			Graphics2D.DrawCharacter(4, '→', GameState.doggos ? ProgramState.midScreenX + (ProgramState.language.GetText("cattos").Length) + 2 : ProgramState.midScreenX, 15);
 			Graphics2D.DrawRoundedBox(ProgramState.actionInterfaceColour, ProgramState.midScreenX + 29, 12, ProgramState.midScreenX + 37, 18);
 			Graphics2D.DrawBox(0, ProgramState.midScreenX + 30, 13, ProgramState.midScreenX + 36, 17);
 			ImageDrawUtil.DrawCharacterFrame(speciesFrame, ProgramState.midScreenX + 30, 13);
@@ -206,7 +205,7 @@ namespace Game{
 				switch(option){
 					case "language":
 						if(ProgramState.availableLanguages.Count > 0){
-							string language = ProgramState.availableLanguages[(int) ProgramState.languageSelector];
+							string language = ProgramState.availableLanguages[ProgramState.languageSelector];
 							Graphics2D.DrawText(language, x + 4, y + loopNumber * 2);
 							UiDrawUtil.DrawFlag(language, x + ProgramState.halfMidScreenX, y + loopNumber * 2 - 1);
 						}
@@ -326,9 +325,9 @@ namespace Game{
 			if(drawExample){
 				DrawExampleInterface(ProgramState.screenWidth - 42, ProgramState.midScreenY + 2);
 			}
-			Graphics2D.DrawCharacter((short) 4, '→', x - 1 - ProgramState.language.GetText(options[ProgramState.optionsChoice]).Length, y + (ProgramState.optionsChoice * 2));
-			Graphics2D.DrawLine((short) 15, x + 2, y, x + 2, y + (loopNumber * 2) - 2);
-			Graphics2D.DrawCentreText(ProgramState.language.GetText("optionsSelect"), (int) ProgramState.midScreenX, y + (options.Length * 2));
+			Graphics2D.DrawCharacter(4, '→', x - 1 - ProgramState.language.GetText(options[ProgramState.optionsChoice]).Length, y + (ProgramState.optionsChoice * 2));
+			Graphics2D.DrawLine(15, x + 2, y, x + 2, y + (loopNumber * 2) - 2);
+			Graphics2D.DrawCentreText(ProgramState.language.GetText("optionsSelect"), ProgramState.midScreenX, y + (options.Length * 2));
 		}
 
 		private void DrawExampleInterface(int x, int y){
@@ -338,21 +337,21 @@ namespace Game{
 		}
 
 		private void DrawCredits(){
-			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits3"), (int) ProgramState.midScreenX, ProgramState.halfMidScreenY + 7);
-			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits4"), (int) ProgramState.midScreenX, ProgramState.halfMidScreenY + 8);
-			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits5"), (int) ProgramState.midScreenX, ProgramState.halfMidScreenY + 9);
-			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits6"), (int) ProgramState.midScreenX, ProgramState.halfMidScreenY + 11);
-			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits7"), (int) ProgramState.midScreenX, ProgramState.halfMidScreenY + 13);
-			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits8"), (int) ProgramState.midScreenX, ProgramState.halfMidScreenY + 14);
-			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits9"), (int) ProgramState.midScreenX, ProgramState.halfMidScreenY + 16);
+			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits3"), ProgramState.midScreenX, ProgramState.halfMidScreenY + 7);
+			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits4"), ProgramState.midScreenX, ProgramState.halfMidScreenY + 8);
+			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits5"), ProgramState.midScreenX, ProgramState.halfMidScreenY + 9);
+			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits6"), ProgramState.midScreenX, ProgramState.halfMidScreenY + 11);
+			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits7"), ProgramState.midScreenX, ProgramState.halfMidScreenY + 13);
+			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits8"), ProgramState.midScreenX, ProgramState.halfMidScreenY + 14);
+			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits9"), ProgramState.midScreenX, ProgramState.halfMidScreenY + 16);
 			if(ProgramState.isUnity){
-				Graphics2D.DrawCentreText(ProgramState.language.GetText("credits10Unity"), (int) ProgramState.midScreenX, ProgramState.halfMidScreenY + 17);
+				Graphics2D.DrawCentreText(ProgramState.language.GetText("credits10Unity"), ProgramState.midScreenX, ProgramState.halfMidScreenY + 17);
 			}
 			else{
-				Graphics2D.DrawCentreText(ProgramState.language.GetText("credits10"), (int) ProgramState.midScreenX, ProgramState.halfMidScreenY + 17);
+				Graphics2D.DrawCentreText(ProgramState.language.GetText("credits10"), ProgramState.midScreenX, ProgramState.halfMidScreenY + 17);
 			}
-			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits11"), (int) ProgramState.midScreenX, ProgramState.halfMidScreenY + 19);
-			Graphics2D.DrawCentreText(ProgramState.language.GetText("websiteLink"), (int) ProgramState.midScreenX, ProgramState.halfMidScreenY + 23, 's');
+			Graphics2D.DrawCentreText(ProgramState.language.GetText("credits11"), ProgramState.midScreenX, ProgramState.halfMidScreenY + 19);
+			Graphics2D.DrawCentreText(ProgramState.language.GetText("websiteLink"), ProgramState.midScreenX, ProgramState.halfMidScreenY + 23, 's');
 			ImageDrawUtil.DrawImage(Resource.title, ProgramState.midScreenX - 32, ProgramState.halfMidScreenY);
 		}
 
@@ -362,7 +361,7 @@ namespace Game{
 				Graphics2D.DrawRoundedBox(4, ProgramState.halfMidScreenX - 1, ProgramState.halfMidScreenY + 3, ProgramState.halfMidScreenX + 60 + 1, ProgramState.halfMidScreenY + 5 + 5);
 			}
 			UiDrawUtil.DrawCosmosInfo(selected.PrettyName, selected.Version, selected.PrettyDate, selected.Doggos, ProgramState.halfMidScreenX, ProgramState.halfMidScreenY + 4, false);
-			Graphics2D.DrawCentreText(ProgramState.language.GetText("confirmDeleteCosmos", GameState.cosmosInfos[GameState.highlightedCosmos].PrettyName), (int) ProgramState.midScreenX, (int) ProgramState.midScreenY);
+			Graphics2D.DrawCentreText(ProgramState.language.GetText("confirmDeleteCosmos", GameState.cosmosInfos[GameState.highlightedCosmos].PrettyName), ProgramState.midScreenX, ProgramState.midScreenY);
 			UiDrawUtil.DrawButton(ProgramState.language.GetText("confirm"), ProgramState.actionInterfaceColour, ProgramState.midScreenX - 5 - ProgramState.language.GetText("confirm").Length, ProgramState.midScreenY + 2, 1, 's');
 			UiDrawUtil.DrawButton(ProgramState.language.GetText("cancel"), ProgramState.actionInterfaceColour, ProgramState.midScreenX + 5, ProgramState.midScreenY + 2, 1, 'c');
 		}
