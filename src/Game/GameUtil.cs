@@ -63,7 +63,7 @@ namespace Game
 		{
 			if (global::System.Array.IndexOf(GameState.collectibles, (byte) 0) < 0)
 			{
-				TransmissionUtil.Send(GameState.doggos ? (byte) 27 : (byte) 0, ProgramState.language.GetText("allCollectibles"));
+				TransmissionUtil.Send(GameState.doggos ? Constant.DOGGO_PORTRAIT : Constant.COOKIE_CUTTER_PORTRAIT, ProgramState.language.GetText("allCollectibles"));
 			}
 		}
 

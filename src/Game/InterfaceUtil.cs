@@ -51,7 +51,7 @@ namespace Game
 				Ship ship = GameState.ships[i];
 				if (ship != null)
 				{
-					if (ship.faction == 4 || (ship.cosmosX == GameState.cosmosPosX && ship.cosmosZ == GameState.cosmosPosZ))
+					if (ship.faction == FactionType.Mine || (ship.cosmosX == GameState.cosmosPosX && ship.cosmosZ == GameState.cosmosPosZ))
 					{
 						ship.transientIndex = i;
 						GameState.transientSystemShips.Add(ship);

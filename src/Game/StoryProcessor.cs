@@ -61,7 +61,7 @@ namespace Game
 		// The stage's transmission; a new game starts with the first one (CosmosGenerator)
 		public static void Send(int stage)
 		{
-			TransmissionUtil.Send(GameState.doggos ? (byte) 27 : (byte) 0, ProgramState.language.GetText("story" + stage, StoryConstant.REWARD));
+			TransmissionUtil.Send(GameState.doggos ? Constant.DOGGO_PORTRAIT : Constant.COOKIE_CUTTER_PORTRAIT, ProgramState.language.GetText("story" + stage, StoryConstant.REWARD));
 		}
 
 		private static bool IsGrog(Entity entity)

@@ -29,7 +29,7 @@ namespace Game
 			if (GameState.transmissions.Count > MAX_TRANSMISSIONS)
 				GameState.transmissions.RemoveAt(0);
 			GameState.transmissionIndex = GameState.transmissions.Count - 1;
-			GameState.transmissionStaticUpdate = ProgramUtil.GetMillis() + 500;
+			GameState.transmissionStaticUpdate = ProgramUtil.GetMillis() + Constant.STATIC_LENGTH;
 		}
 	}
 }
