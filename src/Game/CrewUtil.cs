@@ -19,18 +19,18 @@ namespace Game
 		public static void Process()
 		{
 			int slot = Random.Shared.Next(200);
-			if (slot < GameState.crew.GetLength(0) && GameState.crew[slot, 0] > 0)
-				GameState.crewFrames[slot] = GetRandomFrame(GameState.crew[slot, 0]);
+			if (slot < GameState.crew.GetLength(0) && GameState.crew[slot, Constant.CREW_KEY_TYPE] > 0)
+				GameState.crewFrames[slot] = GetRandomFrame(GameState.crew[slot, Constant.CREW_KEY_TYPE]);
 		}
 
 		// Into the first free slot; false when the crew is full
 		public static bool Add(byte species, byte position)
 		{
 			for (int i = 0; i < GameState.crew.GetLength(0); i++)
-				if (GameState.crew[i, 0] == 0)
+				if (GameState.crew[i, Constant.CREW_KEY_TYPE] == 0)
 				{
-					GameState.crew[i, 0] = species;
-					GameState.crew[i, 1] = position;
+					GameState.crew[i, Constant.CREW_KEY_TYPE] = species;
+					GameState.crew[i, Constant.CREW_KEY_RANK] = position;
 					GameState.crewFrames[i] = GetRandomFrame(species);
 					return true;
 				}
@@ -39,7 +39,7 @@ namespace Game
 
 		public static void Remove(int slot)
 		{
-			GameState.crew[slot, 0] = GameState.crew[slot, 1] = 0;
+			GameState.crew[slot, Constant.CREW_KEY_TYPE] = GameState.crew[slot, Constant.CREW_KEY_RANK] = 0;
 		}
 
 		public static byte GetRandomFrame(byte species)
@@ -57,7 +57,7 @@ namespace Game
 		public static int GetIndexOfType(byte position)
 		{
 			for (int i = 0; i < GameState.crew.GetLength(0); i++)
-				if (GameState.crew[i, 0] > 0 && GameState.crew[i, 1] == position)
+				if (GameState.crew[i, Constant.CREW_KEY_TYPE] > 0 && GameState.crew[i, Constant.CREW_KEY_RANK] == position)
 					return i;
 			return -1;
 		}
