@@ -81,7 +81,7 @@ namespace Game
 					case 5:  interior.Draw(); return;
 				}
 			}
-			if (GameState.perspective == 0 && GameState.zoom < 500)
+			if (GameState.perspective == 0 && GameState.zoom < Constant.CLOSE_POD_ZOOM)
 			{
 				if (GameState.zoom < 100)
 					cosmosView.Draw();

@@ -38,7 +38,7 @@ namespace Game
 						Advance(StoryConstant.INTRO_COMPLETE);
 					break;
 				case StoryConstant.LOOKING_FOR_GROG:
-					if (GameState.zoom == 500 && GameState.inSystem == GameState.grogSystem && IsGrog(entity))
+					if (GameState.zoom == Constant.CLOSE_POD_ZOOM && GameState.inSystem == GameState.grogSystem && IsGrog(entity))
 						Advance(StoryConstant.DISCOVERED_GROG_ENERGY_FUNNELS);
 					break;
 				case StoryConstant.GROG_A_DESTROYED:
