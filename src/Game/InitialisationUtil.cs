@@ -62,21 +62,21 @@ namespace Game
 		public static byte[,] GenerateStarField(int screenWidth, int screenHeight, int seed)
 		{
 			random = new Random(seed);
-			byte[,] ret = new byte[screenWidth, screenHeight];
+			byte[,] starField = new byte[screenWidth, screenHeight];
 			for (short i = 0; i < screenWidth; i ++)
 			{
 				for (short j = 0; j < screenHeight; j ++)
 				{
 					switch (random.Next(50))
 					{
-						case 0:  ret[i, j] = 1; break;
-						case 1:  ret[i, j] = 2; break;
-						case 2:  ret[i, j] = 3; break;
+						case 0:  starField[i, j] = 1; break;
+						case 1:  starField[i, j] = 2; break;
+						case 2:  starField[i, j] = 3; break;
 						default: break;
 					}
 				}
 			}
-			return ret;
+			return starField;
 		}
 	}
 }
