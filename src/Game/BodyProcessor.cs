@@ -79,7 +79,7 @@ namespace Game
                 editableTo = GameState.flipSide ? width : editableWidth;
             }
 
-            bool hasSun = system.type != Constant.CIVILISATION && system.type != Constant.SPACE_STATION && system.type != Constant.ORBITAL_SERVICES;
+            bool hasSun = system.type != 1 && system.type != 7 && system.type != 3;
             if (playerTileX >= editableFrom && playerTileX < editableTo && playerTileZ >= 0 && playerTileZ < editableDepth)
             {
                 GameState.transientGroundTile = entity.GetGroundRaw(playerTileX, playerTileZ);

@@ -278,7 +278,7 @@ namespace Game
 		// At home, in the system view beside the home world, with a crew of the chosen species
 		private static void StartPlayer(bool doggos)
 		{
-			byte species = doggos ? CrewSpecies.Doggo : CrewSpecies.Iskelbian;
+			byte species = doggos ? CrewSpecies.Doggo : (byte) 1;
 			CrewUtil.Add(species, 1);
 			CrewUtil.Add(species, 2);
 			CrewUtil.Add(species, 3);

@@ -19,7 +19,7 @@ namespace Game {
             Entity entity = PlayerUtil.GetCurrentEntity();
             Sdars.availableActions[Sdars.ENGINEERING_CONTEXT_REMOVE] = false;
             if (GameState.zoom == Constant.CLOSE_POD_ZOOM && entity != null) {
-                if (entity.type == EntityType.GasGiantType || entity.type == EntityType.MoonType || entity.type == EntityType.CometType || entity.type == EntityType.PlanetType || entity.type == EntityType.RocksType) {
+                if (entity.type == Constant.INT_TYPE_SHIP_STA || entity.type == Constant.INT_TYPE_SHIP_FTR || entity.type == Constant.INT_TYPE_SHIP_SHT || entity.type == Constant.INT_TYPE_SHIP_WLD || entity.type == Constant.INT_TYPE_SHIP_STAT) {
                     ProcessContextAboveBodyControls(entity);
                 }
             }
@@ -66,23 +66,23 @@ namespace Game {
             int playerTileX;
             int playerTileZ;
             switch (entity.type) {
-                case EntityType.GasGiantType:
+                case Constant.INT_TYPE_SHIP_STA:
                     playerTileX = GameState.bodyPosX + 64;
                     playerTileZ = GameState.bodyPosZ + 32;
                     break;
-                case EntityType.RocksType:
+                case Constant.INT_TYPE_SHIP_STAT:
                     playerTileX = GameState.bodyPosX + 32;
                     playerTileZ = GameState.bodyPosZ + 16;
                     break;
-                case EntityType.MoonType:
+                case Constant.INT_TYPE_SHIP_FTR:
                     playerTileX = GameState.bodyPosX + 64 + (GameState.flipSide ? 64 : 0);
                     playerTileZ = GameState.bodyPosZ + 16;
                     break;
-                case EntityType.PlanetType:
+                case Constant.INT_TYPE_SHIP_WLD:
                     playerTileX = GameState.bodyPosX + 128 + (GameState.flipSide ? 128 : 0);
                     playerTileZ = GameState.bodyPosZ + 32;
                     break;
-                case EntityType.CometType:
+                case Constant.INT_TYPE_SHIP_SHT:
                     playerTileX = GameState.bodyPosX + 32 + (GameState.flipSide ? 32 : 0);
                     playerTileZ = GameState.bodyPosZ + 8;
                     break;

@@ -435,7 +435,7 @@ namespace Game
 							byte airTile = entity.GetAir(activeTile.X, activeTile.Z);
 
 							if (ActiveTileUtil.AirTileTypeIsActive(airTile)) {
-								ProcessTile(system, entity, groundTile, airTile, activeTile.X, activeTile.Z, entity.GetClearTile(), system.type != Constant.CIVILISATION && system.type != Constant.SPACE_STATION && system.type != Constant.ORBITAL_SERVICES, i);
+								ProcessTile(system, entity, groundTile, airTile, activeTile.X, activeTile.Z, entity.GetClearTile(), system.type != 1 && system.type != 7 && system.type != 3, i);
 							} else {
 								ActiveTileUtil.ClearActiveTile(i);
 							}

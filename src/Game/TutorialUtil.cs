@@ -96,7 +96,7 @@ namespace Game
 			GameState.buildMenuOpen = stage >= 8 && stage <= 12 || stage == 16;
 			GameState.cargoChoice = TutorialState.cargoChoice;
 			Entity planet = GameState.systems[0].entities[1];
-			SetAir(planet, -12, 2, stage > 9 ? BUILDS[3] : (byte) 0);
+			SetAir(planet, -12, 2, stage > 9 ? (byte) 105 : (byte) 0);
 			SetAir(planet, -11, 2, stage > 11 ? (byte) 0 : OBSTACLE);
 			for (int i = 0; i < 3; i++)
 			{
