@@ -956,7 +956,7 @@ namespace Game
 
         private void ToggleDampeners()
         {
-            if (ActionUtil.CanPerform(Constant.INTERIA_CONTROLS))
+            if (ActionUtil.CanPerform(Constant.INERTIA_CONTROLS))
             {
                 GameState.dampeners = !GameState.dampeners;
             }

@@ -47,7 +47,7 @@ namespace Game
 		public const int CREW_KEY_TYPE = 0, CREW_KEY_RANK = 1;
 		public const int HOST_ADDON_UNINSTALL = 5, HOST_FUEL_TO_PETROOP_TOGGLE = 6, TRACTOR = 7;
 		public const int JAMMERS = 9, SCANNERS = 10, BATTERING_RAMS = 11, THRUSTERS = 12, VIDEROD_THRUSTERS = 13, FUTON_LAUNCHERS = 14,
-			WEAPON_ARRAY = 15, GRAVITY_CONTROLS = 16, INTERIA_CONTROLS = 17, SELF_DESTRUCT_SYSTEM = 19;
+			WEAPON_ARRAY = 15, GRAVITY_CONTROLS = 16, INERTIA_CONTROLS = 17, SELF_DESTRUCT_SYSTEM = 19;
 
 		// Actions each crew position can perform (1 cosmos navigation, 2 system navigation, 3 body manoeuvring, 4 engineering,
 		// 5 fitting, 6 fuel conversion, 7 beaming up, 8 telepopping, 9-17 and 19 bridge systems, 18 deconstruction, 20 building, 21 mining)
