@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine, NOT the engine: the first commit's files name these namespaces in `using` lines.
+// Stand-in for the Unity engine, NOT the engine: the game's files name these namespaces in `using` lines.
 // Each namespace holds one placeholder type that the code never uses.
 namespace UnityEngine
 {
